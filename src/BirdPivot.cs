@@ -1,0 +1,60 @@
+using UnityEngine;
+
+public class BirdPivot : MonoBehaviour
+{
+    [SerializeField]
+    Transform myParent;
+
+    [HideInInspector]
+    public Transform transform;
+
+    Transform cameraTrans;
+
+    private void Awake()
+    {
+        if (Camera.main != null)
+        {
+            cameraTrans = Camera.main.transform;
+        }
+        else
+        {
+            StartCoroutine(WaitCamera());
+        }
+
+        transform = GetComponent<Transform>();
+    }
+    
+    System.Collections.IEnumerator WaitCamera()
+    {
+        while (true)
+        {
+            if (Camera.main != null)
+            {
+                cameraTrans = Camera.main.transform;
+                break;
+            }
+            yield return null;
+        }
+    }
+
+    private void LateUpdate()
+    {
+        if(cameraTrans==null)
+        {
+            return;
+        }
+
+        // The camera's forward direction is flattened to the horizontal plane.
+        Vector3 p = cameraTrans.forward;
+        p.y = 0.0f;
+        p.Normalize();
+
+
+        // The pivot sits 15 units ahead of the parent in the camera's view direction at the
+        // parent's height.
+        transform.position = myParent.position + p * 15;
+    }
+
+
+
+}

@@ -1,0 +1,31 @@
+using System;
+using UnityEngine;
+using UnityEngine.Events;
+[System.Serializable]
+public class ExploreTimeData
+{
+    public int sailorId;
+    public long startTicks;
+    public long endTicks;
+    public int durationTime;
+    public UnityAction unityAction;
+
+    public int LeftTotalSeconds
+    {
+        get
+        {
+            TimeSpan timeSpam = TimeSpan.FromTicks(endTicks - DateTime.Now.Ticks);
+            return (int)timeSpam.TotalSeconds;
+        }
+    }
+
+    public float LeftTimeRatio
+    {
+        get
+        {
+            TimeSpan timeSpam = TimeSpan.FromTicks(endTicks - DateTime.Now.Ticks);
+            // A durationTime of 0 gives infinity or NaN before the clamp.
+            return Mathf.Clamp01((float)(timeSpam.TotalSeconds / durationTime));
+        }
+    }
+}

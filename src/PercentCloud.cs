@@ -1,0 +1,93 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using UnityEngine;
+
+/// <summary>
+/// Cloud backup client that posts or fetches a save by device id and hands result.data to the
+/// callback when result_code is 2000.
+/// </summary>
+public class PercentCloud : MonoBehaviour
+{
+    public static PercentCloud Instance;
+    private WWWForm formData;
+    public Action networkingError;
+    public delegate void JsonGetSuccess(Boomlagoon.JSON.JSONObject resultJson);
+    JsonGetSuccess getDataSuccess;
+    const string URL_BACKUP = "https://backup.example/backup/{0}/";
+    private void Awake()
+    {
+        Instance = this;
+    }
+
+    IEnumerator Send(string url)
+    {
+        WWW www;
+        // formData is the method switch: null sends a GET, set sends a POST. It and the callback
+        // are shared by every request.
+        if (formData == null)
+        {
+            www = new WWW(url);
+            
+        }
+        else
+        {
+            www = new WWW(url, formData);
+        }
+
+        yield return www;
+
+        // Both transport errors and non-2000 codes raise networkingError; the success callback is
+        // not called.
+        if (www.error != null)
+        {
+            Debug.LogError("Networking is ERROR");
+            if (networkingError != null)
+                networkingError();
+        }
+        else
+        {
+            Boomlagoon.JSON.JSONObject json = Boomlagoon.JSON.JSONObject.Parse(www.text);
+
+            if (json.GetNumber("result_code") == 2000)
+            {
+                if (formData == null)
+                    Debug.Log("GET Success :D");
+                else
+                    Debug.Log("POST Success :D");
+
+                if (getDataSuccess != null)
+                    getDataSuccess(json["result"].Obj["data"].Obj);
+            }
+            else
+            {
+                if (networkingError != null)
+                    networkingError();
+                Debug.LogError("RESULT CODE ERROR");
+            }
+        }
+    }
+
+    public void RequestBackup(string deviceId, string data, JsonGetSuccess callBack)
+    {
+        formData = new WWWForm();
+        formData.AddField("content", data);
+        // Date only, in device local time.
+        formData.AddField("saved_at", DateTime.Now.ToString("yyyy-MM-dd"));
+
+        // deviceId fills the {0} path segment as given.
+        string URL = string.Format(URL_BACKUP, deviceId);
+        getDataSuccess = callBack;
+        StartCoroutine(Send(URL));
+    }
+
+    public void GetBackUpData(string deviceId, JsonGetSuccess callBack)
+    {
+        formData = null;
+        string URL = string.Format(URL_BACKUP, deviceId);
+
+        getDataSuccess = callBack;
+        StartCoroutine(Send(URL));
+    }
+}

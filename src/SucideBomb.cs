@@ -1,0 +1,64 @@
+using UnityEngine;
+
+/// <summary>
+/// Suicide ship weapon: explodes on the first trigger contact, damaging what it hit and destroying
+/// its own ship.
+/// </summary>
+public class SucideBomb : WeaponBase
+{
+    bool isCollision = false;
+
+    /// <summary>
+    /// Any target is accepted; aiming is handled by ramming.
+    /// </summary>
+    public override bool IsTargetPosible(Transform target)
+    {
+        return true;
+    }
+
+    public override void SetLayer(ELayerType type)
+    {
+        switch (type)
+        {
+            case ELayerType.Enemy:
+                // Uses the projectile layer so triggers only meet the opposing side's ships.
+                gameObject.layer = LayerMask.NameToLayer("EnemyProjectile");
+                break;
+            case ELayerType.Player:
+                gameObject.layer = LayerMask.NameToLayer("PlayerProjectile");
+                break;
+        }
+
+        myType = type;
+    }
+
+    private void OnTriggerEnter(Collider other)
+    {
+        // Ensures only one explosion when several colliders enter before destruction.
+        if (isCollision)
+        {
+            return;
+        }
+
+        // Assumes the collider has a parent; a root collider would throw here.
+        Debug.Log(other.gameObject.transform.parent.gameObject.name);
+        var health = other.gameObject.GetComponent<ShipBase>();
+
+        if(health == null) {
+            health = other.GetComponentInParent<ShipBase>();
+        }
+
+        isCollision = true;
+
+        CameraShakeManager.Instance.CameraShakeRotate(0.5f, 0.3f, true);
+
+        GameObject obj = null;
+        if(ObjectPoolManager.TryGetNextObject("SucideBoom", transform.position + Vector3.up * 1f, Quaternion.identity, out obj)) {
+            obj.transform.localScale = Vector3.one * 2f;
+        }
+
+        health.myHealth.Hit(myShip.Damage);
+        Debug.Log(health.gameObject.name);
+        myShip.ShipDestroy(false);
+    }
+}
