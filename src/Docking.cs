@@ -112,7 +112,7 @@ public class Docking : MonoBehaviour
         {
             PlayerInfo.Instance.myData.destinationIslandId = -1;
             GameManager.Instance.playerShipController.SetDestination(null);
-            GameManager.Instance.worldManager.RefreshDestination();
+            GameManager.Instance.worldManager.RefreshDestination(null);
             PlayerInfo.Instance.SaveData();
         }
         UI_Manager.Instance.ui_enterIslandPopup.gameObject.SetActive(true);

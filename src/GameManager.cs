@@ -657,8 +657,8 @@ public class GameManager : MonoBehaviour
             s.gameObject.SetActive(false);
         }
 
-        foreach(Island island in worldManager.islandList) {
-            island.TryRespawn();
+        foreach(Island respawnIsland in worldManager.islandList) {
+            respawnIsland.TryRespawn();
         }
         // After a full respawn the ship returns with 10 percent of its maximum HP.
         PlayerInfo.Instance.myData.lastLeftHp = (int)(playerShip.myHealth.HP_MAX * 0.1f);

@@ -172,7 +172,7 @@ public class Gate : MonoBehaviour
             sc.SetAutoDriveMode(false);
             PlayerInfo.Instance.myData.destinationIslandId = -1;
             GameManager.Instance.playerShipController.SetDestination(null);
-            GameManager.Instance.worldManager.RefreshDestination();
+            GameManager.Instance.worldManager.RefreshDestination(null);
             PlayerInfo.Instance.SaveData();
 
             if (UI_Manager.Instance.ui_worldMap.gameObject.activeSelf)

@@ -220,7 +220,7 @@ public class RewardBox : MonoBehaviour
             // The countdown pauses while the ship touches the box.
             StopCoroutine("DisappearCoroutine");
             UI_ItemRewardBox emptyBox = null;
-            if (UI_Manager.Instance.ui_mainGame.ui_chestPanel.IsHaveEmptySlot(out emptyBox))
+            if (UI_Manager.Instance.ui_mainGame.ui_chestPanel.IsHaveEmptySlot(ref emptyBox))
             {
                 // The collider is turned off first so a second contact cannot start another
                 // flight.
@@ -262,7 +262,7 @@ public class RewardBox : MonoBehaviour
         UI_ItemRewardBox emptyBox = null;
         while (true)
         {
-            if (UI_Manager.Instance.ui_mainGame.ui_chestPanel.IsHaveEmptySlot(out emptyBox))
+            if (UI_Manager.Instance.ui_mainGame.ui_chestPanel.IsHaveEmptySlot(ref emptyBox))
             {
                 // The flight target is the player's ship from the game manager, not the collider
                 // that touched the box.

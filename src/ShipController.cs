@@ -582,7 +582,7 @@ public class ShipController : MonoBehaviour
         nearIsland =
           GameManager.Instance.worldManager.GetNearIsland(transform.position);
 
-        IslandSheetInfo islandSheetInfo =
+        IslandSheetDataData islandSheetInfo =
           EnemySpawnManager.Instance.islandSheet.dataArray[
             nearIsland.status.islandId];
 

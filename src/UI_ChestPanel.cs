@@ -62,7 +62,7 @@ public class UI_ChestPanel : MonoBehaviour
         foreach (var slot in itemRewardBox)
         {
             if (slot.myData != null
-                && slot.myData.boxType != EBoxType.None)
+                && slot.myData.boxType != ERewardBox.NONE)
             {
                 var leftTime = CoolTimeManager.GetLeftCoolTime(slot.MyCoolTimeKey);
                 // Zero or negative time left counts as ready.

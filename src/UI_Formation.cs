@@ -299,7 +299,7 @@ public class UI_Formation : MonoBehaviour
         List<FormationPos> formationList = playerShipController.formationList;
         foreach (FormationPos item in formationList)
         {
-            item.SetStatus();
+            item.SetStatus(null);
         }
 
         foreach (ShipSubController item in playerShipController.subShipList)
@@ -551,7 +551,7 @@ public class UI_Formation : MonoBehaviour
                         {
                             playerShipController.subShipList.Remove(subTemp);
                         }
-                        selectedFormation.SetStatus();
+                        selectedFormation.SetStatus(null);
                         Destroy(temp);
 
                         shipData.lineIndex[0] = targetFormationPos.index;

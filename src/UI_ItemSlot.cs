@@ -79,7 +79,7 @@ public class UI_ItemSlot : MonoBehaviour
             return;
         }
         crewData = sailorData;
-        crewSlot.SetData(crewData);
+        crewSlot.SetData(crewData, null);
         getCountText.text = "x" + getCount.ToString();
     }
 

@@ -390,7 +390,7 @@ public class UI_MainGame : MonoBehaviour
         yield return new WaitForSeconds(0.6f);
         UI_ItemRewardBox emptyBox = null;
         // This assumes an empty slot exists; emptyBox stays null otherwise.
-        ui_chestPanel.IsHaveEmptySlot(out emptyBox);
+        ui_chestPanel.IsHaveEmptySlot(ref emptyBox);
         emptyBox.SetData(boxData);
         rewardboxTrans.SetParent(emptyBox.transform);
 

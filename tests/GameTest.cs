@@ -1,0 +1,25 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test starts the host on its own empty data folder, as a fresh install.</summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly string DataFolder = Path.Combine(Path.GetTempPath(), "pirates-test-" + Guid.NewGuid().ToString("N"));
+
+    /// <summary>Starts (or restarts) the game on this test's data folder.</summary>
+    protected void Boot() { HostApp.Boot(DataFolder); }
+
+    protected string Do(string command) { return HostApp.Execute(command); }
+
+    protected static string Scene => EngineLoop.ActiveSceneName;
+
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+        try { Directory.Delete(DataFolder, true); } catch (IOException) { }
+    }
+}
