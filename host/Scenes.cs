@@ -13,6 +13,20 @@ public static partial class Scenes
     {
         EngineLoop.RegisterScene(HostApp.BootScene, Boot);
         EngineLoop.RegisterScene("Intro", Intro);
+        EngineLoop.RegisterScene("MainGame", MainGame);
+        ShipPrefabs();
+        WorldPrefabs();
+        UIPrefabs();
+    }
+
+    /// <summary>MainGame: the managers and ship side, the world, then the UI; the roots wake in that order.</summary>
+    static void MainGame()
+    {
+        var r = new MainGameRefs();
+        MainGameManagers(r);
+        MainGameWorld(r);
+        MainGameUI(r);
+        Activate();
     }
 
     /// <summary>The boot scene: LoadingScene and the managers that live on (DontDestroyOnLoad).</summary>

@@ -53,6 +53,10 @@ public class BGMManager : MonoBehaviour
     private void Update()
     {
         // masterVolume is a plain field, so a change is picked up here.
+        if (sources == null)
+        {
+            return;
+        }
         foreach (AudioSource source in sources)
         {
             source.volume = masterVolume;

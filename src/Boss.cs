@@ -42,8 +42,7 @@ public class Boss : MonoBehaviour
 
     private bool HasStatus
     {
-        // Boxing works whether BossStatus is a class or a struct.
-        get { return (object)status != null; }
+        get { return status != null; }
     }
 
     protected virtual void Awake()
@@ -133,28 +132,40 @@ public class Boss : MonoBehaviour
 
         while (!isDie && !isCleared)
         {
-            ShipBase player = null;
-            float distance = float.MaxValue;
-            if (GameManager.Instance != null && !GameManager.Instance.IsInIsland)
+            // An exception in one frame must not end the coroutine.
+            try
             {
-                player = GameManager.Instance.playerShip;
+                CheckFrame();
             }
-            if (player != null)
+            catch (System.Exception e)
             {
-                Vector3 diff = player.transform.position - transform.position;
-                diff.y = 0f;
-                distance = diff.magnitude;
+                Debug.LogError(e);
             }
-
-            SetFighting(distance <= (engageRange > 0f ? engageRange : 100f));
-
-            // A dead player keeps the fight (it may be revived here) but is not attacked.
-            if (isFighting && !player.IsDie)
-            {
-                RunPatterns(distance);
-            }
-
             yield return null;
+        }
+    }
+
+    void CheckFrame()
+    {
+        ShipBase player = null;
+        float distance = float.MaxValue;
+        if (GameManager.Instance != null && !GameManager.Instance.IsInIsland)
+        {
+            player = GameManager.Instance.playerShip;
+        }
+        if (player != null)
+        {
+            Vector3 diff = player.transform.position - transform.position;
+            diff.y = 0f;
+            distance = diff.magnitude;
+        }
+
+        SetFighting(distance <= (engageRange > 0f ? engageRange : 100f));
+
+        // A dead player keeps the fight (it may be revived here) but is not attacked.
+        if (isFighting && !player.IsDie)
+        {
+            RunPatterns(distance);
         }
     }
 

@@ -3,7 +3,7 @@ using DG.Tweening;
 
 /// <summary>
 /// On a popup root. Close shrinks the popup on unscaled time and then deactivates it, so the
-/// caller's code after Close still runs; opening again (SetActive(true)) restores its size.
+/// caller's code after Close still runs. It is opened again with SetActive(true), at full size.
 /// </summary>
 public class PopupAction : MonoBehaviour
 {
@@ -17,11 +17,16 @@ public class PopupAction : MonoBehaviour
         originalScale = transform.localScale;
     }
 
-    private void OnEnable()
+    private void OnDisable()
     {
-        transform.DOKill();
-        transform.localScale = originalScale;
-        isClosing = false;
+        // Hidden by someone else mid-close: stop the tween so it cannot hide the popup again
+        // after it is reopened.
+        if (isClosing)
+        {
+            isClosing = false;
+            transform.DOKill();
+            transform.localScale = originalScale;
+        }
     }
 
     public void Close()

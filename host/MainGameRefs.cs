@@ -1,0 +1,14 @@
+// What the parts of the MainGame setup hand each other while building the scene.
+using UnityEngine;
+
+public class MainGameRefs
+{
+    public GameManager gameManager;
+    public Camera mainCamera;
+    public Light directionalLight;
+    public FollowTarget followTarget;
+    public WorldMaker worldMaker;
+    public WorldManager worldManager;
+    public WeatherManager weatherManager;
+    public UI_Manager uiManager;
+}
