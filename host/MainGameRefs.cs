@@ -11,4 +11,5 @@ public class MainGameRefs
     public WorldManager worldManager;
     public WeatherManager weatherManager;
     public UI_Manager uiManager;
+    public EnemySpawnManager enemySpawnManager;   // the world part sets its ghostHandSrc (the GhostStatue prefab)
 }

@@ -14,6 +14,7 @@ public static partial class Scenes
         EngineLoop.RegisterScene(HostApp.BootScene, Boot);
         EngineLoop.RegisterScene("Intro", Intro);
         EngineLoop.RegisterScene("MainGame", MainGame);
+        EngineLoop.RegisterScene("StageScene", StageScene);
         ShipPrefabs();
         WorldPrefabs();
         UIPrefabs();
@@ -32,7 +33,10 @@ public static partial class Scenes
     /// <summary>The boot scene: LoadingScene and the managers that live on (DontDestroyOnLoad).</summary>
     static void Boot()
     {
-        Root("PlayerInfo").AddComponent<PlayerInfo>();
+        // ICloudManager lives beside PlayerInfo, which subscribes to it at Start and lives on.
+        var player = Root("PlayerInfo");
+        player.AddComponent<ICloudManager>();
+        player.AddComponent<PlayerInfo>();
 
         var audio = Root("_AudioMananger");
         Child<AudioSource>(audio, "_SFXSource").playOnAwake = false;
@@ -51,7 +55,7 @@ public static partial class Scenes
         // The words are baked from the Localization sheet, as the editor action GetSheetData does.
         typeof(LanguageManager).GetMethod("GetSheetData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(language, null);
 
-        Root("ObjectPoolManager").AddComponent<ObjectPoolManager>();
+        ObjectPools();
         Root("LoadingScene").AddComponent<LoadingScene>();
         Activate();
     }

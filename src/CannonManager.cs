@@ -141,8 +141,8 @@ public class CannonManager : WeaponBase
         {
             return;
         }
-        // Cool time percentage reduction, e.g. inventory 20 and flag 0 give a factor of 0.8.
-        float scale = (100f - MyInventoryDataManager.Instance.AbilityCoolTime + FlagManager.Instance.AbilityCoolTime) * 0.01f;
+        // Cool time percentage reduction, e.g. inventory 20 and flag 5 give a factor of 0.75.
+        float scale = (100f - MyInventoryDataManager.Instance.AbilityCoolTime - FlagManager.Instance.AbilityCoolTime) * 0.01f;
         if (myShip.baseData.id == EShipType.Main && GameManager.Instance != null && GameManager.Instance.playerShip == myShip)
         {
             int shipLevel = (int)PlayerInfo.Instance.myData.mainShipLevel;
@@ -186,14 +186,14 @@ public class CannonManager : WeaponBase
         int cannonCount = 1;
         if (myShip.InvenShipData != null)
         {
-            // Ships use 1000-level tiers clamped to 1..10; the cannon count is clamped to 1..3 to
+            // Ships use 100-level tiers clamped to 1..10; the cannon count is clamped to 1..3 to
             // pick the sound effect.
-            EShipSub shipEnumLevel = (EShipSub)Mathf.Clamp(PlayerInfo.Instance.GetShipLevel(myShip.InvenShipData.shipType) / 1000 + 1, 1, 10);
+            EShipSub shipEnumLevel = (EShipSub)Mathf.Clamp(PlayerInfo.Instance.GetShipLevel(myShip.InvenShipData.shipType) / 100 + 1, 1, 10);
             cannonCount = Mathf.Clamp(ShipDataManager.Instance.GetSubShipData(myShip.InvenShipData.shipType, shipEnumLevel).cannonCount, 1, 3);
         }
         else if (myShip == GameManager.Instance.playerShip)
         {
-            EShipMain shipEnumLevel = (EShipMain)Mathf.Clamp((int)PlayerInfo.Instance.myData.mainShipLevel / 1000 + 1, 1, 10);
+            EShipMain shipEnumLevel = (EShipMain)Mathf.Clamp((int)PlayerInfo.Instance.myData.mainShipLevel / 100 + 1, 1, 10);
             cannonCount = Mathf.Clamp(ShipDataManager.Instance.GetMainData(shipEnumLevel).cannonCount, 1, 3);
         }
         else
@@ -204,13 +204,13 @@ public class CannonManager : WeaponBase
                 myShip.baseData.id == EShipType.Bomber ||
                 myShip.baseData.id == EShipType.Ghost)
             {
-                EShipMain shipEnumLevel = (EShipMain)Mathf.Clamp(level / 1000 + 1, 1, 10);
+                EShipMain shipEnumLevel = (EShipMain)Mathf.Clamp(level / 100 + 1, 1, 10);
                 cannonCount = Mathf.Clamp(ShipDataManager.Instance.GetMainData(shipEnumLevel).cannonCount, 1, 3);
             }
             else
             {
 
-                EShipSub shipEnumLevel = (EShipSub)Mathf.Clamp(level / 1000 + 1, 1, 10);
+                EShipSub shipEnumLevel = (EShipSub)Mathf.Clamp(level / 100 + 1, 1, 10);
                 cannonCount = Mathf.Clamp(ShipDataManager.Instance.GetSubShipData(myShip.baseData.id, shipEnumLevel).cannonCount, 1, 3);
             }
         }

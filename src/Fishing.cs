@@ -5,6 +5,7 @@ using UnityEngine;
 /// </summary>
 public class Fishing : MonoBehaviour
 {
+    [SerializeField]
     private float coolTime;
     private float coolTimeTotal;
     private FishingIcon myIcon;
@@ -40,7 +41,7 @@ public class Fishing : MonoBehaviour
 
         myIcon.SetPosition(transform.position);
         coolTimeTotal += Time.deltaTime;
-        // coolTime is never set here, so it stays 0 and a reward is paid every frame.
+        // coolTime comes from the fishing boat's prefab.
         if (coolTimeTotal >= coolTime)
         {
             coolTimeTotal -= coolTime;

@@ -44,8 +44,8 @@ public class FormationHelper : MonoBehaviour
 
 		float minDist = Mathf.Infinity;
 
-		// Every slot that sets a new minimum during the scan is activated, not just the final
-		// nearest, and activated slots are only reset when they exit the trigger.
+		// Only the nearest slot is activated; activated slots are only reset when they exit the
+		// trigger.
 		foreach (var fpos in formationSet)
 		{
 			float dist = (transform.position - fpos.transform.position).sqrMagnitude;
@@ -53,9 +53,9 @@ public class FormationHelper : MonoBehaviour
 			{
 				minDist = dist;
 				nearFormation = fpos;
-				nearFormation.Active();
 			}
 		}
+		nearFormation.Active();
 	}
 
 	public void Clear()

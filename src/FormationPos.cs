@@ -53,6 +53,9 @@ public class FormationPos : MonoBehaviour
 
     public void SetLayer()
     {
+        // Puts the slot back on the Formation layer after the ship's SetLayer, so UI_Formation's
+        // ray can pick it.
+        gameObject.layer = LayerMask.NameToLayer("Formation");
     }
 
     public void SetSelect(bool active)

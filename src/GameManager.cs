@@ -350,8 +350,8 @@ public class GameManager : MonoBehaviour
 
         if (TutorialManager.Instance.IsHadTutorial("firstbattle") == false)
         {
-            StopCoroutine(BattleTutorialCheck());
-            StartCoroutine(BattleTutorialCheck());
+            StopCoroutine("BattleTutorialCheck");
+            StartCoroutine("BattleTutorialCheck");
         }
 
         CheckTimeIsGole();

@@ -101,9 +101,7 @@ public class Harpoon : WeaponBase
 
         while (true)
         {
-            // Adds fixedDeltaTime once per rendered frame, so the 8 second limit tracks frame
-            // count rather than real time when the frame rate differs from the physics rate.
-            totalTime += Time.fixedDeltaTime;
+            totalTime += Time.deltaTime;
 
             if(targetEnemy == null) {
                 break;

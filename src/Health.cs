@@ -87,11 +87,11 @@ public class Health : MonoBehaviour
 
     public void Hit(int damage)
     {
-        // Any positive shield takes the full hit even if damage exceeds it; the surplus drives
-        // shield negative instead of reaching HP.
+        // Any positive shield takes the full hit even if damage exceeds it; the surplus does not
+        // reach HP, and the shield stops at 0.
         if (shieldEnergy > 0)
         {
-            shieldEnergy -= damage;
+            shieldEnergy = Mathf.Max(0, shieldEnergy - damage);
         }
         else
         {

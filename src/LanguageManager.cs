@@ -33,6 +33,10 @@ public class LanguageManager : MonoBehaviour
         {
             Instance = this;
 
+            // Words not baked in the inspector are built from the same sheet at start.
+            if (words == null || words.Length == 0)
+                GetSheetData();
+
             // A saved manual choice overrides the inspector mode, so the AUTO branch below is
             // skipped.
             if (PlayerInfo.Instance.myData.isChangeLanguage == true)

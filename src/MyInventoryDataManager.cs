@@ -209,6 +209,8 @@ public class MyInventoryDataManager : MonoBehaviour
     {
         GoogleCloudManager.Instance.loadAction += GoogleCloudLoad;
         GoogleCloudManager.Instance.saveAction += GoogleCloudSave;
+        ICloudManager.Instance.loadAction += ICloudLoad;
+        ICloudManager.Instance.saveAction += ICloudSave;
         
     }
 

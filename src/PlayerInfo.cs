@@ -168,6 +168,8 @@ public class PlayerInfo : MonoBehaviour
 
         GoogleCloudManager.Instance.loadAction += GoogleCloudLoad;
         GoogleCloudManager.Instance.saveAction += GoogleCloudSave;
+        ICloudManager.Instance.loadAction += ICloudLoad;
+        ICloudManager.Instance.saveAction += ICloudSave;
     }
     private void GoogleCloudSave()
     {

@@ -8,6 +8,7 @@ using Random = UnityEngine.Random;
 public class Repair : WeaponBase
 {
     float coolTimeTotal = 0;
+    [SerializeField]
     float coolTime = 0;
 
     private void OnEnable()
@@ -56,8 +57,7 @@ public class Repair : WeaponBase
             
             coolTimeTotal += Time.deltaTime;
 
-            // coolTime starts at 0, so unless changed a heal fires every frame a damaged ally
-            // exists.
+            // coolTime comes from the repair ship's prefab.
             if(coolTimeTotal >= coolTime) {
 
                 Health target = null;

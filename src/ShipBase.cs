@@ -173,16 +173,16 @@ public class ShipBase : MonoBehaviour
                     int index = (int)PlayerInfo.Instance.myData.mainShipLevel;
                     index = Mathf.Clamp(level - 1, 0, 999);
                     MainShipDataData mainShipData = ShipDataManager.Instance.mainShipData.dataArray[index];
-                    // The main-ship tier is myLevel / 1000 + 1, clamped to 1..10. For example,
-                    // myLevel 2500 gives tier 3.
-                    EShipMain shipMain = (EShipMain)Mathf.Clamp((myLevel / 1000) + 1, 1, 10);
+                    // The main-ship tier is myLevel / 100 + 1, clamped to 1..10. For example,
+                    // myLevel 250 gives tier 3.
+                    EShipMain shipMain = (EShipMain)Mathf.Clamp((myLevel / 100) + 1, 1, 10);
                     ShipMainData shipMainData = ShipDataManager.Instance.GetMainData(shipMain);
                     // This is damage per second for all cannons. For example, Attack 10, 4 cannons
                     // and a 2 s cooldown give 20.
                     int gunAttack = (int)((mainShipData.Attack * shipMainData.cannonCount) / mainShipData.Firecooltime);
                     if (baseData.id == EShipType.Elite)
                     {
-                        EShipMain playerShipMain = (EShipMain)Mathf.Clamp((myLevel / 1000) + 1, 1, 10);
+                        EShipMain playerShipMain = (EShipMain)Mathf.Clamp((myLevel / 100) + 1, 1, 10);
                         ShipMainData playerShipMainData = ShipDataManager.Instance.GetMainData(playerShipMain);
                         // For example, gunAttack 20 with 4 cannons gives (20 * 2.5 / 4) * 6 = 75.
                         attack = (int)((((gunAttack * 2.5f) / playerShipMainData.cannonCount) * 6));

@@ -23,7 +23,7 @@ public class ShipController : MonoBehaviour
   private GameObject modelObj;
   private Island nearIsland;
   private List<Transform> lineList;
-  private GameObject formationbackObj;
+  [SerializeField] private GameObject formationbackObj;
   [SerializeField] private Transform autoDriveArrowTrans;
   [SerializeField] private Transform destinationArrowTrans;
   private UI_WorldMapSameScale worldMapIcon;

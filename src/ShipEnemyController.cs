@@ -591,6 +591,7 @@ public class ShipEnemyController : MonoBehaviour
 				Destroy(item.gameObject);
 		}
         patrolSubShipList.Clear();
+        listNum = 0;
 
         SpawnPatrolSubShip(myPatrolStatus);
     }
@@ -789,9 +790,8 @@ public class ShipEnemyController : MonoBehaviour
             int ShipSubLevel = Mathf.Clamp(myShip.myLevel / 100 + 1, 1, 10);
 
 
-            // listNum is never reset, so every spawn call takes the next formation slot from the
-            // line data. This assumes the line data has enough entries for all escorts ever
-            // spawned.
+            // listNum carries over between spawn calls, so every escort takes the next formation
+            // slot from the line data; PatrolReset sets it back to 0 when it replaces the escorts.
             var pos = transform.TransformVector(lineData[listNum].localPosition) + transform.position;
 
             ShipSubController script = ShipGenerator.Instance.SpawnSubShip(pos, transform.rotation, myShip, lineData[listNum].localPosition);

@@ -42,7 +42,7 @@ public class Torpedo : MonoBehaviour
     /// </summary>
     void OnEnable()
     {
-        StartCoroutine(Acceleration());
+        StartCoroutine("Acceleration");
     }
 
     /// <summary>
@@ -56,9 +56,7 @@ public class Torpedo : MonoBehaviour
         waterSplashObj.SetActive(true);
         CameraShakeManager.Instance.CameraShake(0.3f, 1f, true);
         Destroy(gameObject, 2f);
-        // StopCoroutine with a freshly created enumerator does not stop the running one; the
-        // isCollision flag is what actually ends the acceleration loop.
-        StopCoroutine(Acceleration());
+        StopCoroutine("Acceleration");
         isCollision = true;
     }
 

@@ -125,7 +125,18 @@ public class UI_CrewPopup : MonoBehaviour
 
     public void Sell()
     {
-        Debug.Log("돈줘야함");
+        PlayerInfo.Instance.AddMoney(EMonenyType.gold, price);
+        // A sold crew goes back to the unowned entry the inventory keeps for every sailor.
+        foreach (MySailorInventory ins in sellSailorList)
+        {
+            ins.isHave = false;
+            ins.haveCount = 0;
+            ins.level = 0;
+        }
+        MyInventoryDataManager.Instance.AbilityRefresh();
+        MyInventoryDataManager.Instance.SaveData();
+        SellMode();
+        crewSlotManager.Refresh();
     }
 
 

@@ -171,6 +171,9 @@ public class UI_ExploreCheckPopupManager : MonoBehaviour
         selectedSailorData.status = ESailorStatus.OnCall;
         selectedSailorData.exploreEndTick = 0;
         selectedSailorData.exploreStartTick = 0;
+        // The finished timer is dropped so it stops firing and the sailor can explore again.
+        UI_ExploreManager.Instance.coolTimeData.Remove(selectedSailorData.sailorType);
+        MyInventoryDataManager.Instance.SaveData();
 
         UI_Manager.Instance.ui_mainGame.ui_popupCrewShip.Refresh();
 

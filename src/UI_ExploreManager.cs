@@ -14,14 +14,33 @@ public class UI_ExploreManager : MonoBehaviour {
     {
         Instance = this;
     }
+    private void Start()
+    {
+        RefreshExplore();
+    }
+    /// <summary>
+    /// Puts every exploring sailor that has no timer yet on its saved cooldown, at start and after
+    /// GoExplore. When a timer ends, the check popup opens for that sailor.
+    /// </summary>
+    public void RefreshExplore()
+    {
+        foreach (var sailor in MyInventoryDataManager.Instance.myData.mySailorDataList)
+        {
+            if (sailor.status != ESailorStatus.Explore) continue;
+            Explore(sailor, (int)System.TimeSpan.FromTicks(sailor.exploreEndTick - sailor.exploreStartTick).TotalSeconds, () =>
+            {
+                UI_Manager.Instance.ui_mainGame.ui_exploreCheckPopupManager.gameObject.SetActive(true);
+                UI_Manager.Instance.ui_mainGame.ui_exploreCheckPopupManager.SetCrewData(sailor);
+            }, out ExploreTimeData outData);
+        }
+    }
     // Update is called once per frame
     void Update () {
 		foreach(var item in coolTimeData)
         {
             if(item.Value.LeftTimeRatio <= 0)
             {
-                // The callback keeps firing every frame while the ratio stays at 0, and it is
-                // called without a null check.
+                // The callback keeps firing every frame while the ratio stays at 0.
                 item.Value.unityAction();
             }
         }
@@ -51,6 +70,8 @@ public class UI_ExploreManager : MonoBehaviour {
                 }
             }
 
+            timeData.durationTime = generateTime;
+            timeData.unityAction = generateCallBack;
             outData = timeData;
             coolTimeData.Add(sailorData.sailorType, timeData);
         }

@@ -82,6 +82,12 @@ public class UI_ExploreSailorPopup : MonoBehaviour
             selectedSailor.exploreEndTick = DateTime.Now.AddMinutes(30).Ticks;
         }
 
+        // The cooldown is the explore manager's timer for this sailor; it and the sailor's state
+        // are saved, so the expedition resumes after a restart.
+        CoolTimeManager.AddCooltimeSecondFromNow(string.Format("SailorExplore_{0}", selectedSailor.sailorType), (int)TimeSpan.FromTicks(selectedSailor.exploreEndTick - selectedSailor.exploreStartTick).TotalSeconds);
+        MyInventoryDataManager.Instance.SaveData();
+        UI_ExploreManager.Instance.RefreshExplore();
+
         Close();
     }
 

@@ -225,12 +225,17 @@ public class UI_FlagPopup : MonoBehaviour
         int count = PlayerInfo.Instance.GetFlagAdsCount(selectedFlagSlot.myData.id);
         count++;
         PlayerInfo.Instance.SetFlagAdsCount(selectedFlagSlot.myData.id, count);
+        // The next view waits out the same cool time as the store's free-diamond ad (601 s shows
+        // as 10:01); OnEnable and LateUpdate read this key.
+        CoolTimeManager.AddCooltimeSecondFromNow("ADSFLAGCOOLTIME" + selectedFlagSlot.myData.id, 601);
         if (count >= selectedFlagSlot.myData.price)
         {
             BuySuccess();
         }
         else
         {
+            adsTimeObj.SetActive(true);
+            buyObj.SetActive(false);
             askFlagSlot.Refresh();
             Refresh();
         }

@@ -118,6 +118,7 @@ public class UI_ShipInfoPopup : MonoBehaviour {
             if(selectedShipInvenData.equipSailerId[i] != -1) {
                 GameObject equippedCrewObj = Instantiate(equippedCrewObjSrc, equippedCrewGridTrans);
                 UI_InvenCrewSlot ui_invenCrewSlot = equippedCrewObj.GetComponent<UI_InvenCrewSlot>();
+                ui_invenCrewSlot.SetData(MyInventoryDataManager.Instance.GetMySailorData((ESailor)selectedShipInvenData.equipSailerId[i]));
                 reserveResetObjList.Add(equippedCrewObj);
             } else {
                 GameObject blankCrewSlotObj = Instantiate(blankCrewSlotObjSrc, equippedCrewGridTrans);
@@ -177,6 +178,11 @@ public class UI_ShipInfoPopup : MonoBehaviour {
     }
 
     public void Commit() {
+        // The picks fill the seats in order and the seats left over are emptied (-1).
+        for(int i = 0; i < 3; i++) {
+            selectedShipInvenData.equipSailerId[i] = i < selectCrewList.Count ? (int)selectCrewList[i].sailorType : -1;
+        }
+        MyInventoryDataManager.Instance.SaveData();
         SetCrewSelectMode(false);
     }
 

@@ -109,9 +109,20 @@ public class UI_ShipSelectSailorPopup : MonoBehaviour
 
     public void SelectSailor(MySailorInventory select)
     {
+        // The sailor takes the first empty seat (-1); with every seat taken nothing changes.
+        int seat = System.Array.IndexOf(selectedShip.equipSailerId, -1);
+        if (seat == -1) return;
+        selectedShip.equipSailerId[seat] = (int)select.sailorType;
+        MyInventoryDataManager.Instance.SaveData();
+        Refresh();
     }
 
     public void UnEquipped(MySailorInventory select)
     {
+        int seat = System.Array.IndexOf(selectedShip.equipSailerId, (int)select.sailorType);
+        if (seat == -1) return;
+        selectedShip.equipSailerId[seat] = -1;
+        MyInventoryDataManager.Instance.SaveData();
+        Refresh();
     }
 }

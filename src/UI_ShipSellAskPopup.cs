@@ -28,6 +28,8 @@ public class UI_ShipSellAskPopup : MonoBehaviour {
         UI_Manager.Instance.ui_mainGame.ui_shipInfoPopup.GetComponent<PopupAction>().Close();
 
         ShipBase shipBaseData = MyInventoryDataManager.Instance.GetShipBaseData(selectedShipData);
+        // Removed from the saved inventory as a ship sunk in battle is, so it does not come back.
+        MyInventoryDataManager.Instance.RemoveShip(selectedShipData.id);
         if(shipBaseData != null) {
             ShipSubController shipController = shipBaseData.GetComponent<ShipSubController>();
             GameObject destroyObj = shipController.gameObject;

@@ -189,7 +189,8 @@ public class UI_WorldMap : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         var obj = Instantiate(bossPositionObjectSrc, playerTrans);
         worldmapIconList.Add(obj);
-        var r = obj.GetComponentInChildren<UI_WorldMapSameScale>();
+        // Inactive ones are included: bosses spawn while the map is hidden.
+        var r = obj.GetComponentInChildren<UI_WorldMapSameScale>(true);
         r.targetScalePivot = pivotTrans;
         return obj;
     }

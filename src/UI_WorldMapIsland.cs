@@ -80,8 +80,9 @@ public class UI_WorldMapIsland : MonoBehaviour
         islandName.transform.localScale = Vector3.one;
 
         // The last Image found under this object is taken as the dock icon, so the child order
-        // decides which image changes.
-        Image[] all = GetComponentsInChildren<Image>();
+        // decides which image changes. Inactive ones are included: this runs while the world map
+        // is hidden (world generation, island clears), where the plain call finds no image at all.
+        Image[] all = GetComponentsInChildren<Image>(true);
 
         myBtn.enabled = true;
 

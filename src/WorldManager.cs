@@ -196,8 +196,7 @@ public class WorldManager : MonoBehaviour
 
         // Cell width in world units; a 300-wide world gives cells of 20.
         intervalX = selectedWorldData.worldSizeX / (float)gridCount;
-        // Both intervals use worldSizeX, so the Z cells only match the world when it is square.
-        intervalZ = selectedWorldData.worldSizeX / (float)gridCount;
+        intervalZ = selectedWorldData.worldSizeZ / (float)gridCount;
 
 
         if (selectedWorldData != null)

@@ -13,6 +13,16 @@ public abstract class GameTest : IDisposable
     /// <summary>Starts (or restarts) the game on this test's data folder.</summary>
     protected void Boot() { HostApp.Boot(DataFolder); }
 
+    /// <summary>A save whose intro was seen: the game starts in MainGame at the saved island.</summary>
+    protected void StartAtSavedIsland()
+    {
+        Boot();
+        PlayerInfo.Instance.myData.isShowIntro = true;
+        PlayerInfo.Instance.SaveData();
+        Boot();
+        Do("wait 3");
+    }
+
     protected string Do(string command) { return HostApp.Execute(command); }
 
     protected static string Scene => EngineLoop.ActiveSceneName;

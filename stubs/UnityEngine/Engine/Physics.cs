@@ -103,7 +103,7 @@ namespace UnityEngine
 
         internal void Integrate(float dt)
         {
-            var v = velocity + acc * dt + dv;
+            var v = velocity + (useGravity ? acc + Physics.gravity : acc) * dt + dv;
             acc = dv = Vector3.zero;
             v *= Mathf.Clamp01(1f - drag * dt);
             if (Frozen(2)) v.x = 0; if (Frozen(4)) v.y = 0; if (Frozen(8)) v.z = 0;

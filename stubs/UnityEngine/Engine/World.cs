@@ -441,6 +441,11 @@ namespace UnityEngine
 
         internal static void ResetAll()
         {
+            // Resetting ends the running app, so live behaviours get OnApplicationQuit first.
+            foreach (var g in all.ToArray())
+                if (!g.dead && !g.isAsset)
+                    foreach (var c in g.comps.ToArray())
+                        if (c is MonoBehaviour) Call(c, Named(c.GetType(), "OnApplicationQuit", 0));
             foreach (var g in all.ToArray()) MarkDead(g);
             foreach (var co in coroutines) co.done = true;
             all.Clear(); updaters.Clear(); lateUpdaters.Clear(); fixedUpdaters.Clear(); tickers.Clear();
