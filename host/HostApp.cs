@@ -14,11 +14,13 @@ public static class HostApp
 {
     public const string BootScene = "Loading";
 
-    public static void Boot(string dataFolder)
+    /// <summary>Starts the game on that data folder from the boot scene (or another first scene).</summary>
+    public static void Boot(string dataFolder, string firstScene = BootScene)
     {
         EngineLoop.Reset();
         EngineLoop.SetDataFolder(dataFolder);
         Scenes.Register();
+        Scenes.FirstScene = firstScene == BootScene ? null : firstScene;
         EngineLoop.LoadFirstScene(BootScene);
         EngineLoop.Frame();
     }
@@ -33,11 +35,15 @@ public static class HostApp
             {
                 case "wait": EngineLoop.Run(Num(p[1])); return "";
                 case "tap": return Tap(p[1], p.Skip(2).ToArray());
-                case "drag": return Drag(p[1], Num(p[2]), Num(p[3]));
+                case "drag": return Drag(p[1], Num(p[2]), Num(p[3]), p.Length > 4 && p[4] == "tap");
                 case "key":
                     EngineLoop.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), p[1], true));
                     EngineLoop.Frame();
                     return "";
+                case "type": return Type(p[1], string.Join(" ", p.Skip(2)));
+                case "open": return Open(p[1]);
+                case "close": return Close(p[1]);
+                case "click": return Click(p[1], int.Parse(p[2]));
                 case "screen": return Screen();
                 case "state": return State();
                 default: return "unknown command: " + p[0];
@@ -51,6 +57,20 @@ public static class HostApp
 
     static float Num(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
+    /// <summary>A touch on the n-th shown object of a type in the 3D view (its screen point), e.g. `click FormationPos 3`.</summary>
+    static string Click(string typeName, int n)
+    {
+        Type t = GameType(typeName);
+        Component c = EngineLoop.SceneRoots.SelectMany(r => r.GetComponentsInChildren(t, true)).Where(x => x.gameObject.activeInHierarchy).ElementAtOrDefault(n);
+        if (c == null) return "no " + typeName + " " + n + " in the view";
+        Vector3 at = Camera.main.WorldToScreenPoint(c.transform.position);
+        EngineLoop.SetMouse(at, true);
+        EngineLoop.Frame();
+        EngineLoop.SetMouse(at, false);
+        EngineLoop.Frame();
+        return "";
+    }
+
     static Type GameType(string name)
     {
         Type t = typeof(PlayerInfo).Assembly.GetType(name);
@@ -58,16 +78,18 @@ public static class HostApp
         return t;
     }
 
-    /// <summary>The component of that type on an active object (an inactive one when none is active).</summary>
+    /// <summary>The component of that type on an active object (an inactive one when none is active);
+    /// `Type#N` is the N-th (from 0) active one in scene order, e.g. `UI_WorldMapIsland#2`.</summary>
     public static Component Find(string typeName)
     {
-        Type t = GameType(typeName);
+        int hash = typeName.IndexOf('#'), n = hash < 0 ? 0 : int.Parse(typeName.Substring(hash + 1));
+        Type t = GameType(hash < 0 ? typeName : typeName.Substring(0, hash));
         Component best = null;
         foreach (var root in EngineLoop.SceneRoots)
             foreach (Component c in root.GetComponentsInChildren(t, true))
             {
-                if (c.gameObject.activeInHierarchy) return c;
-                if (best == null) best = c;
+                if (c.gameObject.activeInHierarchy && n-- == 0) return c;
+                if (best == null && hash < 0) best = c;
             }
         return best;
     }
@@ -92,27 +114,72 @@ public static class HostApp
         return "";
     }
 
+    /// <summary>Text typed into an input field of a component, e.g. `type WorldChanger.cubeInputField 2`.</summary>
+    static string Type(string target, string text)
+    {
+        int dot = target.LastIndexOf('.');
+        Component c = Find(target.Substring(0, dot));
+        if (c == null) return "no " + target.Substring(0, dot) + " in the scene";
+        ((InputField)SceneKit.Get(c, target.Substring(dot + 1))).text = text;
+        return "";
+    }
+
+    /// <summary>A button whose click switches a panel on (GameObject.SetActive(true)), e.g. `open UI_Store`.</summary>
+    static string Open(string typeName)
+    {
+        Component c = Find(typeName);
+        if (c == null) return "no " + typeName + " in the scene";
+        c.gameObject.SetActive(true);
+        EngineLoop.Frame();
+        return "";
+    }
+
+    /// <summary>The close button of a popup: its PopupAction.Close, else the panel switched off, e.g. `close UI_SettingPopup`.</summary>
+    static string Close(string typeName)
+    {
+        Component c = Find(typeName);
+        if (c == null) return "no " + typeName + " in the scene";
+        if (c.GetComponent<PopupAction>() != null) c.GetComponent<PopupAction>().Close();
+        else c.gameObject.SetActive(false);
+        EngineLoop.Run(0.5f);
+        return "";
+    }
+
     static object Convert(string s, Type t)
     {
+        // A sailor picked in the crew list, named by its ESailor value.
+        if (t == typeof(MySailorInventory)) return MyInventoryDataManager.Instance.mySailorDataDic[(ESailor)Enum.Parse(typeof(ESailor), s, true)];
         if (t.IsEnum) return Enum.Parse(t, s, true);
         if (t == typeof(string)) return s;
         if (t == typeof(bool)) return bool.Parse(s);
         return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>Touch on a pointer handler: press at its centre, drag by (x, y) of the pad's reach, hold for a frame.</summary>
-    static string Drag(string typeName, float x, float y)
+    /// <summary>
+    /// A finger on a pointer handler: it lands at the handler's centre (a TouchPad is hidden under the
+    /// TouchPanel, which shows it under the finger), moves by (x, y) of the pad's reach the next frame
+    /// and stays down; (0, 0) lifts it. With "tap" it presses at that point and lifts a frame later.
+    /// A hidden handler gets no touch.
+    /// </summary>
+    static string Drag(string typeName, float x, float y, bool tap = false)
     {
         Component c = Find(typeName);
+        if (c is TouchPad) c = Find("TouchPanel") ?? c;
         if (c == null) return "no " + typeName + " in the scene";
+        if (!c.gameObject.activeInHierarchy) return typeName + " is hidden: no touch reaches it";
+        // The pad's reach: 350 of the canvas's 1242 reference units across, scaled to the screen.
         Vector2 centre = c.transform.position;
-        Vector2 to = centre + new Vector2(x, y) * 100f;
-        var down = new PointerEventData { pointerId = 0, position = centre };
+        Vector2 to = centre + new Vector2(x, y) * (UnityEngine.Screen.width * 350f / 1242f);
+        var down = new PointerEventData { pointerId = 0, position = tap ? to : centre };
         (c as IPointerDownHandler)?.OnPointerDown(down);
-        var drag = new PointerEventData { pointerId = 0, position = to, delta = to - centre, dragging = true };
-        (c as IDragHandler)?.OnDrag(drag);
         EngineLoop.Frame();
-        if (x == 0 && y == 0) (c as IPointerUpHandler)?.OnPointerUp(drag);
+        var drag = new PointerEventData { pointerId = 0, position = to, delta = to - centre, dragging = !tap };
+        if (!tap)
+        {
+            (c as IDragHandler)?.OnDrag(drag);
+            EngineLoop.Frame();
+        }
+        if (tap || x == 0 && y == 0) (c as IPointerUpHandler)?.OnPointerUp(drag);
         return "";
     }
 

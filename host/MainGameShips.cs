@@ -307,8 +307,10 @@ public static partial class Scenes
             var barrel = Child(group, "Cannon" + i);
             barrel.transform.localPosition = new Vector3((i - (count - 1) * 0.5f) * 1.5f, 0, 0);
             var cannon = barrel.AddComponent<Cannon>();
-            Set(cannon, "modelTrans", Child(barrel, "Barrel").transform);
-            Set(cannon, "fireTrans", Child(barrel, "Muzzle").transform);
+            // The muzzle sits on the barrel, so the barrel's aim (Cannon.SetAngle) turns the shot.
+            var aim = Child(barrel, "Barrel");
+            Set(cannon, "modelTrans", aim.transform);
+            Set(cannon, "fireTrans", Child(aim, "Muzzle").transform);
         }
     }
 

@@ -46,11 +46,18 @@ public static partial class Scenes
         var setSail = HudIsland(ui, main, hud);
         Set(ui, "tutorialPlayingInActiveButtons", buttons.Append(setSail).ToArray());
         DownMenu(ui, hud, r);
+        // The developer panel that jumps to a cube and world typed into its two fields.
+        var changer = Part<WorldChanger>(canvas, "WorldChanger");
         Part<UI_FormationMenu>(hud, "FormationMenu");
         Part<HealSpeech>(hud, "HealSpeech", false);
         Part<UI_IslandStatus>(hud, "IslandStatus", false);
         Part<UI_PatrolCombatStatus>(hud, "PatrolStatus", false);
-        Part<UI_GateEnemyStatus>(hud, "GateStatus", false);
+        // The gate panel: the count of the fleet while it sails, then the cleared sign in its place.
+        var gatePanel = Part<UI_GateEnemyStatus>(hud, "GateStatus", false);
+        var notClear = U(gatePanel.gameObject, "NotClear");
+        Set(gatePanel, "notClearObj", notClear);
+        Set(gatePanel, "leftCountText", U(notClear, "LeftCount").AddComponent<Text>());
+        Set(gatePanel, "clearObj", Label(U(gatePanel.gameObject, "Clear", false), "Label", "ui_gate_clear").transform.parent.gameObject);
         var fly = U(hud, "NewRewardBox", false);
         Set(main, "rewardboxTrans", fly.transform);
         Set(main, "boxImage", U(fly, "Box").AddComponent<Image>());
@@ -88,8 +95,15 @@ public static partial class Scenes
         Set(ui, "loadingObj", loading);
 
         Wire(canvas);
+        // The thunder flash shows only while lightning strikes.
+        ((Image)Get(ui, "thunderImage")).gameObject.SetActive(false);
+        foreach (var field in new[] { "cubeInputField", "worldInputField" }) ((InputField)Get(changer, field)).text = "1";
         Label((GameObject)Get(ui, "cloudFailPop"), "Message", "ui_cloud_fail");
         Label((GameObject)Get(ui, "cloudSuccessPop"), "Message", "ui_cloud_success");
+        var mapPopup = (UI_WorldMapPopup)Get(map, "worldMapPopup");
+        foreach (var (field, word) in new[] { ("setDestinationObj", "ui_set_destination"), ("cancelDestinationObj", "ui_cancel_destination"),
+            ("teleportBtnObj", "ui_teleport"), ("teleportCantObj", "ui_teleport_cant") })
+            Label((GameObject)Get(mapPopup, field), "Label", word);
         // Persistent listeners of the scene: closing the down menu brings the world light back, the
         // market's sliders refresh their amounts.
         var market = (UI_Market)uiParts[typeof(UI_Market)];
@@ -156,8 +170,15 @@ public static partial class Scenes
             SkillButton<SkillSpark>(skills.gameObject, "Spark"),
             SkillButton<SkillWindblast>(skills.gameObject, "Windblast"),
         });
-        Part<UI_BirdChance>(sea, "BirdChance");
-        Part<UI_PassiveSkill>(sea, "PassiveSkill");
+        // The bird offer's timer runs in islands too (UI_BirdChance), so it sits on the HUD; its button starts hidden.
+        var birdChance = Part<UI_BirdChance>(hud, "BirdChance");
+        var birdButton = U(birdChance.gameObject, "Button", false);
+        Set(birdChance, "btnObj", birdButton);
+        Set(birdChance, "btnCanvas", birdButton.AddComponent<CanvasGroup>());
+        // The hazard signs, each plain [0] and avoided by the crew [1], hidden until a hazard is met.
+        var passive = Part<UI_PassiveSkill>(sea, "PassiveSkill");
+        foreach (var kind in new[] { "bushs", "fogs", "rocks" })
+            Set(passive, kind, new[] { "", "_avoided" }.Select(s => Label(U(passive.gameObject, kind + s, false), "Label", "ui_hazard_" + kind + s).transform.parent.gameObject).ToArray());
     }
 
     /// <summary>A skill button with the children its inspector helper (AutoInspector) looks up by name.</summary>
@@ -253,10 +274,35 @@ public static partial class Scenes
         Label(Popup<UI_EnterIslandPopup>(pops, "EnterIsland").gameObject, "Title", "ui_enter_island");
         Popup<UI_ItemBoxPopup>(pops, "ItemBox");
         Part<CardGotchaAnim>(pops, "CardOpen", false);
-        Label(Popup<UI_FlagPopup>(pops, "Flags").gameObject, "Title", "ui_flags");
+        var flags = Popup<UI_FlagPopup>(pops, "Flags");
+        Label(flags.gameObject, "Title", "ui_flags");
+        // The ask popup: the chosen flag, the island progress, the buy button (or the ad cool time in its
+        // place) and cancel; an island flag hides both buttons. The cool time shows first: LateUpdate
+        // swaps in the buy button once the chosen flag has none left.
+        var ask = U(flags.gameObject, "AskPopup");
+        MakePopup(ask);
+        Set(flags, "askPopup", ask);
+        Set(flags, "askFlagSlot", AddUI(U(ask, "AskFlagSlot"), typeof(UI_FlagSlot)));
+        Set(flags, "needIslandText", U(ask, "NeedIsland").AddComponent<Text>());
+        var buyArea = U(ask, "BuyArea");
+        var buyFlag = Btn(buyArea, "Buy", "ui_buy");
+        buyFlag.gameObject.SetActive(false);
+        Set(flags, "buyObj", buyFlag.gameObject);
+        Set(flags, "buyButton", buyFlag);
+        var adsTime = U(buyArea, "AdsTime");
+        Set(flags, "adsTimeObj", adsTime);
+        Set(flags, "timeText", U(adsTime, "Time").AddComponent<Text>());
+        Set(flags, "btnObjs", new[] { buyArea, Btn(ask, "Cancel", "ui_cancel").gameObject });
         var settings = Popup<UI_SettingPopup>(pops, "Settings");
         Label(settings.gameObject, "Title", "ui_settings");
-        Part<UI_LanguageChange>(settings.gameObject, "Language");
+        // The button shown is the one that flips the setting.
+        foreach (var (field, word) in new[] { ("btnBgmOff", "ui_music_off"), ("btnBgmOn", "ui_music_on"), ("btnSfxOff", "ui_sound_off"), ("btnSfxOn", "ui_sound_on") })
+            Set(settings, field, Btn(settings.gameObject, Pretty(field), word).gameObject);
+        // The language list (one slot per font) lives in the panel that Toggle fades in and out.
+        var language = Part<UI_LanguageChange>(settings.gameObject, "Language");
+        var languageList = U(language.gameObject, "List");
+        Set(language, "scrollCanvas", languageList.AddComponent<CanvasGroup>());
+        Set(language, "verticalUI", AddUI(U(languageList, "Slots"), typeof(UI_LayoutHorizontal)));
 
         var store = Popup<UI_Store>(pops, "Store");
         Label(store.gameObject, "Title", "ui_store");

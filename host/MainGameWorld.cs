@@ -116,6 +116,8 @@ public static partial class Scenes
     static void MainGameWorld(MainGameRefs r)
     {
         var maker = Root("WorldMaker").AddComponent<WorldMaker>();
+        // Its inspector holds the map last authored with it (world 1): what Save writes besides the scene.
+        Data(maker, "Host/WorldMaker");
 
         var world = Root("WorldManager").AddComponent<WorldManager>();
         Set(world, "gateSrc", gateSrc);
@@ -179,6 +181,14 @@ public static partial class Scenes
             Set(envManager, lists[i], new List<EnvironmentObject> { drifter.AddComponent<EnvironmentObject>() });
         }
         Set(envManager, "tornadoSrc", environmentSrcs[(int)EEnvironment.Tornado]);
+
+        // The sea surface at the ships' height, on the Water layer for the double tap's ray only.
+        var sea = Root("Sea");
+        sea.layer = LayerMask.NameToLayer("Water");
+        var seaBox = sea.AddComponent<BoxCollider>();
+        seaBox.center = new Vector3(0, -2.5f, 0);
+        seaBox.size = new Vector3(10000, 1, 10000);
+        for (int layer = 0; layer < 32; layer++) Physics.IgnoreLayerCollision(sea.layer, layer);
 
         r.worldMaker = maker;
         r.worldManager = world;

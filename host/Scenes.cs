@@ -9,11 +9,15 @@ public static partial class Scenes
     /// <summary>Length in seconds of the intro clip that the Intro animator plays (the clip is art, not here).</summary>
     public const float IntroClipLength = 20f;
 
+    /// <summary>A first scene other than the boot route (null: LoadingScene routes to Intro or MainGame).</summary>
+    public static string FirstScene;
+
     public static void Register()
     {
         EngineLoop.RegisterScene(HostApp.BootScene, Boot);
         EngineLoop.RegisterScene("Intro", Intro);
         EngineLoop.RegisterScene("MainGame", MainGame);
+        EngineLoop.RegisterScene(TutorialSceneName, TutorialScene);
         EngineLoop.RegisterScene("StageScene", StageScene);
         ShipPrefabs();
         WorldPrefabs();
@@ -52,11 +56,12 @@ public static partial class Scenes
         language.mode = LanguageMode.AUTO;
         language.defaultLanguage = SystemLanguage.English;
         language.fonts = new[] { Font(SystemLanguage.English), Font(SystemLanguage.Korean) };
-        // The words are baked from the Localization sheet, as the editor action GetSheetData does.
-        typeof(LanguageManager).GetMethod("GetSheetData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(language, null);
+        // No words baked in the inspector: Awake builds them from the Localization sheet.
 
         ObjectPools();
-        Root("LoadingScene").AddComponent<LoadingScene>();
+        // The host may start another first scene (the tutorial scene) after the boot objects.
+        if (FirstScene == null) Root("LoadingScene").AddComponent<LoadingScene>();
+        else UnityEngine.SceneManagement.SceneManager.LoadScene(FirstScene);
         Activate();
     }
 

@@ -90,12 +90,8 @@ public class Bush : MonoBehaviour
 				if (skills.Count > 0)
 				{
 					var myEnvSkill = MyInventoryDataManager.Instance.GetMySailorData(skills[0]);
-					// Once set, the flag is never cleared here, and it is set from the inventory
-					// regardless of which ship entered.
-					if (myEnvSkill.isHave && myEnvSkill.level >= 3)
-					{
-						isPassiveActive = true;
-					}
+					// Set on every entry of the player's ship, so it follows the crew it has now.
+					isPassiveActive = myEnvSkill.isHave && myEnvSkill.level >= 3;
 				}
 			}
 		}

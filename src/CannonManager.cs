@@ -261,8 +261,10 @@ public class CannonManager : WeaponBase
                 if (angle < limitAngleH && distance <= range && isFireReady)
                 {
                     // 적선의 이동경로 계산값 추가.
-                    Vector3 targetMoveNormal = targetEnemy.myShip.rigidbody.velocity.normalized;
-                    float targetSpeed = targetEnemy.myShip.rigidbody.velocity.magnitude;
+                    // A target that is no ship (a boss, a tentacle) is aimed at where it stands.
+                    Vector3 targetVelocity = targetEnemy.myShip != null ? targetEnemy.myShip.rigidbody.velocity : Vector3.zero;
+                    Vector3 targetMoveNormal = targetVelocity.normalized;
+                    float targetSpeed = targetVelocity.magnitude;
 
                     // Leads the target by one second of its current velocity.
                     targetPivot = targetEnemy.transform.position + (targetMoveNormal * targetSpeed) * 1 - myShip.transform.position;

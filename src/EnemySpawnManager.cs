@@ -259,8 +259,6 @@ public class EnemySpawnManager : MonoBehaviour
                         spawnShipBase.transform.position += offsetPos;
                     }
 
-                    spawnShipBase.SetLevel(SpawnLevel);
-
                     if (isMainShip)
                     {
                         ShipMainData mainShip = ShipDataManager.Instance.GetMainData((EShipMain)shipMainLevel);
@@ -276,6 +274,7 @@ public class EnemySpawnManager : MonoBehaviour
                             spawnShipBase.SpawnShipModel(mainShip.modelSrc, ELayerType.Enemy);
 
                         spawnShipBase.SetBaseData(shipBaseData);
+                        spawnShipBase.SetLevel(SpawnLevel);
 
                         ShipEnemyController main = spawnShipBase.GetComponent<ShipEnemyController>();
 
@@ -340,6 +339,7 @@ public class EnemySpawnManager : MonoBehaviour
                             spawnShipBase.SpawnShipModel(shipSubData.modelSrc, ELayerType.Enemy);
 
                         spawnShipBase.SetBaseData(shipBaseData);
+                        spawnShipBase.SetLevel(SpawnLevel);
                     }
 
                     ShipEnemyController goBack = spawnShipBase.GetComponent<ShipEnemyController>();

@@ -25,6 +25,8 @@ public class FlagManager : MonoBehaviour
         {
             flagDic.Add(flag.id, flag);
         }
+        // The saved flags count from the start, not only once the flag popup has been opened.
+        RefreshFlagAbility();
     }
 
     public bool GetFlagInfo(int flagId, out FlagInfo info)
@@ -94,6 +96,7 @@ public class FlagManager : MonoBehaviour
                 }
             }
         }
+        RefreshFlagAbility();
     }
 }
 

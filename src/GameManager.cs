@@ -249,9 +249,11 @@ public class GameManager : MonoBehaviour
     public void CheckTimeIsGole()
     {
         // Stopping before starting keeps one timer running at most, so crew upgrades or leaving an
-        // island twice do not pay gold twice.
+        // island twice do not pay gold twice. A crew upgrade while docked leaves the start to
+        // OutIsland, as InIsland stops the timer.
         StopCoroutine("SailorSkillGoldCheck");
-        StartCoroutine("SailorSkillGoldCheck");
+        if (!IsInIsland)
+            StartCoroutine("SailorSkillGoldCheck");
     }
 
     IEnumerator SailorSkillGoldCheck()

@@ -33,6 +33,7 @@ public class MapDataPatrolObject : MonoBehaviour
         coruseList.Clear();
 
         transform.position = status.startPosition;
+        transform.rotation = status.startRotation;
 
         for(int i = 0; i < patrolStatus.patrolCourseList.Count; i++)
         {

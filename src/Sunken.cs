@@ -82,10 +82,7 @@ public class Sunken : MonoBehaviour
 				{
 					var myEnvSkill = MyInventoryDataManager.Instance.GetMySailorData(skills[0]);
 					// Wrecks need skill level 2, one below the thicket's requirement.
-					if (myEnvSkill.isHave && myEnvSkill.level >= 2)
-					{
-						isPassiveActive = true;
-					}
+					isPassiveActive = myEnvSkill.isHave && myEnvSkill.level >= 2;
 				}
 			}
 		}

@@ -7,8 +7,9 @@ using Math = System.Math;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Formation editor. Ship positions are edited in lineTempIndex and stat points in tempPoint. Save
-/// commits both, while Clean and Cancel restore the saved values.
+/// Formation editor. Ship positions are edited in lineIndex by the slot and list handlers, with
+/// lineTempIndex as the copy each formation shows, and stat points in tempPoint. Save commits both,
+/// while Clean and Cancel restore the saved points.
 /// </summary>
 public class UI_Formation : MonoBehaviour
 {
@@ -235,8 +236,8 @@ public class UI_Formation : MonoBehaviour
     }
 
     /// <summary>
-    /// Commits the temporary slots and points, persists them, and leaves formation mode. Ships
-    /// target the saved selected formation, not the one being viewed.
+    /// Commits the edited slots (into lineTempIndex) and the temporary points, persists them, and
+    /// leaves formation mode. Ships target the saved selected formation, not the one being viewed.
     /// </summary>
     public void Save()
     {
@@ -244,7 +245,7 @@ public class UI_Formation : MonoBehaviour
         {
             for (int i = 0; i < item.myShip.InvenShipData.lineIndex.Length; i++)
             {
-                item.myShip.InvenShipData.lineIndex[i] = item.myShip.InvenShipData.lineTempIndex[i];
+                item.myShip.InvenShipData.lineTempIndex[i] = item.myShip.InvenShipData.lineIndex[i];
             }
 
             item.SetTarget(item.targetTrans, playerShipController.formationList[item.myShip.InvenShipData.lineIndex[(int)PlayerInfo.Instance.myData.selectedFormationNum]].transform.localPosition);

@@ -357,8 +357,7 @@ public class UI_GeneratorSlot : MonoBehaviour
         shipType = EShipType.Normal;
         shipData = ShipDataManager.Instance.GetShipBaseData(shipType);
 
-        // Unlike SetData, this tier is not clamped to 1..10.
-        EShipSub subLevel = (EShipSub)(PlayerInfo.Instance.GetShipLevel(shipType) / 100 + 1);
+        EShipSub subLevel = (EShipSub)(Mathf.Clamp(PlayerInfo.Instance.GetShipLevel(shipType) / 100 + 1, 1, 10));
         iconImage.sprite = ShipDataManager.Instance.GetSubShipData(shipType, subLevel).icon;
 
         foreach (var name in nameText)

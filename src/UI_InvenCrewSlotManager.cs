@@ -34,6 +34,7 @@ public class UI_InvenCrewSlotManager : MonoBehaviour {
         crewSlotList.Clear();
 
         foreach(var inven in MyInventoryDataManager.Instance.mySailorDataDic) {
+            if(!inven.Value.isHave) continue;
             UI_InvenCrewSlot invenSlot = Instantiate(crewSlotSrc, contentTrans).GetComponent<UI_InvenCrewSlot>();
             invenSlot.SetData(inven.Value);
             crewSlotList.Add(invenSlot);

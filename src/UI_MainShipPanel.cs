@@ -348,7 +348,7 @@ public class UI_MainShipPanel : MonoBehaviour
         startPointTime = fullHpTime * currentHpRatio;
 
         float leftTime = fullHpTime - startPointTime;
-        leftTimeText.text = string.Format("{0:00} : {1:00}", (int)(leftTime / 60), (leftTime % 60));
+        leftTimeText.text = string.Format("{0:00} : {1:00}", (int)(leftTime / 60), (int)(leftTime % 60));
         HpCheckLayoutSet();
     }
 }

@@ -76,7 +76,12 @@ public class UI_ShipSelectCrewSlot : MonoBehaviour {
     }
 
     public void Check() {
-
+        // An unchecked card asks before joining the selection; a checked one leaves it.
+        if(isSellListChecked == false) {
+            UI_Manager.Instance.ui_mainGame.ui_shipInfoPopup.AskChangePopup(this);
+        } else if(UI_Manager.Instance.ui_mainGame.ui_shipInfoPopup.RemoveSelectList(myData)) {
+            CheckOff();
+        }
     }
 
     /// <summary>
@@ -92,6 +97,7 @@ public class UI_ShipSelectCrewSlot : MonoBehaviour {
     }
 
     void CheckOff() {
-
+        checkCanvas.gameObject.SetActive(false);
+        isSellListChecked = false;
     }
 }

@@ -39,7 +39,7 @@ public class UI_ShipSellAskPopup : MonoBehaviour {
             Destroy(destroyObj);
             // Only lists that are currently shown are rebuilt; hidden ones rebuild themselves in
             // OnEnable.
-            if(UI_Manager.Instance.ui_formation.invenShipSlotManager.gameObject.activeSelf) {
+            if(UI_Manager.Instance.ui_formation.invenShipSlotManager.gameObject.activeInHierarchy) {
                 UI_Manager.Instance.ui_formation.invenShipSlotManager.ReGenerate();
                 UI_Manager.Instance.ui_formation.Reset();
             }

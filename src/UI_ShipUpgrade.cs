@@ -28,12 +28,19 @@ public class UI_ShipUpgrade : MonoBehaviour
         int nowLevel = PlayerInfo.Instance.myData.mainShipLevel;
         // The price table is indexed by level minus one, so level 1 reads entry 0; there must be
         // an entry for the current level.
-        long upgradePrice = ShipDataManager.Instance.subShipUpgradePrice.dataArray[nowLevel - 1].Gold;
+        long upgradePrice = ShipDataManager.Instance.mainUpgradePriceData.dataArray[nowLevel - 1].Gold;
 
-        if (PlayerInfo.Instance.myData.gold >= upgradePrice)
+        if (nowLevel < ConstValue.ShipLevelMax && PlayerInfo.Instance.myData.gold >= upgradePrice)
         {
-            // The level rises before gold is taken, then Refresh reads the next price.
+            // The level rises before gold is taken, then Refresh reads the next price. Health keeps
+            // its ratio of the new maximum and each hundredth level brings the next model, as in
+            // UI_MainShipPanel.MainUpgrade.
+            float hpRatio = GameManager.Instance.playerShip.myHealth.HpRatio;
             PlayerInfo.Instance.myData.mainShipLevel = nowLevel + 1;
+            PlayerInfo.Instance.myData.lastLeftHp = (int)(PlayerInfo.Instance.PlayerShipHpMax * hpRatio);
+            GameManager.Instance.playerShip.myHealth.SetHealthPoint(PlayerInfo.Instance.myData.lastLeftHp, PlayerInfo.Instance.PlayerShipHpMax);
+            if ((nowLevel + 1) % 100 == 0)
+                GameManager.Instance.playerShip.SpawnShipModel(ShipDataManager.Instance.GetMainData((EShipMain)Mathf.Min((nowLevel + 1) / 100 + 1, 10)).modelSrc, ELayerType.Player);
             PlayerInfo.Instance.AddMoney(EMonenyType.gold, -upgradePrice, true, 0f, 0.5f);
             Refresh();
         }
@@ -53,7 +60,7 @@ public class UI_ShipUpgrade : MonoBehaviour
             levelNextText.text = string.Format("Lv.{0}", nowLevel + 1);
         }
 
-        long upgradePrice = ShipDataManager.Instance.subShipUpgradePrice.dataArray[nowLevel - 1].Gold;
+        long upgradePrice = ShipDataManager.Instance.mainUpgradePriceData.dataArray[nowLevel - 1].Gold;
         
         if (upgradePriceText)
         {

@@ -139,7 +139,7 @@ public class UI_ShipUpgradeSlot : MonoBehaviour
 
         // 스테이터스
         tempHave = Mathf.Clamp(tempHave - 1, 0, 999);
-        SheetData shipStat = ShipDataManager.Instance.GetShipSheetData(myBaseData.id, tempHave);
+        SheetData shipStat = ShipDataManager.Instance.GetShipSheetData(myBaseData.id, tempHave + 1);
         hpText.text = Numbering.Convert(shipStat.health);
         attackText.text = Numbering.Convert(shipStat.attack);
 

@@ -348,9 +348,10 @@ public class UI_Store : MonoBehaviour
             item.font = LanguageManager.Instance.getLanguageFont();
         }
 
-        // The daily reset makes the pack buyable again, clears the reroll count so the price goes
-        // back to its base, forces a new roll and saves the data.
-        if (t.TotalSeconds <= 0)
+        // The daily reset runs once the date differs from the last connected day (t itself always
+        // targets the next midnight, so it never reaches zero). It makes the pack buyable again,
+        // clears the reroll count so the price goes back to its base, forces a new roll and saves.
+        if (PlayerInfo.Instance.myData.lastConnectedDay != DateTime.Now.Day)
         {
             PlayerInfo.Instance.myData.isTodayPackCanBuy = true;
             PlayerInfo.Instance.myData.todayPackRefreshCount = 0;

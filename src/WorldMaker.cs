@@ -294,7 +294,13 @@ public class WorldMaker : MonoBehaviour
             var temp = island as MapDataPatrolObject;
             var status = temp.patrolStatus;
             if (status.patrolKey == "")
+            {
+                // A kept key may already hold this number (a patrol removed before it), so the
+                // first free number is taken.
+                while (patrolSortList.Exists(p => (p as MapDataPatrolObject).patrolStatus.patrolKey == string.Format("Patrol_{0}_{1}_{2}", cubeNum, worldNum, count)))
+                    count++;
                 status.patrolKey = string.Format("Patrol_{0}_{1}_{2}", cubeNum, worldNum, count);
+            }
 
             status.startPosition = temp.transform.position;
             status.startRotation = temp.transform.rotation;
@@ -316,7 +322,11 @@ public class WorldMaker : MonoBehaviour
             var status = temp.status;
 
             if (status.bossKey == "")
+            {
+                while (bossSortList.Exists(b => (b as Boss).status.bossKey == string.Format("Boss_{0}_{1}_{2}", cubeNum, worldNum, count)))
+                    count++;
                 status.bossKey = string.Format("Boss_{0}_{1}_{2}", cubeNum, worldNum, count);
+            }
 
             var trans = temp.GetComponent<Transform>();
             status.position = trans.position;

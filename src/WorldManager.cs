@@ -118,7 +118,7 @@ public class WorldManager : MonoBehaviour
                 // Minutes then zero-padded seconds, e.g. 125 seconds gives "2:05".
                 sb.Append((int)(coolTime.TotalSeconds / 60));
                 sb.Append(":");
-                sb.Append(string.Format("{0:00}", (coolTime.TotalSeconds % 60)));
+                sb.Append(string.Format("{0:00}", (int)(coolTime.TotalSeconds % 60)));
                 value.Value.SetText(sb.ToString());
                 if (coolTime.TotalSeconds <= 0)
                 {

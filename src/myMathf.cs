@@ -7,14 +7,16 @@ using UnityEngine;
 public static class myMathf
 {
     /// <summary>
-    /// Heading of a direction on the water in degrees, -180..180, measured from +X (east) toward
-    /// +Z (north), counter-clockwise seen from above: +X gives 0, +Z gives 90, -Z gives -90.
-    /// Turning right (clockwise) lowers it, so "current - target" above 0 means turn right, and
-    /// Euler(0, -angle + 90, 0) is the matching world yaw. Height is ignored.
+    /// Heading of a direction on the water in degrees, 0..360, measured from +X (east) toward
+    /// +Z (north), counter-clockwise seen from above: +X gives 0, +Z gives 90, -Z gives 270 (the
+    /// range ShipController.TouchDrag wraps its target into). Turning right (clockwise) lowers it,
+    /// so "current - target" above 0 means turn right, and Euler(0, -angle + 90, 0) is the
+    /// matching world yaw. Height is ignored.
     /// </summary>
     public static float GetAngleForward(Vector3 dir)
     {
-        return Mathf.Atan2(dir.z, dir.x) * Mathf.Rad2Deg;
+        float angle = Mathf.Atan2(dir.z, dir.x) * Mathf.Rad2Deg;
+        return angle < 0f ? angle + 360f : angle;
     }
 
     /// <summary>

@@ -56,6 +56,8 @@ namespace UnityEngine
             Input.ResetAll();
             Application.openedUrls.Clear();
             Application.quitRequested = false;
+            Application.platform = RuntimePlatform.Android;
+            Application.dataPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Assets");
             PlayerPrefs.Reload();
             OnReset?.Invoke();
         }
@@ -65,6 +67,9 @@ namespace UnityEngine
             Application.persistentDataPath = path;
             PlayerPrefs.Reload();
         }
+
+        /// <summary>The project's Assets folder (Application.dataPath), where editor actions write; Reset puts the default back.</summary>
+        public static void SetDataPath(string path) => Application.dataPath = path;
 
         public static string ActiveSceneName => World.sceneName;
 
@@ -88,6 +93,8 @@ namespace UnityEngine
             Input.mouseHeld = held;
         }
         public static void SetScroll(float delta) => Input.scroll = delta;
+        /// <summary>The device the game runs on (Android unless a test sets it; Reset puts Android back).</summary>
+        public static void SetPlatform(RuntimePlatform platform) => Application.platform = platform;
 
         public static IReadOnlyList<string> OpenedUrls => Application.openedUrls;
         public static bool QuitRequested => Application.quitRequested;

@@ -1,0 +1,130 @@
+using System.Linq;
+using CodeStage.AntiCheat.ObscuredTypes;
+using UnityEngine;
+using Xunit;
+
+public class TutorialAndHooksTests : GameTest
+{
+    [Fact]
+    public void J45_ANewSavePlaysTheTutorialFromItsStartAndItsEndLetsTheWavesBegin()
+    {
+        StartAtSavedIsland();
+        Assert.True(TutorialManager.Instance.IsPlaying("start"));
+        for (int i = 0; i < 3; i++) { Do("tap TutorialManager.Next"); Do("wait 1"); }
+        Assert.True(TutorialManager.Instance.IsHadTutorial("start"));
+        Do("tap UI_MainGame.OutIsLand");
+        Do("wait 7");
+        Assert.True(TutorialManager.Instance.IsPlaying("move_base"));
+        Assert.False(PlayerInfo.Instance.myData.isWatchedTutorial);
+        Do("tap GameManager.AllTutorialOver");
+        Boot();
+        Assert.True(PlayerInfo.Instance.myData.isWatchedTutorial);
+        Assert.True(TutorialManager.Instance.IsHadTutorial("start"));
+    }
+
+    [Fact]
+    public void J45_TheTutorialSceneRunsFromItsOwnStartAndDocksAtItsIsland()
+    {
+        HostApp.Boot(DataFolder, Scenes.TutorialSceneName);
+        Do("wait 5");
+        Assert.Equal(Scenes.TutorialSceneName, Scene);
+        Assert.True(TutorialSceneManager.Instance.IsInIsland);
+        Assert.Equal(Scenes.TutorialIslandId, (int)PlayerInfo.Instance.myData.selectedIslandId);
+        Assert.Contains("IslandName: Tutorial Island", Do("screen"));
+    }
+
+    [Fact]
+    public void J46_InterstitialsGoToTheAdsStandInAndRemoveAdsSkipsRewardedVideos()
+    {
+        StartAtSavedIsland();
+        Assert.True(Percent.CrossPromotion.AddShowAdsToQueueCount > 0);
+        Assert.Equal(true, Percent.CrossPromotion.LastPrivacyWindowArg);
+        int shown = MoPub.InterstitialsShown;
+        Do("tap UI_Manager.TestInterstitial");
+        Assert.Equal(shown + 1, MoPub.InterstitialsShown);
+
+        int videos = MoPub.RewardedVideosShown;
+        long diamonds = PlayerInfo.Instance.myData.diamond;
+        PlayerInfo.Instance.myData.isRemoveADS = true;
+        Do("tap UI_Store.FreeDiamond");
+        Assert.Equal(videos, MoPub.RewardedVideosShown);
+        Assert.Equal(diamonds + 5, (long)PlayerInfo.Instance.myData.diamond);
+    }
+
+    [Fact]
+    public void J47_FacebookStartsAndItsHideCallbackPausesAndResumes()
+    {
+        StartAtSavedIsland();
+        Assert.True(Facebook.Unity.FB.IsInitialized);
+        Assert.True(Facebook.Unity.FB.ActivateAppCount > 0);
+        Facebook.Unity.FB.SimulateHide(false);
+        Assert.Equal(0f, Time.timeScale);
+        Facebook.Unity.FB.SimulateHide(true);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void J48_DeveloperHooksDoWhatTheirBodiesSay()
+    {
+        StartAtSavedIsland();
+        Do("tap UI_Manager.AddMoney 100");
+        Do("tap UI_Manager.AddDiamond 7");
+        Do("tap UI_Manager.TestAddBlackBox");
+        Do("tap UI_Manager.FrameRate 30");
+        Do("tap UI_Manager.AddEagle");
+        var data = PlayerInfo.Instance.myData;
+        Assert.Equal(5100L, (long)data.gold);
+        Assert.Equal(57L, (long)data.diamond);
+        Assert.Equal(10, data.storeGetRewardBoxList.Count(b => b.boxType == ERewardBox.BLACK && b.level == 59));
+        Assert.Equal(30, Application.targetFrameRate);
+        Assert.NotNull(GameManager.Instance.playerShip.GetComponentInChildren<Eagle>());
+
+        Do("type WorldChanger.worldInputField 9");
+        Do("tap WorldChanger.WorldNumberCheck");
+        Assert.Equal("6", ((UnityEngine.UI.InputField)SceneKit.Get(HostApp.Find("WorldChanger"), "worldInputField")).text);
+        Do("type WorldChanger.worldInputField 2");
+        Do("tap WorldChanger.Go");
+        Do("wait 3");
+        Assert.Equal(2, (int)PlayerInfo.Instance.myData.selectedWorldNum);
+        Assert.Equal(2, GameManager.Instance.worldManager.selectedWorldData.worldNum);
+
+        Do("tap UI_Manager.Reset");
+        Assert.True(EngineLoop.QuitRequested);
+        Assert.False(ObscuredPrefs.HasKey("MyData"));
+    }
+
+    [Fact]
+    public void J4_TheStageMapMovesTheShipIconOnlyToUnlockedStages()
+    {
+        StartAtSavedIsland();
+        Do("tap UI_Manager.GoStageScene");
+        Do("wait 1");
+        Assert.Equal("StageScene", Scene);
+        PlayerInfo.Instance.myData.myBestStage = 7;
+        var ship = (RectTransform)SceneKit.Get(HostApp.Find("UI_StagePopup"), "shipImageRectTransform");
+        Do("tap UI_StagePopup.StageSelect 2");
+        Do("wait 1");
+        Assert.Equal(Scenes.StageNodePosition(2) + Scenes.StageShipOffset, (Vector2)ship.position);
+        Do("tap UI_StagePopup.StageSelect 9");
+        Do("wait 1");
+        Assert.Equal(Scenes.StageNodePosition(2) + Scenes.StageShipOffset, (Vector2)ship.position);
+    }
+
+    [Fact]
+    public void J2_TheIntroClipCallsRunWhenTapped()
+    {
+        Boot();
+        var intro = (Intro)HostApp.Find("Intro");
+        Do("tap Intro.RainStart");
+        Assert.True(intro.ptcl_rain.gameObject.activeSelf);
+        Do("tap Intro.Player1_burn 2");
+        Assert.All(intro.ptcl_player1_burn, p => Assert.True(p.gameObject.activeSelf));
+        Do("tap Intro.Thunder");
+        Do("wait 0.2");
+        Assert.Equal("thunderClip", ((AudioSource)SceneKit.Get(intro, "effectAudioSource")).lastOneShot);
+        Do("tap Intro.KrakenAttackOne");
+        Assert.Equal("Attack", ((Animator)SceneKit.Get(intro.krakenLegOne, "anim")).currentState);
+        Do("tap Intro.RatinStop");
+        Assert.False(intro.ptcl_rain.gameObject.activeSelf);
+    }
+}
