@@ -155,7 +155,7 @@ public static partial class Scenes
         Set(Part<MoneyText>(parent, name), "moneyType", type);
     }
 
-    /// <summary>The canvas shown at sea: minimap, skills, bird offer, passive-skill signs.</summary>
+    /// <summary>The canvas shown at sea (minimap, skills, passive-skill signs), and the bird offer beside it.</summary>
     static void HudSea(UI_Manager ui, UI_MainGame main, GameObject hud)
     {
         var sea = U(hud, "Sea");
@@ -170,7 +170,7 @@ public static partial class Scenes
             SkillButton<SkillSpark>(skills.gameObject, "Spark"),
             SkillButton<SkillWindblast>(skills.gameObject, "Windblast"),
         });
-        // The bird offer's timer runs in islands too (UI_BirdChance), so it sits on the HUD; its button starts hidden.
+        // The bird offer counts its time in port too (UI_BirdChance), so it sits on the HUD; its button starts hidden.
         var birdChance = Part<UI_BirdChance>(hud, "BirdChance");
         var birdButton = U(birdChance.gameObject, "Button", false);
         Set(birdChance, "btnObj", birdButton);

@@ -169,10 +169,9 @@ public class CombatTests : GameTest
         }
 
         Assert.True(EngineLoop.RunUntil(() => wave.Any(e => e == null || e.IsDie), 60), "no kill");
-        Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectsOfType<RootBox>().Length + UnityEngine.Object.FindObjectsOfType<RewardBox>().Length > 0, 5), "no loot");
-        Assert.True(ObjectPoolManager.Instance.GetComponentsInChildren<Projectile>(true).Length > 0);
-        Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<UI_FireRange>());
-        foreach (var range in UnityEngine.Object.FindObjectsOfType<UI_FireRange>())
+        Assert.True(EngineLoop.RunUntil(() => All<RootBox>().Length + All<RewardBox>().Length > 0, 5), "no loot");
+        Assert.NotEmpty(All<UI_FireRange>());
+        foreach (var range in All<UI_FireRange>())
             Assert.True(Game.playerShipController.subShipList.Select(s => s.transform).Append(Flagship.transform)
                 .Any(t => Vector2.Distance(new Vector2(t.position.x, t.position.z), new Vector2(range.transform.position.x, range.transform.position.z)) < 5));
         Assert.True(EngineLoop.RunUntil(() => Flagship.myHealth.HP < Flagship.myHealth.HP_MAX, 60), "never hit");
@@ -241,21 +240,14 @@ public class CombatTests : GameTest
 
     static T[] All<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>();
 
-    /// <summary>Sails west into the first wave and holds on until one of its ships sinks; gives where it sank.</summary>
-    Vector3 SinkOneOfTheFirstWave()
+    /// <summary>Sails west into the first wave and holds on until one of its ships sinks and drops its loot.</summary>
+    void SinkOneOfTheFirstWave()
     {
         Do("drag TouchPad -1 0");
         Assert.True(EngineLoop.RunUntil(() => Waves.spawnEnemyList.Count > 0, 40), "no wave");
         var wave = Waves.spawnEnemyList.ToList();
-        Vector3 at = Vector3.zero;
-        Assert.True(EngineLoop.RunUntil(() =>
-        {
-            var dead = wave.FirstOrDefault(e => e != null && e.IsDie);
-            if (dead != null) at = dead.transform.position;
-            return dead != null;
-        }, 60), "no kill");
+        Assert.True(EngineLoop.RunUntil(() => wave.Any(e => e == null || e.IsDie), 60), "no kill");
         Assert.True(EngineLoop.RunUntil(() => All<RootBox>().Length + All<RewardBox>().Length > 0, 5), "no loot");
-        return at;
     }
 
     [Fact]

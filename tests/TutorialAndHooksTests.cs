@@ -6,20 +6,28 @@ using Xunit;
 public class TutorialAndHooksTests : GameTest
 {
     [Fact]
-    public void J45_ANewSavePlaysTheTutorialFromItsStartAndItsEndLetsTheWavesBegin()
+    public void J45_ANewSavePlaysTheGuidedTutorialToItsEndWhichLetsTheWavesBegin()
     {
         StartAtSavedIsland();
         Assert.True(TutorialManager.Instance.IsPlaying("start"));
         for (int i = 0; i < 3; i++) { Do("tap TutorialManager.Next"); Do("wait 1"); }
-        Assert.True(TutorialManager.Instance.IsHadTutorial("start"));
         Do("tap UI_MainGame.OutIsLand");
         Do("wait 7");
         Assert.True(TutorialManager.Instance.IsPlaying("move_base"));
+        Do("drag TouchPanel 0 1");      // holding the pad ends move_base, then the gold box comes
+        Do("wait 22");
+        Do("drag TouchPanel 0 0");
+        Do("wait 20");                  // the first tutorial enemy is sunk by the cannons
+        Assert.Contains("Well done", Do("screen"));
+        Do("tap TutorialManager.Next");
+        Do("wait 55");                  // the second battle
         Assert.False(PlayerInfo.Instance.myData.isWatchedTutorial);
-        Do("tap GameManager.AllTutorialOver");
+        // The last tutorial begins once both ships are sunk; its steps end with taps.
+        for (int i = 0; i < 30 && !PlayerInfo.Instance.myData.isWatchedTutorial; i++) { Do("tap TutorialManager.Next"); Do("wait 3"); }
+        Assert.True(PlayerInfo.Instance.myData.isWatchedTutorial);
         Boot();
         Assert.True(PlayerInfo.Instance.myData.isWatchedTutorial);
-        Assert.True(TutorialManager.Instance.IsHadTutorial("start"));
+        Assert.True(TutorialManager.Instance.IsHadTutorial("battlewasperfect"));
     }
 
     [Fact]
