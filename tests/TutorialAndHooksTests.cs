@@ -60,7 +60,7 @@ public class TutorialAndHooksTests : GameTest
     }
 
     [Fact]
-    public void J47_FacebookStartsAndItsHideCallbackPausesAndResumes()
+    public void J47_FacebookStartsAndPausesOnHideAndAnalyticsAndAttributionRecordTheirEvents()
     {
         StartAtSavedIsland();
         Assert.True(Facebook.Unity.FB.IsInitialized);
@@ -69,6 +69,16 @@ public class TutorialAndHooksTests : GameTest
         Assert.Equal(0f, Time.timeScale);
         Facebook.Unity.FB.SimulateHide(true);
         Assert.Equal(1f, Time.timeScale);
+
+        Do("tap UI_Store.FreeDiamond");
+        Assert.Contains(GoogleAnalyticsV3.Events, e => e.label == "무료 다이아");
+        Do("open UI_Store");
+        UnityEngine.Purchasing.FakeStore.NextPurchaseSucceeds = true;
+        Do("tap UI_Store.BuyCrystal00");
+        Do("wait 3");
+        string product = IapManager.Instance.inapp_crystal_00;
+        Assert.Equal(product, Percent.Event.Appsflyer.ValidatedReceipts.Single().ProductId);
+        Assert.Contains(product, Percent.PercentTracker.InAppPurchases);
     }
 
     [Fact]
