@@ -53,6 +53,7 @@ namespace UnityEngine
         {
             World.ResetAll();
             Time.ResetClock();
+            Random.InitState(0);   // a run after a reset draws the same random sequence
             Input.ResetAll();
             Application.openedUrls.Clear();
             Application.quitRequested = false;
