@@ -10,14 +10,7 @@ public class CombatTests : GameTest
     /// <summary>A save whose intro and tutorial were seen (so waves run), changed by the caller, docked at island 0.</summary>
     void StartVoyage(Action<MyData> save = null)
     {
-        Boot();
-        var md = PlayerInfo.Instance.myData;
-        md.isShowIntro = true;
-        md.isWatchedTutorial = true;
-        save?.Invoke(md);
-        PlayerInfo.Instance.SaveData();
-        Boot();
-        Do("wait 3");
+        StartAtSavedIsland(md => { md.isWatchedTutorial = true; save?.Invoke(md); });
     }
 
     /// <summary>Leaves the island by its button and waits for the touch panel (the camera turns back for 5 s).</summary>

@@ -9,17 +9,6 @@ public class CombatTests2 : GameTest
 {
     // ---- helpers ----
 
-    /// <summary>A save whose intro was seen, changed by setup, then MainGame docked at island 0.</summary>
-    void StartWith(Action<MyData> setup)
-    {
-        Boot();
-        PlayerInfo.Instance.myData.isShowIntro = true;
-        setup(PlayerInfo.Instance.myData);
-        PlayerInfo.Instance.SaveData();
-        Boot();
-        Do("wait 3");
-    }
-
     /// <summary>Leaves the island as the Set Sail button does; the HUD is back after the 6 s sail-out.</summary>
     void SailOut()
     {
@@ -57,7 +46,7 @@ public class CombatTests2 : GameTest
     [Fact]
     public void J9_DockedShipRegeneratesOverTheRegenerationTimeKeepsItsHpAcrossARestartAndTheDiamondHealFillsIt()
     {
-        StartWith(d => d.lastLeftHp = 100);
+        StartAtSavedIsland(d => d.lastLeftHp = 100);
         Assert.Equal("100 / 492", Shown("Island/Health/CurrentHp"));
         Assert.Equal("07 : 58", Shown("Island/Health/LeftTime"));
         Assert.True(HealBubble.activeSelf);
@@ -86,7 +75,7 @@ public class CombatTests2 : GameTest
     [Fact]
     public void J9_DiamondHealIsRefusedBelowTheFiveDiamondPrice()
     {
-        StartWith(d => { d.lastLeftHp = 100; d.diamond = 4; });
+        StartAtSavedIsland(d => { d.lastLeftHp = 100; d.diamond = 4; });
         Do("tap HealSpeech.Heal");
         Assert.Equal("4", Shown("Top/Diamond"));
         Assert.InRange(Player.myHealth.HP, 100, 101);
@@ -99,7 +88,7 @@ public class CombatTests2 : GameTest
     [InlineData(true, false, true, 0)]
     public void J9_AdHealFillsTheShipOnlyWhenTheVideoIsWatchedOrAdsAreRemoved(bool removeAds, bool watched, bool healed, int videos)
     {
-        StartWith(d => { d.lastLeftHp = 100; d.isRemoveADS = removeAds; });
+        StartAtSavedIsland(d => { d.lastLeftHp = 100; d.isRemoveADS = removeAds; });
         MoPub.RewardedVideoWatchedToEnd = watched;
         Do("tap HealSpeech.ShowAdsHeal");
         Assert.Equal(videos, MoPub.RewardedVideosShown);
@@ -142,7 +131,7 @@ public class CombatTests2 : GameTest
     [Fact]
     public void J9_UpgradePanelShowsTheSameTimeLeftAsTheIslandPanel()
     {
-        StartWith(d => d.lastLeftHp = 441);
+        StartAtSavedIsland(d => d.lastLeftHp = 441);
         Do("tap UI_MainUpgradeMenu.Open");
         for (int i = 0; i < 300; i++)
         {
@@ -198,7 +187,7 @@ public class CombatTests2 : GameTest
     [Fact]
     public void J10_MeteorFallsOnEveryEnemyWithinNinetyUnits()
     {
-        StartWith(d => d.isWatchedTutorial = true);
+        StartAtSavedIsland(d => d.isWatchedTutorial = true);
         Own(ESailor.skill_meteor);
         SailOut();
         Do("drag TouchPanel 0 -1");
@@ -254,7 +243,7 @@ public class CombatTests2 : GameTest
     [Fact]
     public void J10_ChargesRefillOneEvery180SecondsAtSeaOnlyAndStopAtFive()
     {
-        StartWith(d => d.canUseSkillCount = 3);
+        StartAtSavedIsland(d => d.canUseSkillCount = 3);
         Do("wait 200");
         Assert.Equal(3, PlayerInfo.Instance.myData.canUseSkillCount);
         SailOut();
@@ -278,7 +267,7 @@ public class CombatTests2 : GameTest
     [InlineData(true, false, "5/5", 0)]
     public void J10_AdRefillNeedsTheVideoWatchedOrAdsRemoved(bool removeAds, bool watched, string charges, int videos)
     {
-        StartWith(d => d.isRemoveADS = removeAds);
+        StartAtSavedIsland(d => d.isRemoveADS = removeAds);
         SailOut();
         MoPub.RewardedVideoWatchedToEnd = watched;
         Do("tap UI_SkillStatus.ShowAds");
@@ -291,7 +280,7 @@ public class CombatTests2 : GameTest
     [Fact]
     public void J11_OwnedBirdsSpawnOnTheShipAndThePirrotHealsTheFleetAtSea()
     {
-        StartWith(d => { d.isHaveEagle = true; d.isHavePirrot = true; d.isHaveThirdRewardBoxSlot = true; });
+        StartAtSavedIsland(d => { d.isHaveEagle = true; d.isHavePirrot = true; d.isHaveThirdRewardBoxSlot = true; });
         Assert.Equal(new[] { "ChestBird", "Eagle", "Pirrot" }, Birds());
         var angles = Player.GetComponentsInChildren<BirdPivot>().Single().GetComponentsInChildren<Transform>()
             .Where(t => t.name == "Model").Select(t => Mathf.RoundToInt(t.localRotation.eulerAngles.y)).OrderBy(a => a);
@@ -312,7 +301,7 @@ public class CombatTests2 : GameTest
     [InlineData(false, 0)]
     public void J11_TheEagleCollectsACrateNearItWithoutTheShipSailingOverIt(bool eagle, int gold)
     {
-        StartWith(d => d.isHaveEagle = eagle);
+        StartAtSavedIsland(d => d.isHaveEagle = eagle);
         SailOut();
         var pivot = Player.GetComponentInChildren<BirdPivot>().gameObject.transform;
         RootBox box;
@@ -325,7 +314,7 @@ public class CombatTests2 : GameTest
     [Fact]
     public void J11_BirdOfferAfter615SecondsGivesA300SecondTrialOfTheBirdsNotOwned()
     {
-        StartWith(d => d.isHaveEagle = true);
+        StartAtSavedIsland(d => d.isHaveEagle = true);
         var offer = Part<UI_BirdChance>();
         var button = (GameObject)SceneKit.Get(offer, "btnObj");
         var popup = (GameObject)SceneKit.Get(offer, "birdchancePopupObj");
@@ -355,7 +344,7 @@ public class CombatTests2 : GameTest
     [Fact]
     public void J11_NoBirdOfferWhenBothBirdsAreOwned()
     {
-        StartWith(d => { d.isHaveEagle = true; d.isHavePirrot = true; });
+        StartAtSavedIsland(d => { d.isHaveEagle = true; d.isHavePirrot = true; });
         Assert.False(Part<UI_BirdChance>().gameObject.activeSelf);
     }
 
@@ -364,7 +353,7 @@ public class CombatTests2 : GameTest
     [Fact]
     public void J12_CrewBonusesRaiseAttackAccelerationAndTurnAndShortenTheReload()
     {
-        StartWith(d => d.isWatchedTutorial = true);
+        StartAtSavedIsland(d => d.isWatchedTutorial = true);
         float acceleration = Player.acceleration, turn = Player.turnSpeed;
         Assert.Equal(20, Player.Damage);
         foreach (var s in new[] { ESailor.crew_s_01, ESailor.crew_s_02, ESailor.crew_s_03, ESailor.crew_s_04 })

@@ -18,8 +18,7 @@ public class CrewTests : GameTest
         setup();
         PlayerInfo.Instance.SaveData();
         Inv.SaveData();
-        Boot();
-        Do("wait 3");
+        Restart();
     }
 
     /// <summary>The active component of that type that matches (a card, a slot).</summary>

@@ -13,15 +13,18 @@ public abstract class GameTest : IDisposable
     /// <summary>Starts (or restarts) the game on this test's data folder.</summary>
     protected void Boot() { HostApp.Boot(DataFolder); }
 
-    /// <summary>A save whose intro was seen: the game starts in MainGame at the saved island.</summary>
-    protected void StartAtSavedIsland()
+    /// <summary>A save whose intro was seen, changed by the test: the game starts in MainGame at the saved island.</summary>
+    protected void StartAtSavedIsland(Action<MyData> change = null)
     {
         Boot();
         PlayerInfo.Instance.myData.isShowIntro = true;
+        change?.Invoke(PlayerInfo.Instance.myData);
         PlayerInfo.Instance.SaveData();
-        Boot();
-        Do("wait 3");
+        Restart();
     }
+
+    /// <summary>The game started again on the same save, docked after `wait 3`.</summary>
+    protected void Restart() { Boot(); Do("wait 3"); }
 
     protected string Do(string command) { return HostApp.Execute(command); }
 

@@ -15,17 +15,11 @@ public class MapAndSettingsTests : GameTest
     static int Diamonds => (int)PlayerInfo.Instance.myData.diamond;
     static long Gold => (long)PlayerInfo.Instance.myData.gold;
 
-    /// <summary>The game started again on the same save, docked after `wait 3`.</summary>
-    void Restart() { Boot(); Do("wait 3"); }
 
     /// <summary>A save whose intro was seen, with extra changes made before the game starts.</summary>
     void StartWith(Action change)
     {
-        Boot();
-        PlayerInfo.Instance.myData.isShowIntro = true;
-        change();
-        PlayerInfo.Instance.SaveData();
-        Restart();
+        StartAtSavedIsland(_ => change());
     }
 
     /// <summary>The flag cloth (material slot 1) of the flagship and of every escort.</summary>

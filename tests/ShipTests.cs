@@ -23,12 +23,6 @@ public class ShipTests : GameTest
         Restart();
     }
 
-    void Restart()
-    {
-        Boot();
-        Do("wait 3");
-    }
-
     static T[] All<T>() where T : Component => EngineLoop.SceneRoots.SelectMany(r => r.GetComponentsInChildren<T>(true)).ToArray();
 
     /// <summary>The slot of a type in a list built in the order Normal, Rapid, Cannon, Gas, Guide, Multi.</summary>

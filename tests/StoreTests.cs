@@ -11,20 +11,10 @@ public class StoreTests : GameTest
     static UI_Store Store => UI_Manager.Instance.inappObj;
     static IapManager Iap => IapManager.Instance;
 
-    /// <summary>A save whose intro was seen, changed by the test, then the game docked at island 0.</summary>
-    void StartWith(System.Action<MyData> change)
-    {
-        Boot();
-        Data.isShowIntro = true;
-        change(Data);
-        PlayerInfo.Instance.SaveData();
-        Restart();
-    }
-
     /// <summary>Docked at island 0 with the store open (its HUD button switches it on).</summary>
     void OpenStore(long diamonds = 50)
     {
-        StartWith(d => d.diamond = diamonds);
+        StartAtSavedIsland(d => d.diamond = diamonds);
         Do("open UI_Store");
     }
 
@@ -33,13 +23,6 @@ public class StoreTests : GameTest
     {
         FakeStore.NextPurchaseSucceeds = true;
         Do("tap UI_Store." + handler);
-        Do("wait 3");
-    }
-
-    /// <summary>Restarts the game on the save and reads it back.</summary>
-    void Restart()
-    {
-        Boot();
         Do("wait 3");
     }
 
@@ -210,7 +193,7 @@ public class StoreTests : GameTest
     [Fact]
     public void J34_EachRerollDoublesItsPriceOffersAnotherLegendAndUnlocksThePack()
     {
-        StartWith(d => { d.isTodayPackCanBuy = false; d.isRefreshTodayPack = true; d.todaySelectedLegendarySailor = ESailor.skill_spark; });
+        StartAtSavedIsland(d => { d.isTodayPackCanBuy = false; d.isRefreshTodayPack = true; d.todaySelectedLegendarySailor = ESailor.skill_spark; });
         Do("open UI_Store");
         Assert.True(Shown("lockToday") && !Clickable("btnToday"));
         Assert.Equal("5", RerollPrice);
@@ -253,7 +236,7 @@ public class StoreTests : GameTest
     [Fact]
     public void J34_ANewDayAtStartResetsThePackAndItsPrice()
     {
-        StartWith(d => { d.lastConnectedDay = System.DateTime.Now.AddDays(-1).Day; d.lastConnectedMonth = System.DateTime.Now.AddDays(-1).Month;
+        StartAtSavedIsland(d => { d.lastConnectedDay = System.DateTime.Now.AddDays(-1).Day; d.lastConnectedMonth = System.DateTime.Now.AddDays(-1).Month;
             d.isTodayPackCanBuy = false; d.isRefreshTodayPack = true; d.todayPackRefreshCount = 3; d.todaySelectedLegendarySailor = ESailor.skill_spark; });
         Assert.True(Data.isTodayPackCanBuy);
         Assert.Equal(0, Data.todayPackRefreshCount);
@@ -266,7 +249,7 @@ public class StoreTests : GameTest
     [Fact]
     public void J34_MidnightWithTheStoreOpenResetsThePack()
     {
-        StartWith(d => d.isTodayPackCanBuy = false);
+        StartAtSavedIsland(d => d.isTodayPackCanBuy = false);
         Do("open UI_Store");
         Do("tap UI_Store.RefreshLegendaryPack");
         Data.isTodayPackCanBuy = false;
@@ -375,7 +358,7 @@ public class StoreTests : GameTest
     [Fact]
     public void J36_AChestSlotOpensWhenItsTimerIsDoneIntoGoldDiamondsAndSailors()
     {
-        StartWith(d => d.rewardBoxStatus[0] = new RewardBoxStatus(ERewardBox.GOLD, 10));
+        StartAtSavedIsland(d => d.rewardBoxStatus[0] = new RewardBoxStatus(ERewardBox.GOLD, 10));
         Do("tap UI_ChestPanel.Open");
         var slot = Slot(1);
         Assert.True(On(slot, "openNowObj") && !On(slot, "openObj"));
@@ -400,7 +383,7 @@ public class StoreTests : GameTest
     [Fact]
     public void J36_OpenNowCostsOneDiamondPerStartedMinute()
     {
-        StartWith(d => d.rewardBoxStatus[0] = new RewardBoxStatus(ERewardBox.BRONZE, 10));
+        StartAtSavedIsland(d => d.rewardBoxStatus[0] = new RewardBoxStatus(ERewardBox.BRONZE, 10));
         Do("tap UI_ChestPanel.Open");
         Do("wait 0.1");
         Assert.Equal("15", ((UnityEngine.UI.Text)SceneKit.Get(Slot(1), "openNowDiaPriceText")).text);   // 900 s left
@@ -413,7 +396,7 @@ public class StoreTests : GameTest
     [Fact]
     public void J36_OpenNowWithTooFewDiamondsOpensTheCrystalTab()
     {
-        StartWith(d => d.rewardBoxStatus[0] = new RewardBoxStatus(ERewardBox.BLACK, 10));
+        StartAtSavedIsland(d => d.rewardBoxStatus[0] = new RewardBoxStatus(ERewardBox.BLACK, 10));
         Do("tap UI_ChestPanel.Open");
         Do("wait 0.1");
         Do("tap UI_ItemRewardBox.OpenNow");
@@ -462,7 +445,7 @@ public class StoreTests : GameTest
     [InlineData(ERewardBox.BLACK, 12, 5, 10, 3, 4)]
     public void J36_StoreAndIslandChestsOpenFromTheHudByTheirGrade(ERewardBox box, int goldTimes, int minDia, int maxDia, int sailors, int copies)
     {
-        StartWith(d => { d.storeGetRewardBoxList.Add(new RewardBoxStatus(box, 12)); d.storeGetRewardBoxList.Add(new RewardBoxStatus(ERewardBox.GOLD, 5)); });
+        StartAtSavedIsland(d => { d.storeGetRewardBoxList.Add(new RewardBoxStatus(box, 12)); d.storeGetRewardBoxList.Add(new RewardBoxStatus(ERewardBox.GOLD, 5)); });
         Assert.Contains("StoreBoxes/BoxCount: 2", Do("screen"));
         var before = Copies();
         Do("tap UI_StoreGetRewardBox.Open");
@@ -482,7 +465,7 @@ public class StoreTests : GameTest
     [Fact]
     public void J37_ACrewCardGivesOneSailorCopyAndTheListIsSaved()
     {
-        StartWith(d => { d.storeCardList.Add(EGrade.sClass); d.storeCardList.Add(EGrade.cClass); });
+        StartAtSavedIsland(d => { d.storeCardList.Add(EGrade.sClass); d.storeCardList.Add(EGrade.cClass); });
         Assert.Contains("StoreCards/CardCount: 2", Do("screen"));
         var before = Copies();
         Do("tap UI_StoreGetCard.Open");
@@ -509,7 +492,7 @@ public class StoreTests : GameTest
     public void J37_ACardDrawsItsOwnGradeMostlyAndNeverALowerOne(EGrade card)
     {
         const int draws = 60;
-        StartWith(d => d.storeCardList.AddRange(Enumerable.Repeat(card, draws)));
+        StartAtSavedIsland(d => d.storeCardList.AddRange(Enumerable.Repeat(card, draws)));
         var got = new List<EGrade>();
         for (int i = 0; i < draws; i++)
         {
@@ -528,7 +511,7 @@ public class StoreTests : GameTest
     [Fact]
     public void J37_WhenNoSailorCanBeGivenTheCardPaysFiveDiamonds()
     {
-        StartWith(d => d.storeCardList.Add(EGrade.cClass));
+        StartAtSavedIsland(d => d.storeCardList.Add(EGrade.cClass));
         foreach (var s in MyInventoryDataManager.Instance.myData.mySailorDataList) s.level = s.baseData.maxCount;
         var before = Copies();
         Do("tap UI_StoreGetCard.Open");

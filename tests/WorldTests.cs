@@ -7,21 +7,10 @@ using Xunit;
 /// <summary>Gates and worlds (J17), the map file tool (J18), weather and scenery (J19), hazards and timed events (J20).</summary>
 public class WorldTests : GameTest
 {
-    /// <summary>A save whose intro was seen, changed by setup; the game started on it (docked at its island, if any).</summary>
-    void StartGame(Action<MyData> setup)
-    {
-        Boot();
-        PlayerInfo.Instance.myData.isShowIntro = true;
-        setup(PlayerInfo.Instance.myData);
-        PlayerInfo.Instance.SaveData();
-        Boot();
-        Do("wait 3");
-    }
-
-    /// <summary>As StartGame, then the fleet sails out of the dock (6 s) and lies still.</summary>
+    /// <summary>As StartAtSavedIsland, then the fleet sails out of the dock (6 s) and lies still.</summary>
     void StartAtSea(Action<MyData> setup)
     {
-        StartGame(setup);
+        StartAtSavedIsland(setup);
         if (GameManager.Instance.IsInIsland) { Do("tap UI_MainGame.OutIsLand"); Do("wait 8"); }
     }
 
@@ -210,7 +199,7 @@ public class WorldTests : GameTest
     [Fact]
     public void J19_AfterThreeMinutesOfClearSkyRainComesInItsColoursWithThunderThenClearsToTheMapsColours()
     {
-        StartGame(d => { });
+        StartAtSavedIsland(d => { });
         var weather = GameManager.Instance.weatherManager;
         var camera = Camera.main;
         var light = Field<Light>(weather, "directionalLight");
@@ -247,7 +236,7 @@ public class WorldTests : GameTest
     [Fact]
     public void J19_KeysTAndYForceRainAndClearSkyInTheColoursOfTheWorldsOwnMap()
     {
-        StartGame(d => { d.selectedWorldNum = 2; d.selectedIslandId = -1; });
+        StartAtSavedIsland(d => { d.selectedWorldNum = 2; d.selectedIslandId = -1; });
         var weather = GameManager.Instance.weatherManager;
         var camera = Camera.main;
         var rain = Field<ParticleSystem>(weather, "rainFallParticle");
@@ -295,7 +284,7 @@ public class WorldTests : GameTest
     [Fact]
     public void J19_NoDrifterComesWhileTheFleetIsDocked()
     {
-        StartGame(d => { });
+        StartAtSavedIsland(d => { });
         Do("wait 200");
         foreach (var list in new[] { "typeBlueList", "typeRedList", "typeGreenList" })
             Assert.False(Field<System.Collections.Generic.List<EnvironmentObject>>(EnvironmentManager.Instance, list).Single().gameObject.activeSelf);
@@ -376,7 +365,7 @@ public class WorldTests : GameTest
     [Fact]
     public void J20_TornadoesAndTheGhostHandComeOnTheirTimersAtSeaButNotWhileDocked()
     {
-        StartGame(d => { d.tornadoEventTotalTime = 290; d.ghostEventTotalTime = 1590; });
+        StartAtSavedIsland(d => { d.tornadoEventTotalTime = 290; d.ghostEventTotalTime = 1590; });
         Do("wait 30");
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<Tornado>());
         Assert.Null(UnityEngine.Object.FindObjectOfType<GhostStatue>());
