@@ -86,14 +86,8 @@ public class GoogleCloudManager : MonoBehaviour
     // Collects every subscriber's keys into a fresh snapshot and commits it as the saved game.
     public void GoogleCloudSave()
     {
-        SignIn(delegate (bool signedIn)
+        OpenSave(delegate (ISavedGameClient client, ISavedGameMetadata meta)
         {
-            if (!signedIn)
-            {
-                Fail("sign-in failed");
-                return;
-            }
-
             byte[] data;
             try
             {
@@ -108,21 +102,12 @@ public class GoogleCloudManager : MonoBehaviour
                 return;
             }
 
-            ISavedGameClient client = PlayGamesPlatform.Instance.SavedGame;
-            client.OpenWithAutomaticConflictResolution(SAVE_NAME, delegate (SavedGameRequestStatus openStatus, ISavedGameMetadata meta)
+            client.CommitUpdate(meta, data, delegate (SavedGameRequestStatus commitStatus, ISavedGameMetadata written)
             {
-                if (openStatus != SavedGameRequestStatus.Success)
-                {
-                    Fail("open " + openStatus);
-                    return;
-                }
-                client.CommitUpdate(meta, data, delegate (SavedGameRequestStatus commitStatus, ISavedGameMetadata written)
-                {
-                    if (commitStatus != SavedGameRequestStatus.Success)
-                        Fail("commit " + commitStatus);
-                    else
-                        Success();
-                });
+                if (commitStatus != SavedGameRequestStatus.Success)
+                    Fail("commit " + commitStatus);
+                else
+                    Success();
             });
         });
     }
@@ -130,52 +115,54 @@ public class GoogleCloudManager : MonoBehaviour
     // Reads the saved game back into the snapshot and lets every subscriber load its keys.
     public void GoogleCloudLoad()
     {
-        SignIn(delegate (bool signedIn)
+        OpenSave(delegate (ISavedGameClient client, ISavedGameMetadata meta)
         {
-            if (!signedIn)
+            client.ReadBinaryData(meta, delegate (SavedGameRequestStatus readStatus, byte[] data)
             {
-                Fail("sign-in failed");
-                return;
-            }
-
-            ISavedGameClient client = PlayGamesPlatform.Instance.SavedGame;
-            client.OpenWithAutomaticConflictResolution(SAVE_NAME, delegate (SavedGameRequestStatus openStatus, ISavedGameMetadata meta)
-            {
-                if (openStatus != SavedGameRequestStatus.Success)
+                if (readStatus != SavedGameRequestStatus.Success || data == null || data.Length == 0)
                 {
-                    Fail("open " + openStatus);
+                    Fail("no cloud save (" + readStatus + ")");
                     return;
                 }
-                client.ReadBinaryData(meta, delegate (SavedGameRequestStatus readStatus, byte[] data)
+                try
                 {
-                    if (readStatus != SavedGameRequestStatus.Success || data == null || data.Length == 0)
-                    {
-                        Fail("no cloud save (" + readStatus + ")");
-                        return;
-                    }
-                    try
-                    {
-                        FromJson(Encoding.UTF8.GetString(data));
-                        if (loadAction != null)
-                            loadAction();
-                    }
-                    catch (Exception e)
-                    {
-                        Fail("loading the save failed: " + e);
-                        return;
-                    }
-                    Success();
-                });
+                    FromJson(Encoding.UTF8.GetString(data));
+                    if (loadAction != null)
+                        loadAction();
+                }
+                catch (Exception e)
+                {
+                    Fail("loading the save failed: " + e);
+                    return;
+                }
+                Success();
             });
         });
     }
 
-    private void SignIn(Action<bool> done)
+    // Signs in and opens the saved game; a failure on the way shows the fail popup.
+    private void OpenSave(Action<ISavedGameClient, ISavedGameMetadata> opened)
     {
+        Action<bool> signedIn = delegate (bool ok)
+        {
+            if (!ok)
+            {
+                Fail("sign-in failed");
+                return;
+            }
+            ISavedGameClient client = PlayGamesPlatform.Instance.SavedGame;
+            client.OpenWithAutomaticConflictResolution(SAVE_NAME, delegate (SavedGameRequestStatus openStatus, ISavedGameMetadata meta)
+            {
+                if (openStatus != SavedGameRequestStatus.Success)
+                    Fail("open " + openStatus);
+                else
+                    opened(client, meta);
+            });
+        };
         if (PlayGamesPlatform.Instance.localUser.authenticated)
-            done(true);
+            signedIn(true);
         else
-            PlayGamesPlatform.Instance.Authenticate(done);
+            PlayGamesPlatform.Instance.Authenticate(signedIn);
     }
 
     private string ToJson()
