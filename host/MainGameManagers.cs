@@ -63,8 +63,8 @@ public static partial class Scenes
         Set(icons, "fishIconSrc", fishIconSrc);
         Set(icons, "pivot", icons.transform.Find("Pivot"));
 
-        // The camera rig: FollowTarget keeps the rig behind its target; the camera looks down 45
-        // degrees onto the point Offset ahead (the target). CameraMoveOpenMenu slides the pivot,
+        // The camera rig: FollowTarget keeps the rig on its target and the camera Offset behind it,
+        // looking down 45 degrees onto the target. CameraMoveOpenMenu slides the pivot,
         // the two shakers shake the transforms below it.
         var rig = Root("CameraRig");
         rig.transform.rotation = Quaternion.Euler(0, -10, 0);

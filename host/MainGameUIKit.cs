@@ -245,7 +245,7 @@ public static partial class Scenes
     {
         srcs.Clear();
         uiParts.Clear();
-        srcs["UI_CrewSelectSlotManager.slotSrc"] = srcs["UI_CrewSlotManager.slotSrc"] =
+        srcs["UI_CrewSelectSlotManager.slotSrc"] = srcs["UI_CrewSelectSlotManager.equippedSlot"] = srcs["UI_CrewSlotManager.slotSrc"] =
             srcs["UI_SkillCrewSlot.crewSlotSrc"] = UIPrefab<UI_CrewSlot>("CrewSlot");
         srcs["UI_CrewSlotManager.skillSlotSrc"] = UIPrefab<UI_SkillCrewSlot>("SkillCrewSlot", s =>
         {

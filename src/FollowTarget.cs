@@ -2,9 +2,10 @@ using UnityEngine;
 using DG.Tweening;
 
 /// <summary>
-/// Camera rig. It follows its target every LateUpdate, placed at target + rotation * Offset, and
-/// carries cameraPivot (with the camera under it) as a child. While isPause is set, others move
-/// the rig (docking, gate travel) and it leaves its own transform alone.
+/// Camera rig. It stands on its target every LateUpdate and carries cameraPivot (with the camera
+/// under it) as a child; the camera sits rotation * Offset from where it was placed under the rig.
+/// While isPause is set, others move the rig (docking, gate travel) and it leaves its own transform
+/// alone.
 /// </summary>
 public class FollowTarget : MonoBehaviour
 {
@@ -15,7 +16,7 @@ public class FollowTarget : MonoBehaviour
     public bool isPause = false;
     public bool isSmooth = false;
     /// <summary>
-    /// In the rig's own rotation; (0, 0, -42) is the normal follow offset.
+    /// The camera's offset in the rig's own rotation; (0, 0, -42) is the normal follow offset.
     /// </summary>
     public Vector3 Offset = new Vector3(0f, 0f, -42f);
 
@@ -26,6 +27,7 @@ public class FollowTarget : MonoBehaviour
     private Camera myCamera;
 
     private Vector3 pivotLocalPosition;
+    private Vector3 cameraLocalPosition;
     private Quaternion pivotLocalRotation;
     private float orthoSize;
     private float beforeFormationOrthoSize;
@@ -50,6 +52,10 @@ public class FollowTarget : MonoBehaviour
             myCamera = Camera.main;
         }
         orthoSize = myCamera != null ? myCamera.orthographicSize : 45f;
+        if (myCamera != null)
+        {
+            cameraLocalPosition = myCamera.transform.localPosition;
+        }
     }
 
     private void OnDestroy()
@@ -71,11 +77,17 @@ public class FollowTarget : MonoBehaviour
 
     private Vector3 GetFollowPosition()
     {
-        return target.position + transform.rotation * Offset;
+        return target.position;
     }
 
     private void LateUpdate()
     {
+        if (myCamera != null && myCamera.transform.IsChildOf(transform))
+        {
+            Vector3 cameraGoal = cameraLocalPosition + Offset;
+            myCamera.transform.localPosition = isSmooth ? Vector3.Lerp(myCamera.transform.localPosition, cameraGoal, Mathf.Clamp01(Time.deltaTime * smoothSpeed)) : cameraGoal;
+        }
+
         if (isPause || target == null)
         {
             return;
@@ -133,7 +145,7 @@ public class FollowTarget : MonoBehaviour
         berth.y = 0f;
 
         transform.rotation = rot;
-        transform.position = berth + rot * Offset;
+        transform.position = berth;
     }
 
     /// <summary>

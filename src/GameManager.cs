@@ -188,12 +188,14 @@ public class GameManager : MonoBehaviour
 
         Island island = worldManager.GetIslandData(PlayerInfo.Instance.myData.selectedIslandId);
 
-        // If no island matches the saved id, the session starts at sea with touch input off.
+        // If no island matches the saved id, the session starts at sea: the screen fades in and
+        // steering is on, as after a gate arrival.
         if (island != null)
             InIsland(island.myDock);
         else
         {
-            UI_Manager.Instance.TouchPanelActive(false);
+            UI_Manager.Instance.TouchPanelActive(true);
+            UI_Manager.Instance.BlackScreenOff(1);
             EnemySpawnManager.Instance.isSpawnPause = true;
             EnemySpawnManager.Instance.isSpawnPause = false;
             IsInIsland = false;

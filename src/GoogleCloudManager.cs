@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi.SavedGame;
 
@@ -112,7 +113,7 @@ public class GoogleCloudManager : MonoBehaviour
         });
     }
 
-    // Reads the saved game back into the snapshot and lets every subscriber load its keys.
+    // Reads the saved game back into the snapshot, lets every subscriber load its keys and reloads MainGame.
     public void GoogleCloudLoad()
     {
         OpenSave(delegate (ISavedGameClient client, ISavedGameMetadata meta)
@@ -127,15 +128,20 @@ public class GoogleCloudManager : MonoBehaviour
                 try
                 {
                     FromJson(Encoding.UTF8.GetString(data));
-                    if (loadAction != null)
-                        loadAction();
                 }
                 catch (Exception e)
                 {
-                    Fail("loading the save failed: " + e);
+                    Fail("reading the save failed: " + e);
                     return;
                 }
-                Success();
+                // As the iCloud restore does: the keys are loaded under the black screen and
+                // MainGame starts again from them.
+                UI_Manager.Instance.BlackScreenOn(0.4f, delegate
+                {
+                    if (loadAction != null)
+                        loadAction();
+                    SceneManager.LoadScene("MainGame");
+                }, true);
             });
         });
     }

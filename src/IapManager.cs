@@ -485,6 +485,7 @@ public class IapManager : MonoBehaviour, IStoreListener
             }
             PlayerInfo.Instance.AddMoney(EMonenyType.diamond, 100, true, 0.0f, 0.5f);
 
+            UI_Manager.Instance.ui_storeGetRewardBox.Refresh();
             UI_Manager.Instance.inappObj.Refresh();
 
             if (isBuy)
@@ -521,6 +522,7 @@ public class IapManager : MonoBehaviour, IStoreListener
             PlayerInfo.Instance.AddMoney(EMonenyType.diamond, 300, true, 0.0f, 0.5f);
 
             UI_Manager.Instance.ui_storeGetCard.Refresh();
+            UI_Manager.Instance.ui_storeGetRewardBox.Refresh();
             UI_Manager.Instance.inappObj.Refresh();
 
             if (isBuy)
@@ -540,6 +542,7 @@ public class IapManager : MonoBehaviour, IStoreListener
             PlayerInfo.Instance.AddMoney(EMonenyType.diamond, 1000, true, 0.0f, 0.5f);
 
             UI_Manager.Instance.ui_storeGetCard.Refresh();
+            UI_Manager.Instance.ui_storeGetRewardBox.Refresh();
             UI_Manager.Instance.inappObj.Refresh();
 
             if (isBuy)

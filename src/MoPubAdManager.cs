@@ -49,6 +49,9 @@ public class MoPubAdManager : MonoBehaviour
 
     public void ShowInterstitialAd()
     {
+        // Bought remove-ads stops every interstitial.
+        if (PlayerInfo.Instance.myData.isRemoveADS)
+            return;
         if (!MoPub.IsInterstitialReady(interstitialAdUnitId))
             MoPub.RequestInterstitialAd(interstitialAdUnitId);
         MoPub.ShowInterstitialAd(interstitialAdUnitId);

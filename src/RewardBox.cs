@@ -93,7 +93,7 @@ public class RewardBox : MonoBehaviour
             // Minutes then zero-padded seconds, e.g. 125.4 seconds left gives "2:05".
             sb.Append((int)(leftTime / 60));
             sb.Append(":");
-            sb.Append(string.Format("{0:00}", (leftTime % 60)));
+            sb.Append(string.Format("{0:00}", (int)(leftTime % 60)));
             leftTimeText.text = sb.ToString();
 
             // The fill grows from 0 to 1 as time runs out; the clamp keeps the last frame from

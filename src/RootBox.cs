@@ -214,7 +214,7 @@ public class RootBox : MonoBehaviour
         // The collected list goes out from the box's final position.
         UI_Manager.Instance.AddReward(transform.position, getRewardList.ToArray());
 
-        SelfDestroy();
+        Destroy(gameObject);
 
         if (!TutorialManager.Instance.IsHadTutorial("firstbattle") && !TutorialManager.Instance.IsPlaying("firstbattle"))
         {

@@ -153,7 +153,7 @@ public class ShipBase : MonoBehaviour
             {
                 int index = (int)PlayerInfo.Instance.myData.mainShipLevel;
                 index = Mathf.Clamp(index - 1, 0, 999);
-                int attack = (int)(ShipDataManager.Instance.mainShipData.dataArray[index].Attack * flagEnhanceRatio);
+                int attack = (int)(ShipDataManager.Instance.mainShipData.dataArray[index].Attack * flagEnhanceRatio * DamageFactor);
                 // This flat bonus is added after the flag ratio, so the ratio does not scale it.
                 if (MyInventoryDataManager.Instance.GetMySailorData(ESailor.boatswain_s_inappp).isHave)
                 {

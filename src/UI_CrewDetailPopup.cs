@@ -69,6 +69,16 @@ public class UI_CrewDetailPopup : MonoBehaviour
         RefreshData();
     }
 
+    /// <summary>
+    /// Opens the explore popup for the sailor shown here.
+    /// </summary>
+    public void OpenExplorePopup()
+    {
+        UI_ExploreSailorPopup explorePopup = UI_Manager.Instance.ui_mainGame.ui_popupCrewShip.ui_exploreSailorPopup;
+        explorePopup.gameObject.SetActive(true);
+        explorePopup.SetSailor(card.myData);
+    }
+
     public void Upgrade()
     {
         // Upgrades by sailorType, then redraws the detail and every slot so the card counts shown

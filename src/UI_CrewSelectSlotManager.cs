@@ -13,6 +13,7 @@ public class UI_CrewSelectSlotManager : MonoBehaviour {
 	private GameObject equippedSlot;
 
 	private List<UI_CrewSlot> crewSlotList = new List<UI_CrewSlot>();
+	private List<UI_CrewSlot> equippedSlotList = new List<UI_CrewSlot>();
 
 	private void Awake()
 	{
@@ -25,6 +26,7 @@ public class UI_CrewSelectSlotManager : MonoBehaviour {
 			Destroy(crewSlotList[i].gameObject);
 		}
 		crewSlotList.Clear();
+		ClearEquippedSlot();
 	}
 
 	private void OnEnable() {
@@ -34,16 +36,51 @@ public class UI_CrewSelectSlotManager : MonoBehaviour {
         	if(sailors[i].status != ESailorStatus.OnCall)continue;
 
 			UI_CrewSlot crew = Instantiate(slotSrc, transform).GetComponent<UI_CrewSlot>();
-			
+			crew.SetData(sailors[i], null);
 			crewSlotList.Add(crew);
 		}
 	}
 
+	/// <summary>
+	/// One card for each sailor seated on the ship; tapping one unseats it.
+	/// </summary>
 	public void MakeEquippedSlot(MyShipInventory ship)
 	{
+		ClearEquippedSlot();
+		foreach (int sailorId in ship.equipSailerId)
+		{
+			if (sailorId == -1) continue;
+			UI_CrewSlot crew = Instantiate(equippedSlot, transform).GetComponent<UI_CrewSlot>();
+			crew.SetData(MyInventoryDataManager.Instance.GetMySailorData((ESailor)sailorId), null);
+			equippedSlotList.Add(crew);
+		}
+	}
+
+	private void ClearEquippedSlot()
+	{
+		for (int i = 0; i < equippedSlotList.Count; i++)
+		{
+			Destroy(equippedSlotList[i].gameObject);
+		}
+		equippedSlotList.Clear();
+	}
+
+	/// <summary>
+	/// A tapped card: a seated sailor leaves its seat, any other takes one.
+	/// </summary>
+	public void Select(UI_CrewSlot slot)
+	{
+		UI_ShipSelectSailorPopup popup = UI_Manager.Instance.ui_mainGame.ui_shipSelectSailorPopup;
+		if (equippedSlotList.Contains(slot))
+			popup.UnEquipped(slot.myData);
+		else
+			popup.SelectSailor(slot.myData);
 	}
 
     public void Refresh()
     {
+        OnDisable();
+        OnEnable();
+        MakeEquippedSlot(UI_Manager.Instance.ui_mainGame.ui_shipSelectSailorPopup.selectedShip);
     }
 }

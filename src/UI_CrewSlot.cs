@@ -263,6 +263,13 @@ public class UI_CrewSlot : MonoBehaviour
 
     public void SelectThis()
     {
+        // A card of the ship's sailor popup seats or unseats its sailor there.
+        UI_CrewSelectSlotManager selectList = GetComponentInParent<UI_CrewSelectSlotManager>();
+        if (selectList != null)
+        {
+            selectList.Select(this);
+            return;
+        }
         // Throws on the detail popup's card, whose slotManager is null.
         this.slotManager.OpenSailorDetailPopup(this);
     }

@@ -105,13 +105,15 @@ public class UI_ShipSelectSailorPopup : MonoBehaviour
     public void Refresh()
     {
         UI_Manager.Instance.ui_mainGame.ui_popupCrewShip.Refresh();
+        crewSelectSlotManager.Refresh();
     }
 
     public void SelectSailor(MySailorInventory select)
     {
-        // The sailor takes the first empty seat (-1); with every seat taken nothing changes.
+        // The sailor takes the first empty seat (-1); with every seat taken, or the sailor already
+        // seated, nothing changes.
         int seat = System.Array.IndexOf(selectedShip.equipSailerId, -1);
-        if (seat == -1) return;
+        if (seat == -1 || System.Array.IndexOf(selectedShip.equipSailerId, (int)select.sailorType) != -1) return;
         selectedShip.equipSailerId[seat] = (int)select.sailorType;
         MyInventoryDataManager.Instance.SaveData();
         Refresh();

@@ -37,17 +37,17 @@ public class UI_ShipSellAskPopup : MonoBehaviour {
                 GameManager.Instance.playerShipController.subShipList.Remove(shipController);
             }
             Destroy(destroyObj);
-            // Only lists that are currently shown are rebuilt; hidden ones rebuild themselves in
-            // OnEnable.
-            if(UI_Manager.Instance.ui_formation.invenShipSlotManager.gameObject.activeInHierarchy) {
-                UI_Manager.Instance.ui_formation.invenShipSlotManager.ReGenerate();
-                UI_Manager.Instance.ui_formation.Reset();
-            }
-            Debug.Log(UI_Manager.Instance.ui_formation.invenShipSlotManager.gameObject.activeSelf);
-            Debug.Log(UI_Manager.Instance.shipPopupSlotManager.gameObject.activeSelf);
-            if(UI_Manager.Instance.shipPopupSlotManager.gameObject.activeSelf) {
-                UI_Manager.Instance.shipPopupSlotManager.ReGenerate();
-            }
+        }
+        // Only lists that are currently shown are rebuilt; hidden ones rebuild themselves in
+        // OnEnable.
+        if(UI_Manager.Instance.ui_formation.invenShipSlotManager.gameObject.activeInHierarchy) {
+            UI_Manager.Instance.ui_formation.invenShipSlotManager.ReGenerate();
+            UI_Manager.Instance.ui_formation.Reset();
+        }
+        Debug.Log(UI_Manager.Instance.ui_formation.invenShipSlotManager.gameObject.activeSelf);
+        Debug.Log(UI_Manager.Instance.shipPopupSlotManager.gameObject.activeSelf);
+        if(UI_Manager.Instance.shipPopupSlotManager.gameObject.activeInHierarchy) {
+            UI_Manager.Instance.shipPopupSlotManager.ReGenerate();
         }
     }
 }

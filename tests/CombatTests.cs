@@ -293,6 +293,7 @@ public class CombatTests : GameTest
         Assert.True(SailTo(() => spot, () => !first.collider.enabled, 40), "crate not reached");
         Do("drag TouchPad 0 0");
         Do("wait 4");
+        Assert.True(first == null, "a picked crate stays");
         int picked = crates.Count(c => c == null || !c.collider.enabled);
         Assert.Equal(before + picked * perCrate, (long)Saved.gold);
         Assert.Contains("Gold: " + (before + picked * perCrate).ToString("N0", System.Globalization.CultureInfo.InvariantCulture), Do("screen"));
@@ -332,6 +333,9 @@ public class CombatTests : GameTest
         Assert.All(crates, c => Assert.True(c != null));
         Do("wait 2");
         Assert.All(crates, c => Assert.True(c == null));
+        var chestTime = (UnityEngine.UI.Text)SceneKit.Get(chests[0], "leftTimeText");
+        for (int i = 0; i < 60; i++, EngineLoop.Frame())
+            Assert.Matches(@"^(1:5\d|2:00)$", chestTime.text);   // whole seconds, never "1:60"
         Do("wait 118");
         Assert.True(chests[0] != null);
         Do("wait 2");
@@ -385,9 +389,11 @@ public class CombatTests : GameTest
     {
         StartVoyage(md => md.resurrectionTicket = 1);
         SetSail();
+        Vector3 wreck = Flagship.transform.position;
         SinkFlagship();
         Assert.True(DeadAsk.activeInHierarchy);
         Do("tap UI_DeadAskPopup.UseResurrection");
+        Assert.InRange(Vector3.Distance(wreck, Flagship.transform.position), 0f, 5f);   // revived where it sank
         Assert.Equal(0, (int)Saved.resurrectionTicket);
         Assert.Equal(50, (long)Saved.diamond);
         Assert.Equal((int)(Flagship.myHealth.HP_MAX * 0.7f), Flagship.myHealth.HP);

@@ -161,10 +161,12 @@ public class CombatTests2 : GameTest
 
         Do("tap UI_SkillStatus.ShowAds");
         Assert.Equal("5/5", Shown("Sea/Skills/Value"));
+        int attack = Player.Damage;
         Do("tap SkillMeteor.Active");
         Assert.Equal("4/5", Shown("Sea/Skills/Value"));
         Assert.Equal(4, PlayerInfo.Instance.myData.canUseSkillCount);
         Assert.Equal(1.2f, Player.DamageFactor);
+        Assert.True(Player.Damage > attack, "the buff does not raise the shots");
         Assert.True(UnityEngine.Object.FindObjectsOfType<Meteor>().Length >= 30);
         Assert.False(button.enabled);
         // Level 1: 20 s of buff, then the fixed 15 s cool time the code stores after it.
@@ -172,7 +174,7 @@ public class CombatTests2 : GameTest
         Assert.Equal("0:19", Shown("Meteor/Skill duration/Time"));
 
         Do("wait 21");
-        Assert.Equal(1f, Player.DamageFactor);
+        Assert.Equal(attack, Player.Damage);
         Assert.Null(Shown("Meteor/Skill duration/Time"));
         Assert.NotNull(Shown("Meteor/CoolTime Fill/Time"));
         Assert.False(button.enabled);

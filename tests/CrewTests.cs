@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -333,13 +334,19 @@ public class CrewTests : GameTest
         var popup = Main.ui_shipSelectSailorPopup;
         var slot = Active<UI_ShipSlot>(x => x.myData == ship);
         Assert.True(((GameObject)SceneKit.Get(slot, "sailorTakeBtnObj")).activeSelf);
+        // The list's cards come first, the seated row after them.
+        Func<ESailor, IEnumerable<UI_CrewSlot>> cards = s => popup.GetComponentsInChildren<UI_CrewSlot>().Where(c => c.myData.sailorType == s);
+        Action<UI_CrewSlot> tap = c => { c.SelectThis(); EngineLoop.Frame(); };
         foreach (var s in new[] { ESailor.crew_c_01, ESailor.crew_c_02, ESailor.crew_c_03, ESailor.crew_c_04 })
-            popup.SelectSailor(Inv.GetMySailorData(s));
+            tap(cards(s).First());
         Assert.Equal(new[] { 0, 1, 2 }, ship.equipSailerId);
+        Assert.Equal(2, cards(ESailor.crew_c_02).Count());
         Assert.True(((GameObject)SceneKit.Get(slot, "sailorBtnObj")).activeSelf);
         Assert.False(((GameObject)SceneKit.Get(slot, "sailorTakeBtnObj")).activeSelf);
-        popup.UnEquipped(Inv.GetMySailorData(ESailor.crew_c_02));
-        popup.SelectSailor(Inv.GetMySailorData(ESailor.crew_c_04));
+        tap(cards(ESailor.crew_c_02).Last());
+        Assert.Single(cards(ESailor.crew_c_02));
+        tap(cards(ESailor.crew_c_01).First());   // seated already: keeps its one seat
+        tap(cards(ESailor.crew_c_04).First());
         Assert.Equal(new[] { 0, 3, 2 }, ship.equipSailerId);
 
         Boot();

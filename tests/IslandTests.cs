@@ -319,16 +319,19 @@ public class IslandTests : GameTest
         Assert.Single(Named(map.transform), n => n == "BossPosition(Clone)");
 
         bool patternRan = false, hurt = false;
-        FightAlongside(boss, 200, () =>
+        int crates = 0;   // the most seen at once: a crate the fleet picks up goes
+        Action step = () =>
         {
             patternRan |= UnityEngine.Object.FindObjectOfType(spawnedByAPattern) != null;
             hurt |= boss && health.HP < full;
-        });
+            crates = Math.Max(crates, UnityEngine.Object.FindObjectsOfType<RootBox>().Length);
+        };
+        FightAlongside(boss, 200, step);
         Assert.False(boss);
         Assert.True(patternRan && hurt);
         Assert.False(Game.IsBossFighting);
-        Do("wait 1");
-        Assert.Equal(10, UnityEngine.Object.FindObjectsOfType<RootBox>().Length);   // one reward
+        for (int i = 0; i < 2; i++) { Do("wait 0.5"); step(); }
+        Assert.Equal(10, crates);   // one reward
         Assert.True(PlayerInfo.Instance.GetIsClearBoss(bossKey));
         Assert.DoesNotContain(Named(map.transform), n => n == "BossPosition(Clone)");
         Assert.Single(Named(map.transform), n => n == "BossClear(Clone)");

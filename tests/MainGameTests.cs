@@ -22,16 +22,18 @@ public class MainGameTests : GameTest
     }
 
     [Fact]
-    public void J3_ASavePointingAtAnIslandTheMapLacksStartsAtSeaWithTouchOff()
+    public void J3_ASavePointingAtAnIslandTheMapLacksStartsAtSeaReadyToSteer()
     {
         Boot();
         PlayerInfo.Instance.myData.isShowIntro = true;
         PlayerInfo.Instance.myData.selectedIslandId = 7;
         PlayerInfo.Instance.SaveData();
         Boot();
-        Do("wait 3");
+        Do("wait 4");
         Assert.Equal("MainGame", Scene);
         Assert.False(GameManager.Instance.IsInIsland);
         Assert.Null(GameManager.Instance.anchoredDock);
+        Assert.DoesNotContain("Loading", Do("screen"));
+        Assert.True(HostApp.Find("TouchPanel").gameObject.activeInHierarchy);
     }
 }

@@ -161,8 +161,10 @@ public class MapAndSettingsTests : GameTest
     {
         StartAtSavedIsland();
         Do("open UI_PopupCrewShip");
-        Do("open UI_ExploreSailorPopup");
-        Do("tap UI_ExploreSailorPopup.SetSailor crew_c_01");
+        Do("tap UI_PopupCrewShip.OpenRect 1");
+        Do("tap UI_CrewSlotManager.OpenPanel 0");
+        Ui<UI_CrewSlotManager>().GetComponentsInChildren<UI_CrewSlot>().First(c => c.myData.sailorType == ESailor.crew_c_01).SelectThis();
+        Do("tap UI_CrewDetailPopup.OpenExplorePopup");
         Assert.Contains("Ui_exploreSailorPopup/SailorName: crew_c_01", Do("screen"));
         Do("tap UI_ExploreSailorPopup.GoExplore");
         Do("wait 1");
@@ -537,9 +539,12 @@ public class MapAndSettingsTests : GameTest
         Assert.Equal(11, (int)PlayerInfo.Instance.myData.mainShipLevel);
         Do("close UI_FlagPopup");
 
+        var game = GameManager.Instance;
         Do("open UI_SettingPopup");
         Do("tap UI_SettingPopup.CloudDownload");
-        Assert.Contains("CloudSuccessPop/Message: Cloud sync complete.", Do("screen"));
+        Do("wait 3");
+        Assert.NotSame(game, GameManager.Instance);   // MainGame starts again from the restored save
+        Assert.Contains("Top/Level: Lv.10", Do("screen"));
         Restart();
         Assert.Equal(10, (int)PlayerInfo.Instance.myData.mainShipLevel);
         Assert.Equal(5000, Gold);

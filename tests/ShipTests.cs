@@ -250,17 +250,21 @@ public class ShipTests : GameTest
     {
         StartAtSavedIsland();
         AddShip(EShipType.Rapid);
+        Inventory.AddNewShip(EShipType.Cannon, true);   // owned, not placed: no live ship
         Do("tap UI_Manager.FormationMode true");
         Do("wait 1");
-        var normal = Inventory.myShipDataDic.Values.Single(s => s.shipType == EShipType.Normal);
-        UI_Manager.Instance.ui_mainGame.OpenShipInfomationPopup(normal);
-        Do("tap UI_ShipInfoPopup.AskSell");
-        Do("tap UI_ShipSellAskPopup.Sell");
-        Do("wait 1");
+        foreach (var type in new[] { EShipType.Normal, EShipType.Cannon })
+        {
+            UI_Manager.Instance.ui_mainGame.OpenShipInfomationPopup(Inventory.myShipDataDic.Values.Single(s => s.shipType == type));
+            Do("tap UI_ShipInfoPopup.AskSell");
+            Assert.Equal("", Do("tap UI_ShipSellAskPopup.Sell"));
+            Do("wait 1");
+        }
         Assert.Equal(EShipType.Rapid, Fleet.subShipList.Single().myShip.InvenShipData.shipType);
         string screen = Do("screen");
         Assert.Contains("Formation/Ships/Content/InvenShipSlot(Clone)/Name: Rapid", screen);
         Assert.DoesNotContain("Name: Normal", screen);
+        Assert.DoesNotContain("Name: Cannon", screen);
         Restart();
         Assert.Equal(EShipType.Rapid, Inventory.myShipDataDic.Values.Single().shipType);
     }

@@ -69,6 +69,7 @@ public class StoreTests : GameTest
         BuyPaid("BuyPackStarter");
         Assert.True(Data.isBuyStarter);
         Assert.Equal(1, SailorCards(ESailor.boatswain_s_inappp));
+        Assert.True(UI_Manager.Instance.ui_storeGetRewardBox.gameObject.activeSelf, "the bought chests are not shown");
         Assert.True(Shown("soldOutStarter") && !Shown("btnStarter") && !Shown("lockInter") && Clickable("btnInter"));
         Assert.True(Shown("lockExpert") && !Clickable("btnExpert"));
         BuyPaid("BuyPackIntermediate");

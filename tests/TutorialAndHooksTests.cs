@@ -42,7 +42,7 @@ public class TutorialAndHooksTests : GameTest
     }
 
     [Fact]
-    public void J46_InterstitialsGoToTheAdsStandInAndRemoveAdsSkipsRewardedVideos()
+    public void J46_InterstitialsGoToTheAdsStandInAndRemoveAdsSkipsThemAndRewardedVideos()
     {
         StartAtSavedIsland();
         Assert.True(Percent.CrossPromotion.AddShowAdsToQueueCount > 0);
@@ -57,6 +57,8 @@ public class TutorialAndHooksTests : GameTest
         Do("tap UI_Store.FreeDiamond");
         Assert.Equal(videos, MoPub.RewardedVideosShown);
         Assert.Equal(diamonds + 5, (long)PlayerInfo.Instance.myData.diamond);
+        Do("tap UI_Manager.TestInterstitial");
+        Assert.Equal(shown + 1, MoPub.InterstitialsShown);
     }
 
     [Fact]
