@@ -1,5 +1,5 @@
 // The host's command interpreter: boots the game through the registered scene setups and runs
-// the typed commands (wait, tap, drag, key, screen, state). Tests drive the game through it too.
+// the typed commands (wait, tap, drag, wheel, pinch, key, screen, state). Tests drive the game through it too.
 using System;
 using System.Collections;
 using System.Globalization;
@@ -40,6 +40,8 @@ public static class HostApp
                     EngineLoop.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), p[1], true));
                     EngineLoop.Frame();
                     return "";
+                case "wheel": return Wheel((int)Num(p[1]));
+                case "pinch": return Pinch(Num(p[1]), Num(p[2]));
                 case "type": return Type(p[1], string.Join(" ", p.Skip(2)));
                 case "open": return Open(p[1]);
                 case "close": return Close(p[1]);
@@ -134,13 +136,22 @@ public static class HostApp
         return "";
     }
 
-    /// <summary>The close button of a popup: its PopupAction.Close, else the panel switched off, e.g. `close UI_SettingPopup`.</summary>
+    /// <summary>
+    /// The close button of a popup, e.g. `close UI_Store`: the script's own parameterless Close or
+    /// ClosePopup (the handler only its button calls) when it has one; when that handler starts no
+    /// closing animation of its own (the store's only restores the game speed), the popup's
+    /// PopupAction.Close runs too, or without one the panel is switched off.
+    /// </summary>
     static string Close(string typeName)
     {
         Component c = Find(typeName);
         if (c == null) return "no " + typeName + " in the scene";
-        if (c.GetComponent<PopupAction>() != null) c.GetComponent<PopupAction>().Close();
-        else c.gameObject.SetActive(false);
+        MethodInfo own = c.GetType().GetMethod("Close", System.Type.EmptyTypes) ?? c.GetType().GetMethod("ClosePopup", System.Type.EmptyTypes);
+        var before = DG.Tweening.DOTween.PlayingTweens();
+        own?.Invoke(c, null);
+        bool closing = DG.Tweening.DOTween.PlayingTweens().Except(before).Any();
+        if (!closing && c.GetComponent<PopupAction>() != null) c.GetComponent<PopupAction>().Close();
+        else if (!closing) c.gameObject.SetActive(false);
         EngineLoop.Run(0.5f);
         return "";
     }
@@ -180,6 +191,33 @@ public static class HostApp
             EngineLoop.Frame();
         }
         if (tap || x == 0 && y == 0) (c as IPointerUpHandler)?.OnPointerUp(drag);
+        return "";
+    }
+
+    /// <summary>The mouse wheel turned that many notches (forward positive), one a frame.</summary>
+    static string Wheel(int notches)
+    {
+        for (int i = 0; i < Math.Abs(notches); i++)
+        {
+            EngineLoop.SetScroll(Math.Sign(notches));
+            EngineLoop.Frame();
+        }
+        return "";
+    }
+
+    /// <summary>Two fingers at the screen's centre: the second lands `from` pixels right of the first,
+    /// moves to `to` pixels the next frame, and both lift.</summary>
+    static string Pinch(float from, float to)
+    {
+        Vector2 c = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
+        EngineLoop.SetTouches(new Touch { fingerId = 0, position = c, phase = TouchPhase.Stationary },
+            new Touch { fingerId = 1, position = c + new Vector2(from, 0), phase = TouchPhase.Began });
+        EngineLoop.Frame();
+        EngineLoop.SetTouches(new Touch { fingerId = 0, position = c, phase = TouchPhase.Stationary },
+            new Touch { fingerId = 1, position = c + new Vector2(to, 0), phase = TouchPhase.Moved });
+        EngineLoop.Frame();
+        EngineLoop.SetTouches();
+        EngineLoop.Frame();
         return "";
     }
 

@@ -20,7 +20,7 @@ public static partial class Scenes
     static readonly Dictionary<string, GameObject> shipModels = new Dictionary<string, GameObject>();
     static readonly List<string> modelLists = new List<string>();
 
-    const int PlayerLayer = 8, EnemyLayer = 9, PlayerShot = 10, EnemyShot = 11;
+    const int PlayerLayer = 8, EnemyLayer = 9, PlayerShot = 10, EnemyShot = 11, EagleLayer = 16, CrateLayer = 17;
     const float FinderRadius = 45f, HullRadius = 3f;
 
     [Serializable] class ModelKinds { public List<ModelKind> kinds = new List<ModelKind>(); }
@@ -100,7 +100,7 @@ public static partial class Scenes
         EngineLoop.RegisterPrefab("Prefabs/Formation", formation);
 
         // Birds on the player's BirdPivot.
-        var eagle = Asset("Eagle");
+        var eagle = Asset("Eagle", EagleLayer);
         Child(eagle, "Model");
         var eagleRange = eagle.AddComponent<SphereCollider>();
         eagleRange.isTrigger = true;
@@ -170,12 +170,13 @@ public static partial class Scenes
     /// <summary>
     /// Which layers meet (Unity's collision matrix): shots and target finders of one side meet only
     /// the other side's ships (SucideBomb assumes any collider it meets is a ship's child); the
-    /// repair finder, on the other side's shot layer, so sees its own side.
+    /// repair finder, on the other side's shot layer, so sees its own side. The Eagle's range
+    /// meets crates only.
     /// </summary>
     static void LayerMatrix()
     {
         foreach (int shot in new[] { PlayerShot, EnemyShot })
-            foreach (int other in new[] { 0, 1, 2, 4, 5, 10, 11, 12, 13, 14, 15 })
+            foreach (int other in new[] { 0, 1, 2, 4, 5, 10, 11, 12, 13, 14, 15, EagleLayer, CrateLayer })
                 Physics.IgnoreLayerCollision(shot, other);
         Physics.IgnoreLayerCollision(PlayerShot, PlayerLayer);
         Physics.IgnoreLayerCollision(EnemyShot, EnemyLayer);
@@ -184,6 +185,7 @@ public static partial class Scenes
         {
             Physics.IgnoreLayerCollision(14, layer);
             Physics.IgnoreLayerCollision(15, layer);
+            if (layer != CrateLayer) Physics.IgnoreLayerCollision(EagleLayer, layer);
         }
     }
 
@@ -359,7 +361,7 @@ public static partial class Scenes
 
     static GameObject RootBoxPrefab()
     {
-        var p = Asset("RootBox");
+        var p = Asset("RootBox", CrateLayer);
         var sphere = p.AddComponent<SphereCollider>();
         sphere.isTrigger = true;
         sphere.radius = 3f;

@@ -97,6 +97,8 @@ public static partial class Scenes
         Wire(canvas);
         // The thunder flash shows only while lightning strikes.
         ((Image)Get(ui, "thunderImage")).gameObject.SetActive(false);
+        // The chest-full sign shows only when a chest finds every slot taken.
+        ((GameObject)Get(uiParts[typeof(UI_ChestPanel)], "fullTextObj")).SetActive(false);
         foreach (var field in new[] { "cubeInputField", "worldInputField" }) ((InputField)Get(changer, field)).text = "1";
         Label((GameObject)Get(ui, "cloudFailPop"), "Message", "ui_cloud_fail");
         Label((GameObject)Get(ui, "cloudSuccessPop"), "Message", "ui_cloud_success");

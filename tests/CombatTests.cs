@@ -95,24 +95,6 @@ public class CombatTests : GameTest
         Assert.True(wreck.activeSelf);
     }
 
-    static void Wheel(float notch, int frames)
-    {
-        for (int i = 0; i < frames; i++) { EngineLoop.SetScroll(notch); EngineLoop.Frame(); }
-    }
-
-    static void Pinch(float fromDistance, float toDistance)
-    {
-        Vector2 c = new Vector2(540, 960);
-        EngineLoop.SetTouches(new Touch { fingerId = 0, position = c, phase = TouchPhase.Stationary },
-            new Touch { fingerId = 1, position = c + new Vector2(fromDistance, 0), phase = TouchPhase.Began });
-        EngineLoop.Frame();
-        EngineLoop.SetTouches(new Touch { fingerId = 0, position = c, phase = TouchPhase.Stationary },
-            new Touch { fingerId = 1, position = c + new Vector2(toDistance, 0), phase = TouchPhase.Moved });
-        EngineLoop.Frame();
-        EngineLoop.SetTouches();
-        EngineLoop.Frame();
-    }
-
     [Fact]
     public void J5_WheelAndPinchZoomStayWithin25And80AndAPinchLetsGoOfThePad()
     {
@@ -120,21 +102,21 @@ public class CombatTests : GameTest
         SetSail();
         Camera camera = Camera.main;
         Assert.Equal(45f, camera.orthographicSize);
-        Wheel(1, 10);
+        Do("wheel 10");
         Assert.Equal(55f, camera.orthographicSize);
-        Pinch(600, 100);
+        Do("pinch 600 100");
         Assert.Equal(80f, camera.orthographicSize);
-        Wheel(1, 5);
+        Do("wheel 5");
         Assert.Equal(80f, camera.orthographicSize);
-        Wheel(-1, 3);
+        Do("wheel -3");
         Assert.Equal(77f, camera.orthographicSize);
 
         Do("drag TouchPad 1 0");
         Assert.Equal(1f, TouchPad.Instance.ControlStrength);
-        Pinch(100, 900);
+        Do("pinch 100 900");
         Assert.Equal(25f, camera.orthographicSize);
         Assert.Equal(0f, TouchPad.Instance.ControlStrength);
-        Wheel(-1, 5);
+        Do("wheel -5");
         Assert.Equal(25f, camera.orthographicSize);
     }
 
@@ -313,6 +295,7 @@ public class CombatTests : GameTest
         var panel = UI_Manager.Instance.ui_mainGame.ui_chestPanel;
         var full = (GameObject)SceneKit.Get(panel, "fullTextObj");
         Vector3 spot = chest.transform.position;
+        Assert.False(full.activeSelf);
         Assert.True(SailTo(() => spot, () => full.activeSelf, 40), "no alarm");
         Do("drag TouchPad 0 0");
         Do("wait 3");

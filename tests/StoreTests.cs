@@ -47,6 +47,10 @@ public class StoreTests : GameTest
         Assert.Empty(Data.storeGetRewardBoxList);
         Assert.Empty(Percent.Event.Appsflyer.ValidatedReceipts);
         Assert.True(Shown("btnStarter") && Shown("lockInter") && !Clickable("btnInter"));
+        Assert.Equal(0f, Time.timeScale);
+        Do("close UI_Store");
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(Store.gameObject.activeSelf);
     }
 
     [Fact]

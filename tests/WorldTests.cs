@@ -184,6 +184,8 @@ public class WorldTests : GameTest
         Assert.Equal(3, bosses.Distinct().Count());
         Assert.Contains("Boss_1_1_0", bosses);
         Assert.All(bosses, k => Assert.StartsWith("Boss_1_1_", k));
+        // The next load of the world reads what was saved.
+        Assert.Equal(patrols, GameManager.Instance.worldMaker.GetWorldData(1, 1).patrolStatusList.Select(p => p.patrolKey));
     }
 
     [Fact]

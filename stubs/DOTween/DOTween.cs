@@ -45,5 +45,7 @@ namespace DG.Tweening
             => targetOrId == null ? 0 : KillWhere(t => ReferenceEquals(t.target, targetOrId) || Equals(t.id, targetOrId), complete);
 
         public static int KillAll(bool complete = false) => KillWhere(t => true, complete);
+
+        public static List<Tween> PlayingTweens() => tweens.FindAll(t => t.active && !t.complete);
     }
 }

@@ -9,7 +9,9 @@ namespace UnityEngine
     {
         public static string persistentDataPath { get; internal set; } =
             Environment.GetEnvironmentVariable("GAME_DATA_DIR") is { Length: > 0 } d ? d : Path.Combine(Directory.GetCurrentDirectory(), "data");
-        public static string dataPath { get; internal set; } = Path.Combine(AppContext.BaseDirectory, "Assets");
+        // The project folder whose Resources the build ships (Resources.Load reads <dataPath>/Resources).
+        public static string dataPath { get; internal set; } = BuildFolder;
+        internal static string BuildFolder => AppContext.BaseDirectory.TrimEnd('/', '\\');
         public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.Android;
         public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
         public static int targetFrameRate { get; set; } = -1;

@@ -58,7 +58,7 @@ namespace UnityEngine
             Application.openedUrls.Clear();
             Application.quitRequested = false;
             Application.platform = RuntimePlatform.Android;
-            Application.dataPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Assets");
+            Application.dataPath = Application.BuildFolder;
             PlayerPrefs.Reload();
             OnReset?.Invoke();
         }
@@ -69,7 +69,7 @@ namespace UnityEngine
             PlayerPrefs.Reload();
         }
 
-        /// <summary>The project's Assets folder (Application.dataPath), where editor actions write; Reset puts the default back.</summary>
+        /// <summary>The project's Assets folder (Application.dataPath), where editor actions write and Resources is read first; Reset puts the build folder back.</summary>
         public static void SetDataPath(string path) => Application.dataPath = path;
 
         public static string ActiveSceneName => World.sceneName;

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Resources: sheets and data from files under <app>/Resources, prefabs the host registered, blank art.
+// Stands in for UnityEngine.Resources: sheets and data from files under <Application.dataPath>/Resources, prefabs the host registered, blank art.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -31,11 +31,18 @@ namespace UnityEngine
             string key = type.FullName + "|" + path;
             if (cache.TryGetValue(key, out var hit) && hit != null) return hit;
             var o = Make(path, type);
-            if (o != null) { o.name = Path.GetFileName(path); cache[key] = o; }
+            // Text is read afresh each time, so a file just written (a saved map) is what the next load gets.
+            if (o != null) { o.name = Path.GetFileName(path); if (!(o is TextAsset)) cache[key] = o; }
             return o;
         }
 
-        static string Full(string path) => Path.Combine(AppContext.BaseDirectory, "Resources", path);
+        // The Resources folder under Application.dataPath, where the game's editor tools write; when
+        // that is moved elsewhere (a test's), the build's copy answers what it lacks.
+        static string Full(string path)
+        {
+            string own = Path.Combine(Application.dataPath, "Resources", path);
+            return AnyFile(own) != null ? own : Path.Combine(Application.BuildFolder, "Resources", path);
+        }
 
         static Object Make(string path, Type type)
         {

@@ -16,7 +16,17 @@ namespace UnityEngine
         }
         public Material material { get => sharedMaterial; set => sharedMaterial = value; }
         public Material[] materials { get => sharedMaterials; set => sharedMaterials = value; }
-        public bool isVisible => true;
+        // Whether the main camera's view holds the object's position (no bounds here).
+        public bool isVisible
+        {
+            get
+            {
+                Camera cam = Camera.main;
+                if (cam == null || !enabled || !gameObject.activeInHierarchy) return false;
+                Vector3 v = cam.WorldToViewportPoint(transform.position);
+                return v.z >= cam.nearClipPlane && v.z <= cam.farClipPlane && v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f;
+            }
+        }
         public int sortingOrder { get; set; }
     }
 
