@@ -21,12 +21,17 @@ public class UI_CrewSelectSlotManager : MonoBehaviour {
 
 	private void OnDisable()
 	{
-		for(int i = 0; i < crewSlotList.Count; i++)
+		DestroySlots(crewSlotList);
+		DestroySlots(equippedSlotList);
+	}
+
+	private void DestroySlots(List<UI_CrewSlot> slots)
+	{
+		for(int i = 0; i < slots.Count; i++)
 		{
-			Destroy(crewSlotList[i].gameObject);
+			Destroy(slots[i].gameObject);
 		}
-		crewSlotList.Clear();
-		ClearEquippedSlot();
+		slots.Clear();
 	}
 
 	private void OnEnable() {
@@ -46,7 +51,7 @@ public class UI_CrewSelectSlotManager : MonoBehaviour {
 	/// </summary>
 	public void MakeEquippedSlot(MyShipInventory ship)
 	{
-		ClearEquippedSlot();
+		DestroySlots(equippedSlotList);
 		foreach (int sailorId in ship.equipSailerId)
 		{
 			if (sailorId == -1) continue;
@@ -54,15 +59,6 @@ public class UI_CrewSelectSlotManager : MonoBehaviour {
 			crew.SetData(MyInventoryDataManager.Instance.GetMySailorData((ESailor)sailorId), null);
 			equippedSlotList.Add(crew);
 		}
-	}
-
-	private void ClearEquippedSlot()
-	{
-		for (int i = 0; i < equippedSlotList.Count; i++)
-		{
-			Destroy(equippedSlotList[i].gameObject);
-		}
-		equippedSlotList.Clear();
 	}
 
 	/// <summary>
