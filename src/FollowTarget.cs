@@ -5,7 +5,7 @@ using DG.Tweening;
 /// Camera rig. It stands on its target every LateUpdate and carries cameraPivot (with the camera
 /// under it) as a child; the camera sits rotation * Offset from where it was placed under the rig.
 /// While isPause is set, others move the rig (docking, gate travel) and it leaves its own transform
-/// alone.
+/// and the camera alone (the berth view takes the Offset of the moment it docks).
 /// </summary>
 public class FollowTarget : MonoBehaviour
 {
@@ -80,19 +80,23 @@ public class FollowTarget : MonoBehaviour
         return target.position;
     }
 
-    private void LateUpdate()
+    private void PlaceCamera(bool smooth)
     {
         if (myCamera != null && myCamera.transform.IsChildOf(transform))
         {
             Vector3 cameraGoal = cameraLocalPosition + Offset;
-            myCamera.transform.localPosition = isSmooth ? Vector3.Lerp(myCamera.transform.localPosition, cameraGoal, Mathf.Clamp01(Time.deltaTime * smoothSpeed)) : cameraGoal;
+            myCamera.transform.localPosition = smooth ? Vector3.Lerp(myCamera.transform.localPosition, cameraGoal, Mathf.Clamp01(Time.deltaTime * smoothSpeed)) : cameraGoal;
         }
+    }
 
+    private void LateUpdate()
+    {
         if (isPause || target == null)
         {
             return;
         }
 
+        PlaceCamera(isSmooth);
         Vector3 goal = GetFollowPosition();
         if (isSmooth)
         {
@@ -146,6 +150,7 @@ public class FollowTarget : MonoBehaviour
 
         transform.rotation = rot;
         transform.position = berth;
+        PlaceCamera(false);
     }
 
     /// <summary>

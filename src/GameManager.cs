@@ -696,8 +696,14 @@ public class GameManager : MonoBehaviour
          
         Island island = worldManager.GetIslandData(PlayerInfo.Instance.myData.selectedIslandId);
 
+        // With no saved island in this world the ship respawns at sea, playable as at Start.
         if (island != null)
             InIsland(island.myDock);
+        else
+        {
+            UI_Manager.Instance.TouchPanelActive(true);
+            UI_Manager.Instance.BlackScreenOff(1);
+        }
 
         worldManager.AllActive(false);
         int x, z;

@@ -123,7 +123,10 @@ public class UI_ShipSelectSailorPopup : MonoBehaviour
     {
         int seat = System.Array.IndexOf(selectedShip.equipSailerId, (int)select.sailorType);
         if (seat == -1) return;
-        selectedShip.equipSailerId[seat] = -1;
+        // The later seats move up, so the seats stay packed from seat 0.
+        int[] seats = selectedShip.equipSailerId;
+        System.Array.Copy(seats, seat + 1, seats, seat, seats.Length - seat - 1);
+        seats[seats.Length - 1] = -1;
         MyInventoryDataManager.Instance.SaveData();
         Refresh();
     }

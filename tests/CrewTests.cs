@@ -343,13 +343,14 @@ public class CrewTests : GameTest
         Assert.Equal(2, cards(ESailor.crew_c_02).Count());
         Assert.True(((GameObject)SceneKit.Get(slot, "sailorBtnObj")).activeSelf);
         Assert.False(((GameObject)SceneKit.Get(slot, "sailorTakeBtnObj")).activeSelf);
-        tap(cards(ESailor.crew_c_02).Last());
-        Assert.Single(cards(ESailor.crew_c_02));
-        tap(cards(ESailor.crew_c_01).First());   // seated already: keeps its one seat
+        tap(cards(ESailor.crew_c_01).Last());   // unseated from seat 0: the later seats move up
+        Assert.Single(cards(ESailor.crew_c_01));
+        Assert.Equal(new[] { 1, 2, -1 }, ship.equipSailerId);
+        tap(cards(ESailor.crew_c_02).First());   // seated already: keeps its one seat
         tap(cards(ESailor.crew_c_04).First());
-        Assert.Equal(new[] { 0, 3, 2 }, ship.equipSailerId);
+        Assert.Equal(new[] { 1, 2, 3 }, ship.equipSailerId);
 
         Boot();
-        Assert.Equal(new[] { 0, 3, 2 }, Inv.GetMyShipData(ship.id).equipSailerId);
+        Assert.Equal(new[] { 1, 2, 3 }, Inv.GetMyShipData(ship.id).equipSailerId);
     }
 }

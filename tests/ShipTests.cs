@@ -429,14 +429,16 @@ public class ShipTests : GameTest
     }
 
     [Fact]
-    public void J30_CancelDropsThePointEdits()
+    public void J30_CancelDropsThePointEditsAndLeavesTheDockedView()
     {
         StartAtSavedIsland();
+        Vector3 view = Camera.main.transform.position;
         Do("tap UI_Manager.FormationMode true");
         Do("wait 1");
         Do("tap UI_Formation.Plus 1");
         Do("tap UI_Formation.Cancel");
         Do("wait 1");
+        Assert.Equal(view, Camera.main.transform.position);
         Assert.Equal(0, Inventory.myData.myFormationList[0].UseTotalPoint);
         Do("tap UI_Manager.FormationMode true");
         Do("wait 1");

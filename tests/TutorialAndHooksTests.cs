@@ -107,6 +107,13 @@ public class TutorialAndHooksTests : GameTest
         Do("wait 3");
         Assert.Equal(2, (int)PlayerInfo.Instance.myData.selectedWorldNum);
         Assert.Equal(2, GameManager.Instance.worldManager.selectedWorldData.worldNum);
+        // Sunk in a world without the saved island, the ship respawns at sea, playable.
+        var ship = GameManager.Instance.playerShip;
+        for (int i = 0; i < 3 && !ship.IsDie; i++) ship.myHealth.Hit(ship.myHealth.HP);
+        Do("wait 15");
+        Assert.True(GameManager.Instance.playerShip != null && !GameManager.Instance.IsInIsland);
+        Assert.DoesNotContain("Loading", Do("screen"));
+        Assert.True(HostApp.Find("TouchPanel").gameObject.activeInHierarchy);
 
         Do("tap UI_Manager.Reset");
         Assert.True(EngineLoop.QuitRequested);
