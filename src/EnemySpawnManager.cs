@@ -137,7 +137,7 @@ public class EnemySpawnManager : MonoBehaviour
             if (playerShip == null)
                 playerShip = GameManager.Instance.playerShip;
 
-            if (playerTrans == null)
+            if (playerTrans == null && playerShip != null)
                 playerTrans = playerShip.transform;
 
             if (playerTrans == null)
@@ -462,7 +462,7 @@ public class EnemySpawnManager : MonoBehaviour
             }
         }
 
-        StopCoroutine(SpawnGhostRutine());
+        StopCoroutine("SpawnGhostRutine");
         spawnEnemyList.Clear();
     }
 
@@ -518,7 +518,7 @@ public class EnemySpawnManager : MonoBehaviour
 
     public void SpawnGhost()
     {
-        StartCoroutine(SpawnGhostRutine());
+        StartCoroutine("SpawnGhostRutine");
     }
 
     /// <summary>

@@ -33,7 +33,7 @@ public class Pirrot : MonoBehaviour
         // timer is reset, so healing never resumes on a partial interval.
         while (true) //무한 루프
         {
-            if (GameManager.Instance != null && GameManager.Instance.IsInIsland) //섬 내부에 있으면 회복X
+            if (GameManager.Instance == null || GameManager.Instance.IsInIsland) //섬 내부에 있으면 회복X
             {
                 totalTime = 0f;
                 yield return null;

@@ -303,10 +303,17 @@ public class ShipEnemyController : MonoBehaviour
                 }
 
                 // The first chase records where it began, so the leash is measured from there and
-                // not from wherever the ship is later.
+                // not from wherever the ship is later. A patrol still sailing its course is stopped
+                // so the chase below can start.
                 if (placeGoBack == Vector3.zero)
                 {
                     SetGoBackPlace(transform.position);
+
+                    if (followCoroutine != null)
+                    {
+                        StopCoroutine(followCoroutine);
+                        followCoroutine = null;
+                    }
                 }
 
                 if (followCoroutine == null)
@@ -556,9 +563,8 @@ public class ShipEnemyController : MonoBehaviour
                     if (coruseNum >= patrolCourseList.Count)
                     {
                         goBack = true;
-                        // With a single course point this sets the index to -1, and the next read
-                        // of patrolCourseList throws.
-                        coruseNum = patrolCourseList.Count - 2;
+                        // With a single course point the index stays at 0.
+                        coruseNum = Mathf.Max(patrolCourseList.Count - 2, 0);
                     }
 
                 }
@@ -568,7 +574,7 @@ public class ShipEnemyController : MonoBehaviour
                     if (coruseNum <= -1)
                     {
                         goBack = false;
-                        coruseNum = 1;
+                        coruseNum = Mathf.Min(1, patrolCourseList.Count - 1);
                     }
                 }
 
@@ -591,6 +597,7 @@ public class ShipEnemyController : MonoBehaviour
 				Destroy(item.gameObject);
 		}
         patrolSubShipList.Clear();
+        subShipList.Clear();
         listNum = 0;
 
         SpawnPatrolSubShip(myPatrolStatus);

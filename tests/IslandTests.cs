@@ -398,6 +398,34 @@ public class IslandTests : GameTest
     }
 
     [Fact]
+    public void J16_APatrolThatSpotsTheFleetBeyondCannonRangeLeavesItsCourseToChaseIt()
+    {
+        StartDocked(50);
+        SetSail();
+        var patrol = UnityEngine.Object.FindObjectsOfType<ShipEnemyController>().Single(e => e.subShipList.Count == 3);
+        Place(patrol.transform.position + patrol.transform.right * 40, patrol.transform.eulerAngles.y);
+        Assert.True(RunUntil(() => patrol.targetEnemy != null, 2));
+        Assert.True(RunUntil(() => (patrol.transform.position - Fleet.transform.position).magnitude < 30, 20), "kept to its course");
+    }
+
+    [Fact]
+    public void J16_AfterTheFleetSinksAndRespawnsThePatrolLeadsOnlyItsNewEscorts()
+    {
+        StartDocked(50);
+        SetSail();
+        var patrol = UnityEngine.Object.FindObjectsOfType<ShipEnemyController>().Single(e => e.subShipList.Count == 3);
+        var first = patrol.subShipList.ToList();
+        var flagship = Game.playerShip;
+        for (int i = 0; i < 3 && !flagship.IsDie; i++) flagship.myHealth.Hit(flagship.myHealth.HP);
+        Assert.True(RunUntil(() => Popup(UI_Manager.Instance.ui_mainGame.deadAskPopupObj), 10));
+        Do("tap UI_DeadAskPopup.JustClose");
+        Assert.True(RunUntil(() => Game.IsInIsland, 5));
+        Do("wait 1");
+        Assert.Equal(3, patrol.subShipList.Count);
+        Assert.All(patrol.subShipList, s => Assert.True(s != null && !first.Contains(s)));
+    }
+
+    [Fact]
     public void J16_APatrolWhoseTimeRanOutSailsAgainWhenTheMapIsOpened()
     {
         StartDocked(50);
