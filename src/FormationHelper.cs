@@ -43,9 +43,10 @@ public class FormationHelper : MonoBehaviour
 		}
 
 		float minDist = Mathf.Infinity;
+		FormationPos prevFormation = nearFormation;
 
-		// Only the nearest slot is activated; activated slots are only reset when they exit the
-		// trigger.
+		// Only the nearest slot is activated; the slot that was nearest before is reset when another
+		// takes its place or when it exits the trigger.
 		foreach (var fpos in formationSet)
 		{
 			float dist = (transform.position - fpos.transform.position).sqrMagnitude;
@@ -55,6 +56,8 @@ public class FormationHelper : MonoBehaviour
 				nearFormation = fpos;
 			}
 		}
+		if (prevFormation != null && prevFormation != nearFormation)
+			prevFormation.InActive();
 		nearFormation.Active();
 	}
 

@@ -45,7 +45,7 @@ public class IslandRewardGrid : MonoBehaviour {
 	/// </summary>
 	public void SetRewardData( IslandStatus status, bool isAddRealData = false)
 	{
-		number = 0;
+		number = 2;
 		IslandSheetDataData sd = sheetData.dataArray[ status.islandId ];
 		
         GameObject go = Instantiate(moneySrc, slots[0]);

@@ -51,7 +51,7 @@ public class UI_IslandRewardPopup : MonoBehaviour
 
         closeClick = true;
 
-        if(rewardGrid.number != 0)
+        if(rewardGrid.number > 2)
         {
             UI_Manager.Instance.ui_storeGetRewardBox.Refresh();
         }

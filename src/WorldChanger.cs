@@ -32,10 +32,10 @@ public class WorldChanger : MonoBehaviour
 
     public void Go()
     {
+        int cNum, wNum;
+        if (!int.TryParse(cubeInputField.text, out cNum) || !int.TryParse(worldInputField.text, out wNum))
+            return;
         UI_Manager.Instance.WorldMapSetActive(false);
-
-        int cNum = int.Parse(cubeInputField.text);
-        int wNum = int.Parse(worldInputField.text);
 
         // The selection is saved before the 1.5 second fade, after which MainGame loads.
         PlayerInfo.Instance.myData.selectedCubeNum = cNum;

@@ -211,7 +211,7 @@ public class WorldMaker : MonoBehaviour
         var aValue = a as MapDataPatrolObject;
         var bValue = b as MapDataPatrolObject;
 
-        if (aValue.patrolStatus.patrolKey != "" && bValue.patrolStatus.patrolKey != "")
+        if ((aValue.patrolStatus.patrolKey == "") == (bValue.patrolStatus.patrolKey == ""))
         {
             return 0;
         }
@@ -228,7 +228,7 @@ public class WorldMaker : MonoBehaviour
         var aValue = a as Boss;
         var bValue = b as Boss;
 
-        if (aValue.status.bossKey != "" && bValue.status.bossKey != "")
+        if ((aValue.status.bossKey == "") == (bValue.status.bossKey == ""))
         {
             Debug.Log("0");
             return 0;

@@ -157,6 +157,11 @@ public class WorldManager : MonoBehaviour
         }
         environmentList.Clear();
         EnemyAllDestroy();
+        foreach (var patrol in patrolDic)
+        {
+            Destroy(patrol.Value.gameObject);
+        }
+        patrolDic.Clear();
 
         for (int idx = 0; idx < gridList.Count; idx++)
         {

@@ -169,6 +169,23 @@ public class IslandTests : GameTest
     }
 
     [Fact]
+    public void J13_ARewardAddedToTheCaptureRewardsTakesTheNextFreeSlot()
+    {
+        StartDocked(300);
+        SetSail();
+        var island = IslandOf(1);
+        PlaceOffDock(island, 75);
+        Do("wait 1");
+        foreach (var guard in island.GetComponentsInChildren<ShipBase>()) guard.myHealth.Hit(guard.myHealth.HP);
+        Assert.True(RunUntil(() => Popup(UI_Manager.Instance.ui_mainGame.ui_islandRewardPopup), 10));
+        UI_Manager.Instance.ui_mainGame.ui_islandRewardPopup.RewardGrid.AddItemSlot(EMonenyType.gold, 500);
+        string screen = Do("screen");
+        Assert.Contains("IslandReward/RewardGrid/Slots0/MoneySlot(Clone)/Amount: 12,000", screen);
+        Assert.Contains("IslandReward/RewardGrid/Slots1/MoneySlot(Clone)/Amount: 10", screen);
+        Assert.Contains("IslandReward/RewardGrid/Slots2/MoneySlot(Clone)/Amount: 500", screen);
+    }
+
+    [Fact]
     public void J13_TheIslandStatusShowsOnlyWithin100OfAnUnclearedIslandsDock()
     {
         StartDocked(10);
@@ -395,6 +412,24 @@ public class IslandTests : GameTest
         Boot();   // not back while its time runs
         Do("wait 3");
         Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ShipEnemyController>(), e => e.subShipList.Count == 3);
+    }
+
+    [Fact]
+    public void J16_APatrolOnCoolTimeStaysInItsOwnWorldWhenTheFleetSailsToAnother()
+    {
+        StartDocked(50);
+        CoolTimeManager.AddCooltimeSecondFromNow("Patrol_1_1_0", 125);
+        Boot();
+        Do("wait 3");
+        SetSail();
+        Do("tap GameManager.LoadWorld 2 2");
+        Do("wait 2");
+        Do("tap UI_Manager.WorldMapSetActive true");
+        Assert.DoesNotContain("PatrolCoolTime", Do("screen"));
+        CoolTimeManager.AddCooltimeSecondFromNow("Patrol_1_1_0", -1);
+        Do("wait 0.5");
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ShipEnemyController>(),
+            e => (SceneKit.Get(e, "myPatrolStatus") as PatrolStatus)?.patrolKey == "Patrol_1_1_0");
     }
 
     [Fact]

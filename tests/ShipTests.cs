@@ -407,6 +407,32 @@ public class ShipTests : GameTest
     }
 
     [Fact]
+    public void J30_TheFormationHelperLightsOnlyTheSlotNearestToIt()
+    {
+        StartAtSavedIsland();
+        Do("tap UI_Manager.FormationMode true");
+        Do("wait 1");
+        // The helper's trigger is not in the host's scene: one that reaches several slots at once,
+        // on a layer that meets the slots' layer only.
+        var obj = new GameObject("Helper");
+        obj.layer = 20;
+        for (int layer = 0; layer < 32; layer++) Physics.IgnoreLayerCollision(20, layer, layer != LayerMask.NameToLayer("Formation"));
+        var range = obj.AddComponent<SphereCollider>();
+        range.isTrigger = true;
+        range.radius = 30f;
+        obj.AddComponent<Rigidbody>().isKinematic = true;
+        var helper = obj.AddComponent<FormationHelper>();
+        int[] Lit() => Fleet.formationList.Where(f => ((GameObject)SceneKit.Get(f, "obj")).activeSelf).Select(f => f.index).ToArray();
+        obj.transform.position = Fleet.formationList[0].transform.position;
+        Do("wait 0.1");
+        Assert.Equal(new[] { 0 }, Lit());
+        obj.transform.position = Fleet.formationList[1].transform.position;
+        Do("wait 0.1");
+        Assert.Same(Fleet.formationList[1], helper.nearFormation);
+        Assert.Equal(new[] { 1 }, Lit());
+    }
+
+    [Fact]
     public void J30_EachFormationKeepsItsPointsWithinThirty()
     {
         StartAtSavedIsland();

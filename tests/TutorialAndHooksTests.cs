@@ -102,6 +102,12 @@ public class TutorialAndHooksTests : GameTest
         Do("type WorldChanger.worldInputField 9");
         Do("tap WorldChanger.WorldNumberCheck");
         Assert.Equal("6", ((UnityEngine.UI.InputField)SceneKit.Get(HostApp.Find("WorldChanger"), "worldInputField")).text);
+        // A field that holds no number keeps the world map open and changes nothing.
+        Do("tap UI_Manager.WorldMapSetActive true");
+        Do("type WorldChanger.worldInputField");
+        Assert.Equal("", Do("tap WorldChanger.Go"));
+        Assert.True(UI_Manager.Instance.ui_worldMap.gameObject.activeSelf);
+        Assert.Equal(1, (int)PlayerInfo.Instance.myData.selectedWorldNum);
         Do("type WorldChanger.worldInputField 2");
         Do("tap WorldChanger.Go");
         Do("wait 3");
