@@ -76,6 +76,10 @@ public class UI_ExploreCheckPopupManager : MonoBehaviour
             btn.enabled = true;
         }
 
+        foreach (var inActive in rouletteInactives)
+        {
+            inActive.SetActive(true);
+        }
         
         spinBtnObj.SetActive(true);
         getBtnObj.SetActive(false);

@@ -353,7 +353,7 @@ public class UI_ItemBoxPopup : MonoBehaviour
                     .OnComplete(() => {
                         Destroy(rect.gameObject);
                         targetTrans.DOScale(1.2f, 0.1f).SetUpdate(true).OnComplete(() => {
-                            targetTrans.DOScale(1, 0.1f);
+                            targetTrans.DOScale(1, 0.1f).SetUpdate(true);
                             // Clearing both flags lets the wallet show the new totals when the
                             // first icon lands.
                             PlayerInfo.Instance.waitActionDiamond = false;
@@ -392,7 +392,7 @@ public class UI_ItemBoxPopup : MonoBehaviour
                         // a new one, so the bounces stay in step.
                         crewIconTrans.DOKill();
                         crewIconTrans.DOScale(1.2f, 0.1f).SetUpdate(true).OnComplete(() => {
-                            crewIconTrans.DOScale(1, 0.1f).OnComplete(() => {});
+                            crewIconTrans.DOScale(1, 0.1f).SetUpdate(true).OnComplete(() => {});
                         });
                     });
                 });

@@ -247,9 +247,9 @@ public class UI_ItemRewardBox : MonoBehaviour
 
         if (PlayerInfo.Instance.myData.diamond >= price)
         {
-            // Deleting the key makes the time left zero, so the RefreshStatus below shows the box
-            // as openable.
-            CoolTimeManager.DeleteCoolTime(MyCoolTimeKey);
+            // Ending the timer now makes the time left zero, so the RefreshStatus below shows the box
+            // as openable, and the kept key stops SetData restarting it after a reload.
+            CoolTimeManager.AddCooltimeSecondFromNow(MyCoolTimeKey, 0);
             AudioManager.Instance.PlaySFX("use_diamond");
             PlayerInfo.Instance.AddMoney(EMonenyType.diamond, -price, true, 0, 0.5f);
 

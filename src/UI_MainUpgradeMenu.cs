@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Slide-out lower menu. It docks to the bottom edge in portrait and the right edge in landscape,
-/// and moves its panels by their height when opening.
+/// and opening slides it in by its height in portrait and by its width in landscape.
 /// </summary>
 public class UI_MainUpgradeMenu : MonoBehaviour
 {
@@ -30,6 +30,9 @@ public class UI_MainUpgradeMenu : MonoBehaviour
 
     [SerializeField] private GameObject newObj;
     private bool isOpened = false;
+    // Open slides the menu up by its height in portrait and left by its width in landscape.
+    private Vector2 OpenPosition => OrientationCheck.Instance.IsPortrait
+        ? new Vector2(0, downMenuRectTrans.sizeDelta.y) : new Vector2(-downMenuRectTrans.sizeDelta.x, 0);
 
     /// <summary>
     /// Orientation callbacks are registered once, and the menu panels start hidden to match the
@@ -61,7 +64,7 @@ public class UI_MainUpgradeMenu : MonoBehaviour
         // Re-applying the layout keeps the open or closed state, so rotating the device does not
         // snap the menu shut.
         if (isOpened)
-            downMenuRectTrans.anchoredPosition = new Vector2(0, 1242f);
+            downMenuRectTrans.anchoredPosition = new Vector2(0, 986f);
         else
             downMenuRectTrans.anchoredPosition = new Vector2(0, 0);
 
@@ -134,7 +137,7 @@ public class UI_MainUpgradeMenu : MonoBehaviour
     /// </summary>
     public void JustCloseMove()
     {
-        downMenuRectTrans.DOAnchorPosY(0, 0.3f, false).OnComplete(() =>
+        downMenuRectTrans.DOAnchorPos(Vector2.zero, 0.3f, false).OnComplete(() =>
          {
              SetPanelActive(false);
              if (newObj.activeSelf)
@@ -144,9 +147,9 @@ public class UI_MainUpgradeMenu : MonoBehaviour
 
     public void JustOpenMove()
     {
-        // The open offset is the panel's current height, so it follows whichever size the
-        // orientation set.
-        downMenuRectTrans.DOAnchorPosY(downMenuRectTrans.sizeDelta.y, 0.3f, false);
+        // The open offset is the panel's current height up in portrait and its width left in
+        // landscape, so it follows whichever size the orientation set.
+        downMenuRectTrans.DOAnchorPos(OpenPosition, 0.3f, false);
         if (newObj.activeSelf)
             newObj.SetActive(false);
     }
@@ -167,7 +170,7 @@ public class UI_MainUpgradeMenu : MonoBehaviour
         downMenuRectTrans.DOKill();
         // SetUpdate(true) runs the slide on unscaled time, so it still moves when the time scale
         // is zero.
-        downMenuRectTrans.DOAnchorPosY(downMenuRectTrans.sizeDelta.y, 0.3f, false).SetUpdate(true);
+        downMenuRectTrans.DOAnchorPos(OpenPosition, 0.3f, false).SetUpdate(true);
         openEvnets.Invoke();
         if (newObj.activeSelf)
             newObj.SetActive(false);
@@ -184,7 +187,7 @@ public class UI_MainUpgradeMenu : MonoBehaviour
         openButton.gameObject.SetActive(true);
         downMenuRectTrans.DOKill();
         // Panels are hidden only when the slide finishes, so they stay visible while it moves out.
-        downMenuRectTrans.DOAnchorPosY(0, 0.3f, false).SetUpdate(true).OnComplete(() =>
+        downMenuRectTrans.DOAnchorPos(Vector2.zero, 0.3f, false).SetUpdate(true).OnComplete(() =>
         {
             SetPanelActive(false);
         });

@@ -52,7 +52,7 @@ public class UI_Market : MonoBehaviour
     public void WoodRefresh()
     {
         // The slider picks a share of current fish: 0.25 of 1000 fish trades 250.
-        fishToWoodAmount = (long)(PlayerInfo.Instance.myData.fish * woodSlider.value);
+        fishToWoodAmount = (long)(PlayerInfo.Instance.myData.fish * (double)woodSlider.value);
         woodAmount = fishToWoodAmount;
         wood_FishText.text = Numbering.Convert(fishToWoodAmount);
         wood_WoodText.text = Numbering.Convert(woodAmount);
@@ -100,7 +100,7 @@ public class UI_Market : MonoBehaviour
     {
         // The fish amount is fixed when refreshed; WoodExchange and IronExchange spend this stored
         // amount, not a value read again.
-        fishToIronAmount = (long)(PlayerInfo.Instance.myData.fish * ironSlider.value);
+        fishToIronAmount = (long)(PlayerInfo.Instance.myData.fish * (double)ironSlider.value);
         // Iron costs three fish each, rounded down: 250 fish gives 83 iron.
         ironAmount = fishToIronAmount/3;
         iron_FishText.text = Numbering.Convert(fishToIronAmount);

@@ -41,10 +41,10 @@ public class UI_StagePopup : MonoBehaviour
         // myBestStage below, so the ship starts one slot before it.
         int clearStage = Random.Range(0, selectedStagePanel.shipsPosition.Length);
         selectedStagePanel.ClearStage(clearStage); // 클리어
-        StageSelect(clearStage-1);
         
-        // Written after StageSelect, so that call still checks against the previous myBestStage.
+        // Written before StageSelect, so that call checks against the stage just cleared.
         PlayerInfo.Instance.myData.myBestStage = clearStage;
+        StageSelect(clearStage-1);
     }
     
     public void ButtonInit()

@@ -1055,8 +1055,10 @@ public class UI_Store : MonoBehaviour
             case ESailorAbility.Skill_SubshipSpawnTime:
                 legendGotcha.SetGreen();
                 break;
+            default:
+                legendGotcha.SetPurple();
+                break;
         }
-        legendGotcha.SetPurple();
         
         legendGotcha.SetCardData(inventory);
         MyInventoryDataManager.Instance.AddSailor(type, 1);

@@ -33,16 +33,16 @@ public class UI_StoreGetCard : MonoBehaviour
 
     void OnEnable()
     {
-        // Seeding the previous count before Refresh keeps enabling from animating; only growth
-        // between later Refresh calls counts up.
-        prevHaveCount = PlayerInfo.Instance.myData.storeCardList.Count;
-        Refresh();
-
         if (cardIcon == null)
             cardIcon = GetComponentInChildren<Image>();
 
         if (cardCountText == null)
             cardCountText = GetComponentInChildren<Text>();
+
+        // Seeding the previous count before Refresh keeps enabling from animating; only growth
+        // between later Refresh calls counts up.
+        prevHaveCount = PlayerInfo.Instance.myData.storeCardList.Count;
+        Refresh();
     }
 
     public void Refresh()
@@ -258,6 +258,7 @@ public class UI_StoreGetCard : MonoBehaviour
         // The opened card is always the list head. It is removed and saved only after the reward
         // has been granted.
         PlayerInfo.Instance.myData.storeCardList.RemoveAt(0);
+        prevHaveCount = PlayerInfo.Instance.myData.storeCardList.Count;
         PlayerInfo.Instance.SaveData();
 
         if (PlayerInfo.Instance.myData.storeCardList.Count > 0)

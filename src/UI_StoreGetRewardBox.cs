@@ -140,6 +140,7 @@ public class UI_StoreGetRewardBox : MonoBehaviour
         UI_Manager.Instance.ui_itemBoxPopup.Open(myData.boxType);
 
         PlayerInfo.Instance.myData.storeGetRewardBoxList.RemoveAt(0);
+        prevHaveCount = PlayerInfo.Instance.myData.storeGetRewardBoxList.Count;
         PlayerInfo.Instance.SaveData();
 
         if (PlayerInfo.Instance.myData.storeGetRewardBoxList.Count > 0)

@@ -285,8 +285,8 @@ public class UI_WorldMap : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 
         if (playerRectTransform != null)
         {
-            playerRectTransform.anchoredPosition = pos;
-            playerRectTransform.rotation = Quaternion.Euler(0, 0, rot.eulerAngles.y);
+            playerRectTransform.anchoredPosition = new Vector2(pos.x, pos.z);
+            playerRectTransform.rotation = Quaternion.Euler(0, 0, rot.eulerAngles.y * -1);
         }
     }
 

@@ -186,6 +186,7 @@ public class UI_WorldMapPopup : MonoBehaviour
         // 섬레벨
         int min = EnemySpawnManager.Instance.islandSheet.dataArray[selectedIsland.islandId].Enemylevelmin;
         int max = EnemySpawnManager.Instance.islandSheet.dataArray[selectedIsland.islandId].Enemylevelmax;
+        islandLevelText.text = string.Format("Lv.{0}-{1}", min, max);
 
         // 선택 체크
         if (PlayerInfo.Instance.myData.destinationIslandId == island.status.islandId)

@@ -121,6 +121,12 @@ public class CrewTests : GameTest
         for (int i = 0; i < 30; i++) Do("tap UI_Market.WoodPlus");
         Do("tap UI_Market.WoodExchange");
         Assert.Equal((0L, 0L), ((long)Data.fish, (long)Data.wood));
+
+        // A full slider trades a large catch exactly, never more fish than are held.
+        Data.fish = 100000005;
+        for (int i = 0; i < 30; i++) Do("tap UI_Market.WoodPlus");
+        Do("tap UI_Market.WoodExchange");
+        Assert.Equal((0L, 100000005L), ((long)Data.fish, (long)Data.wood));
     }
 
     // ---- J23 crew upgrade ----

@@ -237,6 +237,8 @@ public class MapAndSettingsTests : GameTest
         Do("tap UI_WorldMapIsland#2.OpenPopup");
         string popup = Do("screen");
         Assert.Contains("WorldMapPopup/IslandName: Coral Bay", popup);
+        var sheet = EnemySpawnManager.Instance.islandSheet.dataArray[2];
+        Assert.Contains($"WorldMapPopup/IslandLevel: Lv.{sheet.Enemylevelmin}-{sheet.Enemylevelmax}", popup);
         Assert.Contains("WorldMapPopup/SetDestination/Label: Set as destination", popup);
         Assert.Contains("WorldMapPopup/TeleportCant/Label: Only cleared islands", popup);
         Do("tap UI_WorldMapPopup.SetDestination");
@@ -348,6 +350,19 @@ public class MapAndSettingsTests : GameTest
     }
 
     [Fact]
+    public void J40_ThePlayerMarkerTakesTheWorldXAndZAndTurnsLikeTheOtherMapObjects()
+    {
+        StartAtSavedIsland();
+        Do("tap UI_Manager.WorldMapSetActive true");
+        var map = Ui<UI_WorldMap>();
+        map.GeneratePlayer(Vector3.zero, null);
+        map.SetPlayerPos(new Vector3(120, 7, -340), Quaternion.Euler(0, 30, 0), 0);
+        var marker = (RectTransform)F(map, "playerRectTransform");
+        Assert.Equal(new Vector2(120, -340), marker.anchoredPosition);
+        Assert.Equal(330f, marker.rotation.eulerAngles.z, 2);
+    }
+
+    [Fact]
     public void J40_APatrolOnCoolTimeShowsItsClockOnTheMapAndRespawnsOnlyWhileTheMapIsOpen()
     {
         StartWith(() => CoolTimeManager.AddCooltimeSecondFromNow("Patrol_1_1_0", 125));
@@ -427,6 +442,27 @@ public class MapAndSettingsTests : GameTest
         Do("open UI_SettingPopup");
         Do("close UI_SettingPopup");
         Assert.Equal(0f, Time.timeScale);
+    }
+
+    [Fact]
+    public void J41_TheDownMenuOpensAndClosesAlongTheEdgeItIsDockedToInEitherOrientation()
+    {
+        StartAtSavedIsland();
+        var rect = (RectTransform)F(Ui<UI_MainUpgradeMenu>(), "downMenuRectTrans");
+        Do("tap UI_Manager.SetPortrait");
+        Do("tap UI_MainUpgradeMenu.Open");
+        Do("wait 0.5");
+        Assert.Equal(new Vector2(0, 986), rect.anchoredPosition);
+        Do("tap UI_Manager.SetLandscape");      // turned while open, then closed
+        Assert.Equal(new Vector2(-1242, 0), rect.anchoredPosition);
+        Do("tap UI_MainUpgradeMenu.Close");
+        Do("wait 0.5");
+        Assert.Equal(Vector2.zero, rect.anchoredPosition);
+        Do("tap UI_MainUpgradeMenu.Open");      // opened in landscape: in from the right
+        Do("wait 0.5");
+        Assert.Equal(new Vector2(-1242, 0), rect.anchoredPosition);
+        Do("tap UI_Manager.SetPortrait");       // turned back while open
+        Assert.Equal(new Vector2(0, 986), rect.anchoredPosition);
     }
 
     [Fact]

@@ -396,6 +396,11 @@ public class StoreTests : GameTest
         Assert.Equal(35, (long)Data.diamond);
         Assert.True(On(Slot(1), "openObj"));
         Assert.Equal(ERewardBox.BRONZE, Slot(1).myData.boxType);
+        Restart();   // the paid box stays ready to open
+        Do("tap UI_ChestPanel.Open");
+        Do("wait 0.1");
+        Assert.True(On(Slot(1), "openObj") && !On(Slot(1), "openNowObj"));
+        Assert.Equal(35, (long)Data.diamond);
     }
 
     [Fact]
@@ -487,6 +492,16 @@ public class StoreTests : GameTest
         Restart();
         Assert.Equal(EGrade.cClass, Data.storeCardList.Single());
         Assert.Equal(1, Copies()[gained.sailor] - (before.TryGetValue(gained.sailor, out var n) ? n : 0));
+
+        // With its icon and count fields left empty, the card finds them under itself when shown.
+        var cards = (UI_StoreGetCard)HostApp.Find("UI_StoreGetCard");
+        SceneKit.Set(cards, "cardIcon", null);
+        SceneKit.Set(cards, "cardCountText", null);
+        cards.gameObject.SetActive(false);
+        Data.storeCardList.Add(EGrade.sClass);
+        cards.gameObject.SetActive(true);
+        Assert.Contains("StoreCards/CardCount: 2", Do("screen"));
+        Assert.NotNull(SceneKit.Get(cards, "cardIcon"));
     }
 
     [Theory]
