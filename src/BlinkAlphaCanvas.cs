@@ -32,6 +32,7 @@ public class BlinkAlphaCanvas : MonoBehaviour
 
     private void OnEnable()
     {
+        StopCoroutine("BlinkCoroutine");
         StartCoroutine("BlinkCoroutine");
     }
 

@@ -270,7 +270,8 @@ public class UI_CrewSlot : MonoBehaviour
             selectList.Select(this);
             return;
         }
-        // Throws on the detail popup's card, whose slotManager is null.
-        this.slotManager.OpenSailorDetailPopup(this);
+        // The detail popup's card has no slotManager, so tapping it does nothing.
+        if (this.slotManager != null)
+            this.slotManager.OpenSailorDetailPopup(this);
     }
 }

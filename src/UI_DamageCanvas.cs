@@ -29,9 +29,8 @@ public class UI_DamageCanvas : MonoBehaviour {
 			// Subscribes only when the UI manager exists. OnDestroy removes the same handler so
 			// the delegate holds no destroyed object.
 			UI_Manager.Instance.ui_mainGame.uiToggleDelegate += SetActive;
+			canvasGroup.gameObject.SetActive(UI_Manager.Instance.ui_mainGame.IsShowGuideUIToggle);
 		}
-		// This reads UI_Manager.Instance without the null check used just above.
-		canvasGroup.gameObject.SetActive(UI_Manager.Instance.ui_mainGame.IsShowGuideUIToggle);
 	}
 
     private void OnDestroy()
@@ -51,6 +50,7 @@ public class UI_DamageCanvas : MonoBehaviour {
 	{
 		if(active)
 		{
+			canvasGroup.gameObject.SetActive(true);
 			canvasGroup.DOKill();
 			canvasGroup.DOFade(1f, 0.6f);
 		}

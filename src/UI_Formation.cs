@@ -403,7 +403,10 @@ public class UI_Formation : MonoBehaviour
         invenOutline.gameObject.SetActive(true);
         invenOutline.SetColor(myColor.GetColor(255,197,0,255));
         invenOutline.SetTarget(trans);
-        playerShipController.formationList[shipData.lineIndex[0]].SetJustSelect(true);
+        if (shipData.lineIndex[0] != -1)
+        {
+            playerShipController.formationList[shipData.lineIndex[0]].SetJustSelect(true);
+        }
     }
 
 
@@ -420,7 +423,10 @@ public class UI_Formation : MonoBehaviour
     {
         invenOutline.gameObject.SetActive(false);
         invenOutline.SetTarget(null);
-        playerShipController.formationList[shipData.lineIndex[0]].SetSelect(false);
+        if (shipData.lineIndex[0] != -1)
+        {
+            playerShipController.formationList[shipData.lineIndex[0]].SetSelect(false);
+        }
     }
 
     /// <summary>

@@ -280,6 +280,9 @@ public class UI_Manager : MonoBehaviour
 
         if(GameManager.Instance != null)
             playerShip = GameManager.Instance.playerShipController;
+        // Without the game's flagship there is no fleet to arrange, so nothing is switched.
+        if(playerShip == null)
+            yield break;
 
         TouchPanelActive(!active);
         ui_formation.gameObject.SetActive(active);

@@ -18,6 +18,8 @@ public class UI_PatrolCombatStatus : MonoBehaviour
     /// </summary>
     public void SetEnemy(Health health)
     {
+        if (selectedEnemy != null)
+            selectedEnemy.RemoveHitAction(HpRefresh);
         selectedEnemy = health;
 
         selectedEnemy.AddHitAction(HpRefresh);

@@ -59,10 +59,11 @@ public class UI_ShipSlot : MonoBehaviour
 
         levelText.text = string.Format("Lv. {0}", shipLevel);
 
-        attackText.text = tempShip.Damage.ToString();
+        // A ship that is not placed in the formation is not spawned, so tempShip is null and its
+        // attack and HP are left unset.
+        if(tempShip != null)
+            attackText.text = tempShip.Damage.ToString();
 
-        // Damage is read from tempShip above before this null check, so a null tempShip fails
-        // there first.
         if(tempShip != null)
             hpText.text = tempShip.myHealth.HP_MAX.ToString();
 

@@ -96,14 +96,15 @@ public class UI_SkillCrewSlot : MonoBehaviour
         myContentText.text = LanguageManager.Instance.translate(selectedData.baseData.contentId);
 
         buffNameValueText.text = LanguageManager.Instance.translate(selectedData.baseData.skillnameId);
-        // Buff and duration rows are hidden for non-damage skills but never re-shown here, so they
-        // stay hidden if this slot later shows a damage skill.
+        // Buff and duration rows are shown for damage skills and hidden for the others.
         switch(selectedData.baseData.abilityType)
         {
             case ESailorAbility.Skill_Meteor :
             case ESailorAbility.Skill_Spark :
             case ESailorAbility.Skill_Windblast :
                 damageText.text = LanguageManager.Instance.translate("key_power");
+                buffNameValueText.transform.parent.gameObject.SetActive(true);
+                durationTimeText.transform.parent.gameObject.SetActive(true);
                 break;
             case ESailorAbility.Skill_AvoidEnvironment :
                 damageText.text = LanguageManager.Instance.translate("key_immune");

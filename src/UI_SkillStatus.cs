@@ -81,9 +81,10 @@ public class UI_SkillStatus : MonoBehaviour
 
     private void AdsSuccess()
     {
-        // The refill sets the count to max without saving it, so a restart reloads the last saved
-        // count.
+        // The refill sets the count to max and saves it, as Used does.
         canUseCount = SKILL_MAX_COUNT;
+        PlayerInfo.Instance.myData.canUseSkillCount = canUseCount;
+        PlayerInfo.Instance.SaveData();
         adsButton.GetComponent<Image>().sprite = fullInactiveSprite;
         adsButton.enabled = false;
         fillImage.fillAmount = 1f;

@@ -275,6 +275,8 @@ public class CombatTests2 : GameTest
         Do("tap UI_SkillStatus.ShowAds");
         Assert.Equal(charges, Shown("Sea/Skills/Value"));
         Assert.Equal(videos, MoPub.RewardedVideosShown);
+        Restart();
+        Assert.Equal(charges, PlayerInfo.Instance.myData.canUseSkillCount + "/5");
     }
 
     // ---- J11 companion birds ----

@@ -204,6 +204,17 @@ public class CrewTests : GameTest
         Assert.False(((GameObject)SceneKit.Get(manager, "statCrewsPanelObj")).activeSelf);
     }
 
+    [Fact]
+    public void J23_ASkillSlotTurnedToADamageSkillShowsItsBuffAndDurationRowsAgain()
+    {
+        StartAtSavedIsland();
+        OpenCrewTab(1);
+        Func<UI_SkillCrewSlot, string, bool> row = (s, text) => ((Text)SceneKit.Get(s, text)).transform.parent.gameObject.activeSelf;
+        var slot = Active<UI_SkillCrewSlot>(s => !row(s, "buffNameValueText"));   // a skill without a buff
+        slot.SetData(Inv.GetMySailorData(ESailor.skill_meteor), UnityEngine.Object.FindObjectOfType<UI_CrewSlotManager>());
+        Assert.True(row(slot, "buffNameValueText") && row(slot, "durationTimeText"));
+    }
+
     // ---- J24 crew sale ----
 
     static UI_InvenCrewSlot CrewCard(ESailor sailor) => Active<UI_InvenCrewSlot>(s => s.myData.sailorType == sailor && s.GetComponentInParent<UI_CrewSellAskPopup>() == null);
@@ -322,6 +333,16 @@ public class CrewTests : GameTest
         Assert.False(ShipCrewCard(ESailor.crew_c_02).isSellListChecked);
         Do("tap UI_ShipInfoPopup.Commit");
         Assert.Equal(new[] { 0, 2, -1 }, Inv.GetMyShipData(shipId).equipSailerId);
+    }
+
+    [Fact]
+    public void J25_AShipNotPlacedInTheFormationStillGetsItsSailorButtonsInTheShipList()
+    {
+        StartWith(() => Inv.AddNewShip(EShipType.Rapid));   // owned, not placed: no live ship
+        OpenCrewTab(0);
+        var slot = Active<UI_ShipSlot>(s => s.myData.shipType == EShipType.Rapid);
+        Assert.True(((GameObject)SceneKit.Get(slot, "sailorTakeBtnObj")).activeSelf);
+        Assert.False(((GameObject)SceneKit.Get(slot, "sailorBtnObj")).activeSelf);
     }
 
     [Fact]

@@ -475,6 +475,19 @@ public class MapAndSettingsTests : GameTest
         Assert.False((bool)F(down, "isOpened"));
     }
 
+    [Fact]
+    public void J41_ADamageNumberHiddenByTheGuideToggleShowsAgainWhenItIsOn()
+    {
+        StartAtSavedIsland();
+        var damage = UnityEngine.Object.Instantiate((GameObject)F(UI_Manager.Instance, "damageNormalSrc"));
+        Do("wait 0.1");
+        Assert.False(damage.activeSelf);   // the guide toggle starts off
+        Do("tap UI_MainGame.ShowUIToggle");
+        Do("wait 1");
+        Assert.True(damage.activeSelf);
+        Assert.Equal(1f, damage.GetComponent<CanvasGroup>().alpha);
+    }
+
     // ---- J42 language ----
     [Fact]
     public void J42_ChoosingKoreanReloadsTheGameInKoreanAndTheChoiceSurvivesARestart()

@@ -454,6 +454,10 @@ public class ShipTests : GameTest
         Do("tap UI_InvenShipSlot.Select");
         Do("tap UI_InvenShipSlot.UnEquip");
         Assert.Empty(Fleet.subShipList);
+        var formation = UI_Manager.Instance.ui_formation;
+        var unplaced = Inventory.myShipDataDic.Values.Single();
+        formation.JustSelect(unplaced, formation.transform);   // an unplaced ship: the outline only
+        formation.UnSelect(unplaced);
         Do("tap UI_Formation.Save");
         Restart();
         var ship = Inventory.myShipDataDic.Values.Single();
@@ -467,6 +471,17 @@ public class ShipTests : GameTest
         Do("tap UI_Formation.Save");
         Restart();
         Assert.Equal(5, Fleet.subShipList.Single().myShip.InvenShipData.lineIndex[0]);
+    }
+
+    [Fact]
+    public void J30_WithoutTheGamesFlagshipFormationModeSwitchesNothing()
+    {
+        HostApp.Boot(DataFolder, Scenes.TutorialSceneName);
+        Do("wait 3");
+        Do("tap UI_Manager.FormationMode true");
+        Do("wait 1");
+        Assert.False(UI_Manager.Instance.ui_formation.gameObject.activeSelf);
+        Assert.Contains("IslandName: Tutorial Island", Do("screen"));
     }
 
     [Fact]
