@@ -142,6 +142,7 @@ public class Gate : MonoBehaviour
                 gateStatus.SetGate(this);
                 while (true)
                 {
+                    player = GameManager.Instance.playerShip;
                     if (player == null)
                     {
                         yield return null;
@@ -321,7 +322,7 @@ public class Gate : MonoBehaviour
 
                     GameObject go = new GameObject();
                     Transform trans = go.transform;
-                    trans.parent = this.transform;
+                    trans.parent = spawnship.transform;
                     trans.position = spawnPos;
                     spawnship.GetComponent<ShipEnemyController>().SetGoBackPlace(spawnPos);
                     // The next position is drawn after this ship is placed, so the draw for the

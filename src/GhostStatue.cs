@@ -57,6 +57,7 @@ public class GhostStatue : MonoBehaviour
         if (GameManager.Instance.IsInIsland)
         {
             Destroy(gameObject);
+            return;
         }
 
         float range = 10f;

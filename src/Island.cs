@@ -182,7 +182,7 @@ public class Island : MonoBehaviour
 
                     GameObject go = new GameObject();
                     Transform trans = go.transform;
-                    trans.parent = this.transform;
+                    trans.parent = spawnship.transform;
                     trans.position = spawnPos;
                     spawnship.GetComponent<ShipEnemyController>().SetGoBackPlace(spawnPos);
                     spawnPos = (myDock.transform.position) + (myDock.transform.forward * -55) + new Vector3(Random.Range(-SPAWN_RADIUS, SPAWN_RADIUS), 0, Random.Range(-SPAWN_RADIUS, SPAWN_RADIUS));

@@ -291,6 +291,7 @@ public class MyInventoryDataManager : MonoBehaviour
                 }
             }
             SaveData();
+            AbilityRefresh();
 
         }
         else
@@ -374,6 +375,7 @@ public class MyInventoryDataManager : MonoBehaviour
                 }
             }
             SaveData();
+            AbilityRefresh();
 
         }
         else

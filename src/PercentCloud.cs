@@ -24,8 +24,10 @@ public class PercentCloud : MonoBehaviour
     IEnumerator Send(string url)
     {
         WWW www;
-        // formData is the method switch: null sends a GET, set sends a POST. It and the callback
-        // are shared by every request.
+        // formData is the method switch: null sends a GET, set sends a POST. This request keeps
+        // its own form and callback, so a later request cannot swap them before the answer comes.
+        WWWForm form = formData;
+        JsonGetSuccess callBack = getDataSuccess;
         if (formData == null)
         {
             www = new WWW(url);
@@ -50,15 +52,15 @@ public class PercentCloud : MonoBehaviour
         {
             Boomlagoon.JSON.JSONObject json = Boomlagoon.JSON.JSONObject.Parse(www.text);
 
-            if (json.GetNumber("result_code") == 2000)
+            if (json != null && json.GetNumber("result_code") == 2000)
             {
-                if (formData == null)
+                if (form == null)
                     Debug.Log("GET Success :D");
                 else
                     Debug.Log("POST Success :D");
 
-                if (getDataSuccess != null)
-                    getDataSuccess(json["result"].Obj["data"].Obj);
+                if (callBack != null)
+                    callBack(json["result"].Obj["data"].Obj);
             }
             else
             {

@@ -266,6 +266,7 @@ public class RewardBox : MonoBehaviour
             {
                 // The flight target is the player's ship from the game manager, not the collider
                 // that touched the box.
+                collider.enabled = false;
                 StartCoroutine(GoMoveTarget(GameManager.Instance.playerShipController.transform));
                 repeatCheckCoroutine = null;
                 break;

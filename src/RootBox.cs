@@ -137,8 +137,7 @@ public class RootBox : MonoBehaviour
         ShipController shipController = other.GetComponentInParent<ShipController>();
         if (shipController != null)
         {
-            if (IsInvoking("SelfDestroy"))
-                CancelInvoke("SelfDestroy");
+            StopCoroutine("SelfDestroy");
 
             collider.enabled = false;
 

@@ -133,9 +133,6 @@ public abstract class Skill : MonoBehaviour
             actionDelegate();
         }
 
-        // This 15 replaces whatever coolTime the subclass set inside actionDelegate just above, so
-        // the stored end time is always durationTime + 15 seconds from now.
-        coolTime = 15;
         // The saved end time covers duration plus cooldown; Check and SkillDuring later split it
         // by comparing the time left against coolTime.
         CoolTimeManager.AddCooltimeSecondFromNow(myCoolTimeKey, (int)(coolTime + durationTime));

@@ -51,8 +51,7 @@ public class SkillSpark : Skill
     private void ActiveSkill()
     {
         durationTime = 20;
-        // Fallback values for when no skill_spark sailors are set up; Active then overwrites
-        // coolTime with 15.
+        // Fallback values for when no skill_spark sailors are set up.
         coolTime = 5;
 
         var player = GameManager.Instance.playerShip;

@@ -112,7 +112,8 @@ public class WeatherManager : MonoBehaviour
         audioSource.clip = raindropClip;
         audioSource.volume = 0;
         // Volume starts at 0 and fades to 0.3 over 0.8 seconds, so the rain comes in without a
-        // jump.
+        // jump; a fade-out still pending from RainOver is killed so it cannot stop this loop.
+        audioSource.DOKill();
         audioSource.DOFade(0.3f, 0.8f);
         audioSource.loop = true;
         audioSource.Play();

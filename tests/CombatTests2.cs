@@ -169,8 +169,8 @@ public class CombatTests2 : GameTest
         Assert.True(Player.Damage > attack, "the buff does not raise the shots");
         Assert.True(UnityEngine.Object.FindObjectsOfType<Meteor>().Length >= 30);
         Assert.False(button.enabled);
-        // Level 1: 20 s of buff, then the fixed 15 s cool time the code stores after it.
-        Assert.InRange(CoolTimeManager.GetLeftCoolTime("SkillMeteor").TotalSeconds, 34, 35);
+        // Level 1: 20 s of buff, then its own 300 s cool time.
+        Assert.InRange(CoolTimeManager.GetLeftCoolTime("SkillMeteor").TotalSeconds, 319, 320);
         Assert.Equal("0:19", Shown("Meteor/Skill duration/Time"));
 
         Do("wait 21");
@@ -230,6 +230,9 @@ public class CombatTests2 : GameTest
         Assert.NotNull(Player.GetComponentInChildren<Windblast>());
         Assert.Equal("0:14", Shown("Spark/Skill duration/Time"));
         Assert.Equal("0:29", Shown("Windblast/Skill duration/Time"));
+        // Level 1 cool times after the buffs: spark 120 s, windblast 120 s.
+        Assert.InRange(CoolTimeManager.GetLeftCoolTime("SkillSpark").TotalSeconds, 134, 135);
+        Assert.InRange(CoolTimeManager.GetLeftCoolTime("SkillWindblast").TotalSeconds, 149, 150);
 
         Do("wait 16");
         Assert.Equal(acceleration, Player.acceleration, 3);

@@ -65,6 +65,23 @@ public class WorldTests : GameTest
     }
 
     [Fact]
+    public void J17_TheGatePanelHidesWhenTheFlagshipSunkBesideTheGateRespawnsAtPort()
+    {
+        StartAtSea(d => { d.isWatchedTutorial = true; d.mainShipLevel = 150; });
+        Do("drag TouchPanel 1 -0.16");
+        Assert.True(EngineLoop.RunUntil(() => Do("screen").Contains("World 2 Gate"), 120));
+        Do("drag TouchPanel 0 0");
+        var ship = Game.playerShip;
+        for (int i = 0; i < 3 && !ship.IsDie; i++) ship.myHealth.Hit(ship.myHealth.HP);
+        Assert.True(EngineLoop.RunUntil(() => ship == null, 10));
+        Do("tap UI_DeadAskPopup.JustClose");
+        Assert.True(EngineLoop.RunUntil(() => Game.IsInIsland, 5));
+        Do("tap UI_MainGame.OutIsLand");
+        Do("wait 8");
+        Assert.DoesNotContain("World 2 Gate", Do("screen"));   // far from the gate, back at Port Haven
+    }
+
+    [Fact]
     public void J17_EveryPassageOfTheSixWorldsLeadsBackFromTheOppositeSide()
     {
         Boot();
@@ -399,5 +416,17 @@ public class WorldTests : GameTest
         Boot();
         Assert.InRange(PlayerInfo.Instance.myData.tornadoEventTotalTime, 0f, 2f);
         Assert.InRange(PlayerInfo.Instance.myData.ghostEventTotalTime, 0f, 2f);
+    }
+
+    [Fact]
+    public void J20_AGhostStatueThatStartsWhileDockedGoesWithoutRaisingGhostShips()
+    {
+        // No shipped map puts a statue beside a dock, so the scene's own statue prefab is placed there.
+        StartAtSavedIsland();
+        Assert.True(Game.IsInIsland);
+        UnityEngine.Object.Instantiate(Field<GameObject>(EnemySpawnManager.Instance, "ghostHandSrc"), new Vector3(0, 0, 30), Quaternion.identity);
+        Do("wait 1");
+        Assert.Null(UnityEngine.Object.FindObjectOfType<GhostStatue>());
+        Assert.Equal(0, UnityEngine.Object.FindObjectsOfType<ShipBase>().Count(s => s.baseData != null && s.baseData.id == EShipType.Ghost));
     }
 }
