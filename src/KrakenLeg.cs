@@ -78,7 +78,7 @@ public class KrakenLeg : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs for the life of the leg. The timer only advances while the player is within 45 units,
+    /// Runs until the leg dies. The timer only advances while the player is within 45 units,
     /// so a far ship pauses the cooldown instead of resetting it.
     /// </summary>
     IEnumerator LookAtPlayer()
@@ -200,7 +200,9 @@ public class KrakenLeg : MonoBehaviour
 
         IsDie = true;
 
-        // Stops a sink tween that may already be running so it can't fight the death sink.
+        // Stops the aiming, a pending sink and a sink tween that may already be running so they
+        // can't fight the death sink.
+        StopAllCoroutines();
         modelTrans.DOKill();
 
         anim.SetTrigger("Die");

@@ -10,6 +10,7 @@ public class KrakenNormalParticleMove : MonoBehaviour
     /// </summary>
     public void SeaWaveParticleOn()
     {
+        CancelInvoke("SelfInactive");
         particle.gameObject.SetActive(true);
         particle.Play();
     }

@@ -245,11 +245,11 @@ public class Shark : Boss
     /// </summary>
     private void GoBack()
     {
-        StopCoroutine(ChangeForcePower());
-        StopCoroutine(Roam());
+        StopCoroutine("ChangeForcePower");
+        StopCoroutine("Roam");
         roamPosList.Clear();
         roamPosList.Add(status.position);
-        StartCoroutine(Roam());
+        StartCoroutine("Roam");
         if(modelTrans.localPosition.y < -6f)
         {
             modelTrans.DOKill();
@@ -263,8 +263,8 @@ public class Shark : Boss
     void RoamStart()
     {
         MakeRoamList();
-        StartCoroutine(ChangeForcePower());
-        StartCoroutine(Roam());
+        StartCoroutine("ChangeForcePower");
+        StartCoroutine("Roam");
     }
 
     void MakeRoamList()
@@ -337,7 +337,7 @@ public class Shark : Boss
             }
             else
             {
-                StopCoroutine(ChangeForcePower());
+                StopCoroutine("ChangeForcePower");
                 anim.SetLayerWeight(1, 0f);
                 targetAngle = -999f;
                 DashStart();
@@ -445,10 +445,11 @@ public class Shark : Boss
             yield return new WaitForSeconds(0.6f);
 
             // After each dash the shark moves 25 units to one side, then closes in to within 60 of
-            // the player.
+            // the player, if there still is one.
             Vector3 right = UnityEngine.Random.value <= 0.5f ? transform.right : -transform.right;
             Vector3 movePos = transform.position + (right * 25f);
 
+            if(GameManager.Instance.playerShip != null)
             {
                 Vector3 toRandPos = GameManager.Instance.playerShip.transform.position - movePos;
                 toRandPos.y = 0f;
@@ -545,8 +546,8 @@ public class Shark : Boss
             toPosition.y = 0.05f;
             GameObject useObj = null;
             AudioManager.Instance.PlaySFX("shark_jump");
-            ObjectPoolManager.TryGetNextObject("WaterSplash03", toPosition, Quaternion.Euler(-90f, 0f, 0f), out useObj);
-            useObj.transform.localScale = Vector3.one * 12;
+            if(ObjectPoolManager.TryGetNextObject("WaterSplash03", toPosition, Quaternion.Euler(-90f, 0f, 0f), out useObj))
+                useObj.transform.localScale = Vector3.one * 12;
         }
 
         yield return new WaitForSeconds(.5f);
@@ -567,8 +568,8 @@ public class Shark : Boss
                 Vector3 toPosition = transform.position;
                 toPosition.y = 0.05f;
                 GameObject useObj = null;
-                ObjectPoolManager.TryGetNextObject("WaterSplash03", toPosition, Quaternion.Euler(-90f, 0f, 0f), out useObj);
-                useObj.transform.localScale = Vector3.one * 12;
+                if(ObjectPoolManager.TryGetNextObject("WaterSplash03", toPosition, Quaternion.Euler(-90f, 0f, 0f), out useObj))
+                    useObj.transform.localScale = Vector3.one * 12;
 
                 AudioManager.Instance.PlaySFX("boss_water_splash");
             }

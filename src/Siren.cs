@@ -185,7 +185,7 @@ public class Siren : Boss
 
     private void ThrowHarp()
     {
-        // All three melee attacks share harpHit, so the damage is set before each trigger.
+        // Both harp attacks share harpHit, so the damage is set before each trigger.
         harpHit.damage = harpThrowDamage;
         anim.SetTrigger("Attack");
         anim.SetInteger("AttackType", 1);
@@ -200,7 +200,7 @@ public class Siren : Boss
     
     private void Emp()
     {
-        harpHit.damage = shockDamage;
+        sirenEmp.damage = shockDamage;
         anim.SetTrigger("Attack");
         anim.SetInteger("AttackType", 3);
     }

@@ -25,9 +25,9 @@ public class TreeEventerListener : MonoBehaviour
 	    vec.y = 0.1f;
 
 	    GameObject obj = null;
-	    ObjectPoolManager.TryGetNextObject("WaterSplash03", vec, Quaternion.Euler(-90, 0, 0), out obj);
-	    // Uses obj without checking the TryGet result.
-	    obj.transform.localScale = Vector3.one * 5.0f;
+	    // Scaled only when the pool hands out a splash.
+	    if (ObjectPoolManager.TryGetNextObject("WaterSplash03", vec, Quaternion.Euler(-90, 0, 0), out obj))
+		    obj.transform.localScale = Vector3.one * 5.0f;
     }
 
     public void CircleOff()
@@ -48,8 +48,8 @@ public class TreeEventerListener : MonoBehaviour
 	    vec.y = 0.1f;
 
 	    GameObject obj = null;
-	    ObjectPoolManager.TryGetNextObject("WaterSplash03", vec, Quaternion.Euler(-90, 0, 0), out obj);
-	    obj.transform.localScale = Vector3.one * 5.0f;
+	    if (ObjectPoolManager.TryGetNextObject("WaterSplash03", vec, Quaternion.Euler(-90, 0, 0), out obj))
+		    obj.transform.localScale = Vector3.one * 5.0f;
     }
 
     public void QuadOff()

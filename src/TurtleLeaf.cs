@@ -17,7 +17,7 @@ public class TurtleLeaf : MonoBehaviour
         anim = GetComponent<Animator>();
         particleObj = transform.Find("WaterSplash03").gameObject;
         collider = transform.Find("WaterSplash03").gameObject.GetComponent<Collider>();
-        warningObj = transform.Find("warning").gameObject;
+        warningObj = transform.Find("warning")?.gameObject;
 
         particleObj.SetActive(false);
 

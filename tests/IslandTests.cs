@@ -318,17 +318,19 @@ public class IslandTests : GameTest
         var map = UI_Manager.Instance.ui_worldMap.gameObject;
         Assert.Single(Named(map.transform), n => n == "BossPosition(Clone)");
 
-        bool patternRan = false, hurt = false;
+        bool patternRan = false, hurt = false, deadLegAttacked = false;
         int crates = 0;   // the most seen at once: a crate the fleet picks up goes
         Action step = () =>
         {
             patternRan |= UnityEngine.Object.FindObjectOfType(spawnedByAPattern) != null;
             hurt |= boss && health.HP < full;
+            deadLegAttacked |= UnityEngine.Object.FindObjectsOfType<KrakenLeg>().Any(l => l.IsDie && l.transform.Find("AttackRange").gameObject.activeSelf);
             crates = Math.Max(crates, UnityEngine.Object.FindObjectsOfType<RootBox>().Length);
         };
         FightAlongside(boss, 200, step);
         Assert.False(boss);
         Assert.True(patternRan && hurt);
+        Assert.False(deadLegAttacked);   // a tentacle dying with its boss shows no new attack marker
         Assert.False(Game.IsBossFighting);
         for (int i = 0; i < 2; i++) { Do("wait 0.5"); step(); }
         Assert.Equal(10, crates);   // one reward
@@ -359,6 +361,46 @@ public class IslandTests : GameTest
         Assert.Equal(health.HP_MAX, health.HP);
         Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<KrakenLeg>().Count(l => l.GetComponentInChildren<Krakennon>() != null));
         Assert.False(PlayerInfo.Instance.GetIsClearBoss("Boss_1_1_0"));
+    }
+
+    /// <summary>A boss no map places yet, spawned off the fleet's bow as WorldManager spawns one.</summary>
+    static T SpawnBoss<T>(EBoss type, int level, float ahead) where T : Boss
+    {
+        Vector3 pos = Fleet.transform.position + Fleet.transform.forward * ahead;
+        pos.y = 0;
+        var boss = UnityEngine.Object.Instantiate(BossDataManager.Instance.GetBossData(type).bossSrc, pos, Quaternion.identity).GetComponent<T>();
+        boss.status = new BossStatus { bossType = type, bossLevel = level, position = pos };
+        return boss;
+    }
+
+    [Fact]
+    public void J15_TheSirensShockwaveDealsItsShockDamage()
+    {
+        StartDocked(150);
+        SetSail();
+        var siren = SpawnBoss<Siren>(EBoss.Siren, 30, 45);
+        var hull = GameManager.Instance.playerShip.myHealth;
+        Assert.True(RunUntil(() => siren.sirenEmp.gameObject.activeSelf, 5));
+        int before = hull.HP;
+        Assert.True(RunUntil(() => !siren.sirenEmp.gameObject.activeSelf, 5));
+        // Nothing else reaches the fleet 45 out while the wave spreads; the shock is a twentieth of the level's health.
+        Assert.Equal(ShipDataManager.Instance.mainShipData.dataArray[29].Health / 20, before - hull.HP);
+    }
+
+    [Fact]
+    public void J15_ATurtleLeafWithoutAWarningStartsHiddenAndStillStrikes()
+    {
+        StartDocked(150);
+        var holder = new GameObject("Holder");
+        holder.SetActive(false);
+        var leaf = UnityEngine.Object.Instantiate(BossDataManager.Instance.GetBossData(EBoss.Turtle).bossSrc.transform.Find("TurtleLeaf0").gameObject, holder.transform);
+        UnityEngine.Object.DestroyImmediate(leaf.transform.Find("warning").gameObject);
+        holder.SetActive(true);
+        var splash = leaf.transform.Find("WaterSplash03").gameObject;
+        Assert.False(splash.activeSelf);
+        leaf.GetComponent<TurtleLeaf>().Attack();
+        Assert.True(RunUntil(() => splash.activeSelf, 2));
+        Assert.True(RunUntil(() => !splash.activeSelf, 2));
     }
 
     // ---------- J16 patrols ----------
