@@ -169,7 +169,7 @@ public static partial class Scenes
 
     /// <summary>
     /// Which layers meet (Unity's collision matrix): shots and target finders of one side meet only
-    /// the other side's ships (SucideBomb assumes any collider it meets is a ship's child); the
+    /// the other side's ships (SucideBomb assumes any collider it meets belongs to a ship); the
     /// repair finder, on the other side's shot layer, so sees its own side. The Eagle's range
     /// meets crates only.
     /// </summary>

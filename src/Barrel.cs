@@ -207,10 +207,11 @@ public class Barrel : Projectile
 
         //물쪽으로 떨어짐.
         GameObject particle = null;
-        // The pool call's result is not checked; if it fails, particle stays null and the next
-        // line throws.
-        ObjectPoolManager.TryGetNextObject("WaterSplash03", transform.position, Quaternion.Euler(-90, 0, 0), out particle);
-        particle.transform.localScale = Vector3.one * 1.5f;
+        // With no free splash the barrel lands without one.
+        if (ObjectPoolManager.TryGetNextObject("WaterSplash03", transform.position, Quaternion.Euler(-90, 0, 0), out particle))
+        {
+            particle.transform.localScale = Vector3.one * 1.5f;
+        }
 
         // The model is hidden but the object stays alive for two seconds so the splash and gas can
         // play out.

@@ -101,6 +101,8 @@ public class CarrierController : MonoBehaviour
 
                 while(true)
                 {
+                    // The turn aims at the next waypoint; the last one has none, so it aims at itself.
+                    dir = transform.position - destinationList[Mathf.Min(nowGoalCount + 1, destinationList.Count - 1)];
                     dir.y = 0;
                     dir.Normalize();
 

@@ -100,6 +100,8 @@ public class Catapult : WeaponBase
     }
     IEnumerator ThrowBarrel()
     {
+        // If the target is gone by the release, the barrel goes where the target was at Fire.
+        Vector3 targetPos = targetEnemy.transform.position;
         yield return new WaitUntil(() => leverTrans.localRotation.eulerAngles.x > 75);
         if (barrel)
         {
@@ -108,7 +110,7 @@ public class Catapult : WeaponBase
         }
         if (barrel)
         {
-            barrel.Fire(leverBowlTrans.position, targetEnemy.transform.position);
+            barrel.Fire(leverBowlTrans.position, targetEnemy ? targetEnemy.transform.position : targetPos);
         }
     }
 

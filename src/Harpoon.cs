@@ -18,6 +18,8 @@ public class Harpoon : WeaponBase
     float delay = 4f;
     bool isConnecting = false;
     float delayTotalTime = 0f;
+    // The ship on the line; targetEnemy may move on to a nearer ship while it is held.
+    Health hookedEnemy;
     
     protected override void Awake()
     {
@@ -58,9 +60,9 @@ public class Harpoon : WeaponBase
     /// Runs before the ship is destroyed so a hooked enemy is not left stuck in the holding state.
     /// </summary>
     void DieAction() {
-        if (targetEnemy != null && targetEnemy.myShip != null)
+        if (hookedEnemy != null && hookedEnemy.myShip != null)
         {
-            targetEnemy.myShip.SetHolding(false);
+            hookedEnemy.myShip.SetHolding(false);
         }
         
 
@@ -78,6 +80,7 @@ public class Harpoon : WeaponBase
     public override void Fire()
     {
         isConnecting = true;
+        hookedEnemy = targetEnemy;
         if (targetEnemy.myShip != null) {
             targetEnemy.myShip.SetHolding(true);
         }
@@ -92,7 +95,7 @@ public class Harpoon : WeaponBase
     }
 
     /// <summary>
-    /// Waits for the target to die, vanish or time out, then starts the reel-back in every case.
+    /// Waits for the hooked ship to die, vanish or time out, then starts the reel-back in every case.
     /// </summary>
     IEnumerator WaitTargetDie() {
 
@@ -103,21 +106,21 @@ public class Harpoon : WeaponBase
         {
             totalTime += Time.deltaTime;
 
-            if(targetEnemy == null) {
+            if(hookedEnemy == null) {
                 break;
             }
-            else if(targetEnemy.myShip != null && targetEnemy.myShip.IsDie) {
+            else if(hookedEnemy.myShip != null && hookedEnemy.myShip.IsDie) {
                 break;
             }
             else if (totalTime >= 8f) {
 
-                if (targetEnemy == null)
+                if (hookedEnemy == null)
                 {
                     break;
                 }
-                else if (targetEnemy.myShip != null)
+                else if (hookedEnemy.myShip != null)
                 {
-                    targetEnemy.myShip.SetHolding(false);
+                    hookedEnemy.myShip.SetHolding(false);
                     break;
                 }
 
@@ -140,9 +143,8 @@ public class Harpoon : WeaponBase
         float totalTime = 0;
         float speed = 40;
         Vector3 startPos = harpoonTrans.position;
-        // Uses the world-space distance of lineStartPos from the origin, not from the harpoon;
-        // e.g. a start point 20 units from the origin gives 20 / 40 = 0.5 seconds.
-        float duration  = lineStartPos.position.magnitude / speed;
+        // The harpoon's distance back to lineStartPos at speed 40; e.g. 20 units take 0.5 seconds.
+        float duration  = (lineStartPos.position - startPos).magnitude / speed;
 
         while (true) {
 

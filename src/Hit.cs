@@ -61,7 +61,12 @@ public class Hit : MonoBehaviour
 
     void OnDisable()
     {
-        // Clearing here lets a pooled hit box damage the same ships again after it is reused.
+        // Clearing here, and opening again the trigger that isOnlyOnceAttack shut, lets a pooled
+        // hit box damage the same ships again after it is reused.
         this.healthOverlapCheck.Clear();
+        if (isOnlyOnceAttack)
+        {
+            collider.enabled = true;
+        }
     }
 }

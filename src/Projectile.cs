@@ -141,10 +141,11 @@ public class Projectile : MonoBehaviour
                 Vector3 particlePos = transform.position;
                 particlePos.y = 0.1f;
                 GameObject particle = null;
-                ObjectPoolManager.TryGetNextObject(name, particlePos, Quaternion.Euler(-90, 0, 0), out particle);
-                // The pool result is not checked; if no splash is available, particle is null here
-                // and this line throws.
-                particle.transform.localScale = Vector3.one * 1.5f;
+                // With no free splash the projectile falls in without one.
+                if (ObjectPoolManager.TryGetNextObject(name, particlePos, Quaternion.Euler(-90, 0, 0), out particle))
+                {
+                    particle.transform.localScale = Vector3.one * 1.5f;
+                }
 
                 break;
             }

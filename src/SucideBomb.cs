@@ -40,8 +40,8 @@ public class SucideBomb : WeaponBase
             return;
         }
 
-        // Assumes the collider has a parent; a root collider would throw here.
-        Debug.Log(other.gameObject.transform.parent.gameObject.name);
+        // Names the collider's root object, which exists even for a collider with no parent.
+        Debug.Log(other.gameObject.transform.root.gameObject.name);
         var health = other.gameObject.GetComponent<ShipBase>();
 
         if(health == null) {

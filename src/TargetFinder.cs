@@ -10,6 +10,10 @@ public class TargetFinder : MonoBehaviour
 {
     HashSet<Health> shipSet = new HashSet<Health>();
     /// <summary>
+    /// How many of each ship's colliders are inside, so one leaving keeps a ship still partly in.
+    /// </summary>
+    Dictionary<Health, int> colliderCountDic = new Dictionary<Health, int>();
+    /// <summary>
     /// Returns a copy, so callers can iterate while the set changes.
     /// </summary>
     public List<Health> HealthList { get { return shipSet.ToList(); } }
@@ -51,7 +55,9 @@ public class TargetFinder : MonoBehaviour
             if(!shipSet.Contains(health))
             {
                 shipSet.Add(health);
+                colliderCountDic[health] = 0;
             }
+            colliderCountDic[health]++;
         }
         else
         {
@@ -62,7 +68,7 @@ public class TargetFinder : MonoBehaviour
     {
         Health health = col.GetComponentInParent<Health>();
 
-        if (health != null && shipSet.Contains(health))
+        if (health != null && shipSet.Contains(health) && --colliderCountDic[health] <= 0)
         {
             shipSet.Remove(health);
         }
@@ -88,6 +94,7 @@ public class TargetFinder : MonoBehaviour
             if(checkSet[i] == null && shipSet.Contains(checkSet[i]))
             {
                 shipSet.Remove(checkSet[i]);
+                colliderCountDic.Remove(checkSet[i]);
             }
         }
     }

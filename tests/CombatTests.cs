@@ -198,6 +198,104 @@ public class CombatTests : GameTest
         Assert.True(parked.Take(13).All(p => p != null));
     }
 
+    [Fact]
+    public void J6_WithoutSplashPoolsShotsThatMissStillGoAndBarrelsLeaveTheirGas()
+    {
+        StartVoyage();
+        SetSail();
+        var pools = ObjectPoolManager.Instance.objectPoolTable;
+        pools.Remove("WaterSplash02");
+        pools.Remove("WaterSplash03");   // no splash to be had
+        var gasShip = Waves.Spawn(EShipType.Gas, 10);
+        gasShip.transform.position = Flagship.transform.position + Flagship.transform.right * 30;
+        Assert.True(EngineLoop.RunUntil(() => All<BarrelGas>().Length > 0, 30), "no gas");
+        var shots = pools["Projectile"].ObjectList;
+        Assert.True(EngineLoop.RunUntil(() => shots.Any(s => s.activeSelf && s.GetComponent<Collider>().enabled), 10));
+        gasShip.transform.position += Flagship.transform.right * 100;   // out of the shot's way and out of range
+        Do("wait 6");
+        Assert.All(shots, shot => Assert.False(shot.activeSelf));
+    }
+
+    [Fact]
+    public void J6_AShipStaysATargetWhileAnyOfItsCollidersIsInRange()
+    {
+        StartVoyage();
+        SetSail();
+        var enemy = Waves.Spawn(EShipType.Normal, 10);
+        var bow = new GameObject("Bow").AddComponent<SphereCollider>();   // a second hull collider 20 ahead
+        bow.transform.SetParent(enemy.transform, false);
+        bow.transform.localPosition = new Vector3(0, 0, 20);
+        bow.gameObject.layer = enemy.gameObject.layer;
+        Vector3 away = Flagship.transform.right;
+        enemy.transform.rotation = Quaternion.LookRotation(away);
+        enemy.transform.position = Flagship.transform.position + away * 15;
+        Do("wait 0.1");
+        var targets = Flagship.targetFinder.HealthHashSet;
+        Assert.Contains(enemy.myHealth, targets);
+        enemy.transform.position = Flagship.transform.position + away * 40;   // the bow leaves the 45 range, the hull stays
+        Do("wait 0.1");
+        Assert.Contains(enemy.myHealth, targets);
+        enemy.transform.position = Flagship.transform.position + away * 60;
+        Do("wait 0.1");
+        Assert.DoesNotContain(enemy.myHealth, targets);
+    }
+
+    [Fact]
+    public void J6_ABombShipBlowsUpOnAHullColliderOnTheShipsOwnRoot()
+    {
+        StartVoyage();
+        SetSail();
+        var body = Flagship.transform.Find("Body").GetComponent<CapsuleCollider>();
+        body.enabled = false;
+        Flagship.gameObject.AddComponent<SphereCollider>().radius = body.radius;   // the hull collider on the ship itself
+        int hp = Flagship.myHealth.HP;
+        var bomb = Waves.Spawn(EShipType.SuicideBomb, 10);
+        bomb.transform.position = Flagship.transform.position + Flagship.transform.forward * 5;
+        Do("wait 1");
+        Assert.True(bomb == null, "did not blow up");
+        Assert.True(Flagship.myHealth.HP < hp);
+    }
+
+    [Fact]
+    public void J6_AHarpoonFarFromTheWorldsCentreReelsBackAtItsOwnSpeed()
+    {
+        StartVoyage();
+        SetSail();
+        Flagship.transform.position += new Vector3(0, 0, -300);
+        var (ship, harpoon) = HarpoonAhead();
+        Func<bool> hooked = () => (bool)SceneKit.Get(harpoon, "isConnecting");
+        Assert.True(EngineLoop.RunUntil(hooked, 10), "never fired");
+        // 8 s on the line, then back over some 20 units at 40 a second.
+        Assert.True(EngineLoop.RunUntil(() => !hooked(), 9), "still reeling");
+        Assert.NotNull(ship);
+    }
+
+    /// <summary>An enemy harpoon ship 20 ahead of the flagship, facing it.</summary>
+    static (ShipBase, Harpoon) HarpoonAhead()
+    {
+        var ship = Waves.Spawn(EShipType.Harpoon, 10);
+        ship.transform.position = Flagship.transform.position + Flagship.transform.forward * 20;
+        ship.transform.rotation = Quaternion.LookRotation(-Flagship.transform.forward);
+        return (ship, ship.GetComponentInChildren<Harpoon>());
+    }
+
+    [Fact]
+    public void J6_TheHookedFlagshipIsLetGoWhenTheHarpoonShipTurnsToANearerShipAndSinks()
+    {
+        StartVoyage();
+        SetSail();
+        var (ship, harpoon) = HarpoonAhead();
+        Assert.True(EngineLoop.RunUntil(() => (bool)SceneKit.Get(harpoon, "isConnecting"), 10), "never fired");
+        Assert.Same(Flagship.myHealth, harpoon.Target);
+        var escort = Game.playerShipController.subShipList.Single();
+        escort.transform.position = ship.transform.position + ship.transform.forward * 10;   // sails in between
+        Assert.True(EngineLoop.RunUntil(() => ship == null, 5), "not sunk");
+        Vector3 held = Flagship.transform.position;
+        Do("drag TouchPad 1 0");
+        Do("wait 3");
+        Assert.True((Flagship.transform.position - held).magnitude > 3, "still held");
+    }
+
     /// <summary>Steers with the pad toward a point, re-aimed every 0.2 s as a thumb follows it, until done.</summary>
     bool SailTo(Func<Vector3> target, Func<bool> done, float seconds)
     {

@@ -361,6 +361,25 @@ public class IslandTests : GameTest
         Assert.False(PlayerInfo.Instance.GetIsClearBoss("Boss_1_1_0"));
     }
 
+    [Fact]
+    public void J15_AHitBoxThatStrikesOnlyOnceStrikesAgainEachTimeItIsSwitchedOn()
+    {
+        StartDocked(450, 2, 4, cleared: 4);
+        SetSail();
+        var fin = (Hit)SceneKit.Get(UnityEngine.Object.FindObjectOfType<Shark>(), "hitFin");
+        fin.isOnlyOnceAttack = true;   // one ship per dash
+        int hits = 0;
+        fin.hitAction += h => hits++;
+        for (int dash = 1; dash <= 2; dash++)
+        {
+            Place(fin.transform.position, 0);
+            fin.gameObject.SetActive(true);
+            Do("wait 0.1");
+            fin.gameObject.SetActive(false);
+            Assert.Equal(dash, hits);
+        }
+    }
+
     // ---------- J16 patrols ----------
 
     [Fact]
