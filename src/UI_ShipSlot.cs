@@ -62,10 +62,10 @@ public class UI_ShipSlot : MonoBehaviour
         // A ship that is not placed in the formation is not spawned, so tempShip is null and its
         // attack and HP are left unset.
         if(tempShip != null)
+        {
             attackText.text = tempShip.Damage.ToString();
-
-        if(tempShip != null)
             hpText.text = tempShip.myHealth.HP_MAX.ToString();
+        }
 
         // Only the first entry of equipSailerId is checked; -1 means no sailor assigned, which
         // shows the "take" button instead.
