@@ -14,7 +14,7 @@ public class BlinkColorImage : MonoBehaviour
     public Color targetColor = Color.white;
     public bool isUnScaledTime = true;
 
-    Image mySprite;
+    Image myImage;
     /// <summary>
     /// Kept across disable and enable, so blinking resumes mid-phase rather than from the start.
     /// </summary>
@@ -22,10 +22,10 @@ public class BlinkColorImage : MonoBehaviour
 
     private void Awake()
     {
-        mySprite = GetComponent<Image>();
-        if(mySprite == null)
+        myImage = GetComponent<Image>();
+        if(myImage == null)
         {
-            mySprite = GetComponentInChildren<Image>();
+            myImage = GetComponentInChildren<Image>();
         }
     }
     private void OnEnable()
@@ -43,9 +43,9 @@ public class BlinkColorImage : MonoBehaviour
     {
         Color color = Color.white;
 
-        if (mySprite != null)
+        if (myImage != null)
         {
-            color = mySprite.color;
+            color = myImage.color;
         }
 
         while (true)
@@ -78,9 +78,9 @@ public class BlinkColorImage : MonoBehaviour
             // originalColor.
             color = Color.Lerp(end, start, progress);
 
-            if (mySprite != null)
+            if (myImage != null)
             {
-                mySprite.color = color;
+                myImage.color = color;
             }
 
             if (blinkTotalTime >= blinkIntervalTime)

@@ -17,7 +17,7 @@ public class UI_BirdChance : MonoBehaviour {
     private GameObject birdchancePopupObj;
 
     private const float coolTime = 60f * 10f + 15f;
-    private bool isbtnActive;
+    private bool isBtnActive;
     private float totalTime;
 
     private float prevTimescale;
@@ -33,12 +33,12 @@ public class UI_BirdChance : MonoBehaviour {
         // islands still counts, but the button never appears there.
         totalTime += Time.deltaTime;
 
-        if (isbtnActive) {
+        if (isBtnActive) {
             totalTime = 0;
             return;
         }
         
-        if (GameManager.Instance.IsInIsland || isbtnActive) {
+        if (GameManager.Instance.IsInIsland || isBtnActive) {
             return;
         }
 
@@ -48,7 +48,7 @@ public class UI_BirdChance : MonoBehaviour {
     }
 
     private void BtnActive() {
-        isbtnActive = true;
+        isBtnActive = true;
         btnObj.SetActive(true);
         btnObj.transform.localScale = Vector3.zero;
         btnObj.transform.DOScale(1f, 0.4f).SetEase(Ease.OutBack);
@@ -70,7 +70,7 @@ public class UI_BirdChance : MonoBehaviour {
         // Clearing the flag lets the cooldown start over from zero on the next frame.
         Time.timeScale = prevTimescale;
 
-        isbtnActive = false;
+        isBtnActive = false;
     }
 
     public void ShowAds() {

@@ -8,9 +8,9 @@ public class UI_IphoneXLayout : MonoBehaviour
 {
     [SerializeField]
     private EPosition position;
-    private RectTransform rectTrasform;
+    private RectTransform rectTransform;
     private void Awake()
     {
-        rectTrasform = GetComponent<RectTransform>();
+        rectTransform = GetComponent<RectTransform>();
     }
 }

@@ -170,14 +170,14 @@ public class UI_ItemBox : MonoBehaviour
     {
         // When the parent popup is free, no flying icons are spawned and generateAction runs right
         // away.
-        bool genenrateBlackBox = GetComponentInParent<UI_ItemBoxPopup>().isFree;
+        bool isFreeBox = GetComponentInParent<UI_ItemBoxPopup>().isFree;
 
         int number = itemList.Count;
         // All icons leave within 0.4 s in total; 4 items gives 0.1 s between spawns. With an empty
         // list this divides by zero to infinity, but the loop never runs.
         float intervalTime = 0.4f / number;
 
-        if (genenrateBlackBox == false)
+        if (isFreeBox == false)
         {
             for (int i = 0; i < number; i++)
             {

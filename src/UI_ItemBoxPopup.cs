@@ -218,7 +218,7 @@ public class UI_ItemBoxPopup : MonoBehaviour
         ItemSlotValue itemData;
         int sailorAmount = 0;
         float moneyMultiplyValue = 1;
-        int daiAmount = 0;
+        int diaAmount = 0;
         switch (data.boxType)
         {
             case ERewardBox.NONE:
@@ -226,27 +226,27 @@ public class UI_ItemBoxPopup : MonoBehaviour
                 moneyMultiplyValue = 1;
                 // Random.Range with ints excludes the upper bound, so this gives 1 or 2 diamonds;
                 // GOLD gives 3 to 6.
-                daiAmount = Random.Range(1, 3);
+                diaAmount = Random.Range(1, 3);
                 break;
             case ERewardBox.BRONZE:
                 sailorAmount = 2;
                 moneyMultiplyValue = 2;
-                daiAmount = Random.Range(1, 3);
+                diaAmount = Random.Range(1, 3);
                 break;
             case ERewardBox.SILVER:
                 sailorAmount = 2;
                 moneyMultiplyValue = 4;
-                daiAmount = Random.Range(2, 4);
+                diaAmount = Random.Range(2, 4);
                 break;
             case ERewardBox.GOLD:
                 sailorAmount = 4;
                 moneyMultiplyValue = 8;
-                daiAmount = Random.Range(3, 7);
+                diaAmount = Random.Range(3, 7);
                 break;
             case ERewardBox.BLACK:
                 sailorAmount = 4;
                 moneyMultiplyValue = 12;
-                daiAmount = Random.Range(5, 11);
+                diaAmount = Random.Range(5, 11);
                 break;
         }
 
@@ -279,7 +279,7 @@ public class UI_ItemBoxPopup : MonoBehaviour
         itemData = new ItemSlotValue();
         itemData.itemType = EItemBoxSlotType.Money;
         itemData.moneyType = EMonenyType.diamond;
-        itemData.moneyAmount = daiAmount;
+        itemData.moneyAmount = diaAmount;
         AddItemList(itemData);
         PlayerInfo.Instance.waitActionDiamond = true;
         PlayerInfo.Instance.AddMoney(itemData.moneyType, itemData.moneyAmount, true);

@@ -41,9 +41,9 @@ public class UI_ItemSlot : MonoBehaviour
     /// <summary>
     /// money
     /// </summary>
-    public void SetData(EMonenyType monenyType, long amount)
+    public void SetData(EMonenyType moneyType, long amount)
     {
-        iconImage.sprite = UI_Manager.Instance.GetMoneyIcon(monenyType);
+        iconImage.sprite = UI_Manager.Instance.GetMoneyIcon(moneyType);
         amountText.text = Numbering.Convert(amount);
     }
 

@@ -44,7 +44,7 @@ public class UI_MainMenu : MonoBehaviour
     [SerializeField]
     private GameObject[] notificationObjs;
 
-    Coroutine twinCoroutine;
+    Coroutine tweenCoroutine;
 
     private void Awake()
     {
@@ -149,11 +149,11 @@ public class UI_MainMenu : MonoBehaviour
     public void MenuOpen()
     {
         // 먼저 돌아가는 애니메이션이 있다면 그것을 끊어줘야한다
-        if (twinCoroutine != null)
-            StopCoroutine(twinCoroutine);
+        if (tweenCoroutine != null)
+            StopCoroutine(tweenCoroutine);
 
         // 이후 열리는 함수. 
-        twinCoroutine = StartCoroutine(MenuTwin(true, () =>
+        tweenCoroutine = StartCoroutine(MenuTween(true, () =>
         {
             // 이 아래에는 열린 다음에 실행할 무언가를 할 수 있음
             foreach (var but in buttons)
@@ -165,10 +165,10 @@ public class UI_MainMenu : MonoBehaviour
 
     public void MenuClose()
     {
-        if (twinCoroutine != null)
-            StopCoroutine(twinCoroutine);
+        if (tweenCoroutine != null)
+            StopCoroutine(tweenCoroutine);
 
-        twinCoroutine = StartCoroutine(MenuTwin(false));
+        tweenCoroutine = StartCoroutine(MenuTween(false));
 
         // Buttons are disabled immediately on close, not at its end, so they cannot be pressed
         // mid-collapse.
@@ -179,7 +179,7 @@ public class UI_MainMenu : MonoBehaviour
     }
 
     // 오브젝트의 트윈을 조절하는 함수.
-    IEnumerator MenuTwin(bool isOpen, UnityEngine.Events.UnityAction endCallback = null)
+    IEnumerator MenuTween(bool isOpen, UnityEngine.Events.UnityAction endCallback = null)
     {
         float totaltime = 0;
         float duration = 0.5f;
