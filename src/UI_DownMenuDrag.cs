@@ -61,13 +61,13 @@ public class UI_DownMenuDrag : MonoBehaviour,
     {
         if (pointerId != eventData.pointerId) return;
 
-        Vector2 lcp = GetLocalPos(eventData.position);
+        Vector2 localPos = GetLocalPos(eventData.position);
 
         if(isOpen)
         {
             // The snap point depends on the state: open needs above 45% of the height to stay
             // open, closed needs above 60% to open.
-            if(lcp.y > downMenuTrans.sizeDelta.y * 0.45f)
+            if(localPos.y > downMenuTrans.sizeDelta.y * 0.45f)
             {
                 menu.Open();
             }
@@ -78,7 +78,7 @@ public class UI_DownMenuDrag : MonoBehaviour,
         }
         else
         {
-            if (lcp.y > downMenuTrans.sizeDelta.y * 0.6f)
+            if (localPos.y > downMenuTrans.sizeDelta.y * 0.6f)
             {
                 menu.JustOpenMove();
             }

@@ -66,9 +66,9 @@ public class UI_ExploreCheckPopupManager : MonoBehaviour
         panelsTrans.localScale = Vector3.one * 0.6f;
         panelsTrans.DOScale(1, 0.4f).SetUpdate(true);
 
-        foreach (var seeCan in spinCanvas)
+        foreach (var canvas in spinCanvas)
         {
-            seeCan.alpha = 1;
+            canvas.alpha = 1;
         }
 
         foreach (var btn in spinButton)
@@ -139,9 +139,9 @@ public class UI_ExploreCheckPopupManager : MonoBehaviour
             btn.enabled = false;
         }
 
-        foreach (var seeCan in spinCanvas)
+        foreach (var canvas in spinCanvas)
         {
-            seeCan.alpha = 0.5f;
+            canvas.alpha = 0.5f;
         }
 
         // 360*5+60 = 1860 degrees, which is five full turns and then 60 more. FastBeyond360 makes
@@ -155,9 +155,9 @@ public class UI_ExploreCheckPopupManager : MonoBehaviour
                     btn.enabled = true;
                 }
 
-                foreach (var seeCan in spinCanvas)
+                foreach (var canvas in spinCanvas)
                 {
-                    seeCan.alpha = 1f;
+                    canvas.alpha = 1f;
                 }
 
                 spinBtnObj.SetActive(false);

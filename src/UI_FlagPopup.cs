@@ -47,10 +47,10 @@ public class UI_FlagPopup : MonoBehaviour
         modelObj.transform.localPosition = Vector3.zero;
 
         // Moves the whole model onto the UI layer so a UI camera can render it.
-        var rends = modelObj.GetComponentsInChildren<Transform>();
-        foreach (var rend in rends)
+        var children = modelObj.GetComponentsInChildren<Transform>();
+        foreach (var child in children)
         {
-            rend.gameObject.layer = uiLayer;
+            child.gameObject.layer = uiLayer;
         }
         shipFlag = modelObj.GetComponentInChildren<Flag>();
 
@@ -181,10 +181,10 @@ public class UI_FlagPopup : MonoBehaviour
 
     private void ReturnEquippedFlag()
     {
-        FlagInfo outValue;
-        if (FlagManager.Instance.GetFlagInfo(PlayerInfo.Instance.myData.selectedFlagId, out outValue))
+        FlagInfo info;
+        if (FlagManager.Instance.GetFlagInfo(PlayerInfo.Instance.myData.selectedFlagId, out info))
         {
-            shipFlag.SetFlag(outValue.flagMaterial);
+            shipFlag.SetFlag(info.flagMaterial);
         }
     }
 

@@ -82,9 +82,9 @@ public class UI_ItemBoxPopup : MonoBehaviour
     /// Must run before Open and SetItem: it picks which box animates and SetItem reads isFree to
     /// choose the gold formula.
     /// </summary>
-    public void SetIsFreeBox(bool isTrue)
+    public void SetIsFreeBox(bool isFreeBox)
     {
-        isFree = isTrue;
+        isFree = isFreeBox;
         freeItemBox.gameObject.SetActive(false);
         itemBox.gameObject.SetActive(false);
 

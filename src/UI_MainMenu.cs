@@ -54,11 +54,11 @@ public class UI_MainMenu : MonoBehaviour
             grid = GetComponent<GridLayoutGroup>();
 
         // 이걸로 버튼 연결 끊김
-        foreach (var but in buttons)
+        foreach (var button in buttons)
         {
             // Buttons stay disabled while collapsed and are only enabled once the open animation
             // completes.
-            but.enabled = false;
+            button.enabled = false;
         }
     }
 
@@ -156,9 +156,9 @@ public class UI_MainMenu : MonoBehaviour
         tweenCoroutine = StartCoroutine(MenuTween(true, () =>
         {
             // 이 아래에는 열린 다음에 실행할 무언가를 할 수 있음
-            foreach (var but in buttons)
+            foreach (var button in buttons)
             {
-                but.enabled = true;
+                button.enabled = true;
             }
         }));
     }
@@ -172,9 +172,9 @@ public class UI_MainMenu : MonoBehaviour
 
         // Buttons are disabled immediately on close, not at its end, so they cannot be pressed
         // mid-collapse.
-        foreach (var but in buttons)
+        foreach (var button in buttons)
         {
-            but.enabled = false;
+            button.enabled = false;
         }
     }
 
@@ -246,9 +246,9 @@ public class UI_MainMenu : MonoBehaviour
 
             float newAnchoredPosX = Mathf.Lerp(startAnchoredPosX, endAnchoredPosX, ratio);
 
-            Vector2 pivot = rectTransform.anchoredPosition;
-            pivot.x = newAnchoredPosX;
-            rectTransform.anchoredPosition = pivot;
+            Vector2 anchoredPos = rectTransform.anchoredPosition;
+            anchoredPos.x = newAnchoredPosX;
+            rectTransform.anchoredPosition = anchoredPos;
 
             grid.cellSize = new Vector2(size, size);
             grid.spacing = new Vector2(spacing, spacing);

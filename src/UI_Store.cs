@@ -560,7 +560,7 @@ public class UI_Store : MonoBehaviour
     /// </summary>
     BoxPackageInfo GetBoxData(ERewardBox box, int count)
     {
-        BoxPackageInfo temp;
+        BoxPackageInfo info;
 
         // Level 1 maps to row 0. A level of 0 or below is clamped to row 0 instead of going
         // negative.
@@ -591,11 +591,11 @@ public class UI_Store : MonoBehaviour
         // gold, "15-30" diamonds and 2*4*5 = 40 crew.
         gold *= count;
 
-        temp.goldStr = Numbering.Convert(gold);
-        temp.diaStr = string.Format("{0}-{1}", minDia * count, maxDia * count);
-        temp.crewStr = (crewNum * 4 * count).ToString();
+        info.goldStr = Numbering.Convert(gold);
+        info.diaStr = string.Format("{0}-{1}", minDia * count, maxDia * count);
+        info.crewStr = (crewNum * 4 * count).ToString();
 
-        return temp;
+        return info;
     }
 
     /// <summary>
@@ -911,7 +911,7 @@ public class UI_Store : MonoBehaviour
             while(refreshCount < MAX_REFRESH)
             {
                 //random legend sailor
-                ESailor temp = ESailor.END;
+                ESailor rolledSailor = ESailor.END;
                 // The draw is weighted by group: 17.86% for meteor..windblast, 10.71% for
                 // avoidEnvironment, 7.14% for the subship pair, and the remaining 64.29% for
                 // healthDown..timeIsGold.
@@ -921,26 +921,26 @@ public class UI_Store : MonoBehaviour
                 {
                     // The int overload of Random.Range excludes its upper bound, hence the +1.
                     // This relies on each group's enum values being consecutive.
-                    temp = (ESailor)UnityEngine.Random.Range((int)ESailor.skill_meteor, (int)ESailor.skill_windblast + 1);
+                    rolledSailor = (ESailor)UnityEngine.Random.Range((int)ESailor.skill_meteor, (int)ESailor.skill_windblast + 1);
                 }
                 else if(randValue < 28.57f)
                 {
-                    temp = ESailor.skill_avoidEnvironment;
+                    rolledSailor = ESailor.skill_avoidEnvironment;
                 }
                 else if(randValue < 35.71f)
                 {
-                    temp = (ESailor)UnityEngine.Random.Range((int)ESailor.skill_unlimitSubship, (int)ESailor.skill_SubshipGenerateFast + 1);
+                    rolledSailor = (ESailor)UnityEngine.Random.Range((int)ESailor.skill_unlimitSubship, (int)ESailor.skill_SubshipGenerateFast + 1);
                 }
                 else
                 {
-                    temp = (ESailor)UnityEngine.Random.Range((int)ESailor.skill_healthDown, (int)ESailor.skill_timeIsGold + 1);
+                    rolledSailor = (ESailor)UnityEngine.Random.Range((int)ESailor.skill_healthDown, (int)ESailor.skill_timeIsGold + 1);
                 }
 
                 // The roll repeats until it differs from the current offer, for up to 100 tries.
                 // If every try matches, the current offer is kept.
-                if (temp != PlayerInfo.Instance.myData.todaySelectedLegendarySailor)
+                if (rolledSailor != PlayerInfo.Instance.myData.todaySelectedLegendarySailor)
                 {
-                    PlayerInfo.Instance.myData.todaySelectedLegendarySailor = temp;
+                    PlayerInfo.Instance.myData.todaySelectedLegendarySailor = rolledSailor;
                     break;
                 }
 
@@ -1013,11 +1013,11 @@ public class UI_Store : MonoBehaviour
                 break;
         }
 
-        SailorBaseData temp2 = SailorDataManager.Instance.GetSailorBaseData(PlayerInfo.Instance.myData.todaySelectedLegendarySailor);
-        legendCharNameText.text = LanguageManager.Instance.translate(temp2.defaultName);
+        SailorBaseData legendData = SailorDataManager.Instance.GetSailorBaseData(PlayerInfo.Instance.myData.todaySelectedLegendarySailor);
+        legendCharNameText.text = LanguageManager.Instance.translate(legendData.defaultName);
         legendCharNameText.font = LanguageManager.Instance.getLanguageFont();
                 
-        legendCharContentText.text = (LanguageManager.Instance.translate(temp2.contentId));         
+        legendCharContentText.text = (LanguageManager.Instance.translate(legendData.contentId));         
         legendCharContentText.font = LanguageManager.Instance.getLanguageFont();
     }
 

@@ -220,16 +220,16 @@ public class UI_StoreGetCard : MonoBehaviour
                 list = SailorDataManager.Instance.cRankList;
             }
 
-            ESailor es = ESailor.END;
+            ESailor sailor = ESailor.END;
             if (list.Count > 0)
             {
-                int rs = UnityEngine.Random.Range(0, list.Count);
-                es = list[rs];
+                int index = UnityEngine.Random.Range(0, list.Count);
+                sailor = list[index];
             }
 
-            if (SailorDataManager.Instance.IsCanGiveSailor(es))
+            if (SailorDataManager.Instance.IsCanGiveSailor(sailor))
             {
-                selectedSailor = es;
+                selectedSailor = sailor;
                 break;
             }
 

@@ -362,14 +362,14 @@ public class UI_WorldMap : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             if ((Input.GetTouch(0).phase == TouchPhase.Moved) || (Input.GetTouch(1).phase == TouchPhase.Moved))
             {
                 float dist = (point1 - point2).magnitude;
-                float curDist = dist - prevDist;
+                float distDelta = dist - prevDist;
 
-                if (curDist > Mathf.Epsilon || curDist < -Mathf.Epsilon)
+                if (distDelta > Mathf.Epsilon || distDelta < -Mathf.Epsilon)
                 {
                     // Each canvas pixel of change in finger distance changes scale by 0.002:
                     // spreading 100 px adds 0.2, kept within minScale..maxScale.
-                    scale = Mathf.Clamp(scale + curDist * 0.002f, minScale, maxScale);
-                    if (curDist < 0)
+                    scale = Mathf.Clamp(scale + distDelta * 0.002f, minScale, maxScale);
+                    if (distDelta < 0)
                     {
                         // Both checks use the same limits as minScale and maxScale, so pushing
                         // past a limit does not restart the scale tween.

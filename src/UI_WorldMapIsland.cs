@@ -92,10 +92,10 @@ public class UI_WorldMapIsland : MonoBehaviour
 
             // 국기 텍스쳐 변경
             flagImage.color = Color.white;
-            FlagInfo inf;
-            if (FlagManager.Instance.GetFlagInfo((int)PlayerInfo.Instance.myData.selectedFlagId, out inf))
+            FlagInfo info;
+            if (FlagManager.Instance.GetFlagInfo((int)PlayerInfo.Instance.myData.selectedFlagId, out info))
             {
-                flagImage.texture = inf.flagTexture;
+                flagImage.texture = info.flagTexture;
             }
 
             // A dock number of -1 means no dock was chosen, and the dock sprite is left as is.
@@ -126,10 +126,10 @@ public class UI_WorldMapIsland : MonoBehaviour
             {
                 speechImage.color = Color.white;
                 flagImage.color = Color.white;
-                FlagInfo inf;
-                if (FlagManager.Instance.GetFlagInfo((int)PlayerInfo.Instance.myData.selectedFlagId, out inf))
+                FlagInfo info;
+                if (FlagManager.Instance.GetFlagInfo((int)PlayerInfo.Instance.myData.selectedFlagId, out info))
                 {
-                    flagImage.texture = inf.flagTexture;
+                    flagImage.texture = info.flagTexture;
                 }
             }
 
