@@ -19,7 +19,7 @@ public class UI_IslandRewardPopup : MonoBehaviour
     private void OnEnable()
     {
         popupTrans.localScale = Vector3.one * 0.4f;
-        popupTrans.DOScale(1f, 0.4f).SetUpdate(true).SetEase(Ease.OutCubic); ;
+        popupTrans.DOScale(1f, 0.4f).SetUpdate(true).SetEase(Ease.OutCubic);
         closeClick = false;
     }
 

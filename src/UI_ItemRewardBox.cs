@@ -92,7 +92,7 @@ public class UI_ItemRewardBox : MonoBehaviour
                 // isWatchedFreeBoxAds is set.
                 if (boxSlotNumber == 0)
                 {
-                    if (!(bool) PlayerInfo.Instance.myData.isWatchedFreeBoxAds)
+                    if (!PlayerInfo.Instance.myData.isWatchedFreeBoxAds)
                     {
                         showAdsBtnObj.SetActive(true);
                     }

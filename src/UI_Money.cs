@@ -14,10 +14,10 @@ public class UI_Money : MonoBehaviour
     private void Awake()
     {
         myText = GetComponent<Text>();
-        if ((Object)myText == null) myText = GetComponentInChildren<Text>();
+        if (myText == null) myText = GetComponentInChildren<Text>();
 
         iconimage = GetComponent<Image>();
-        if ((Object)iconimage == null) iconimage = GetComponentInChildren<Image>();
+        if (iconimage == null) iconimage = GetComponentInChildren<Image>();
     }
 
     public void SetMoney(EMonenyType type, long moneyAmount)

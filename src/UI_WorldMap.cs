@@ -371,16 +371,16 @@ public class UI_WorldMap : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
                     scale = Mathf.Clamp(scale + distDelta * 0.002f, minScale, maxScale);
                     if (distDelta < 0)
                     {
-                        // Both checks use the same limits as minScale and maxScale, so pushing
-                        // past a limit does not restart the scale tween.
-                        if (scale < 5f)
+                        // Both checks use minScale and maxScale, so pushing past a limit does
+                        // not restart the scale tween.
+                        if (scale < maxScale)
                         {
                             SetScale(scale);
                         }
                     }
                     else
                     {
-                        if (scale > 0.35f)
+                        if (scale > minScale)
                         {
                             SetScale(scale);
                         }

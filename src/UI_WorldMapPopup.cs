@@ -137,7 +137,7 @@ public class UI_WorldMapPopup : MonoBehaviour
         islandImage.sprite = data.minimapIcon;
         // The map is seen from above, so the island's y rotation becomes a negative z rotation on
         // screen.
-        islandImage.transform.rotation = Quaternion.Euler(0, 0, (-(float)selectedIsland.islandRotation.eulerAngles.y));
+        islandImage.transform.rotation = Quaternion.Euler(0, 0, (-selectedIsland.islandRotation.eulerAngles.y));
         islandImage.SetNativeSize();
 
         // 도크 체크
