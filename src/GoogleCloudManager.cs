@@ -1,4 +1,4 @@
-// The game's Google cloud save manager (missing from the sources): a key-value snapshot kept as one Google Play Games saved game.
+// The game's Google cloud save manager: a key-value snapshot kept as one Google Play Games saved game.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

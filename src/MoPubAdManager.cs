@@ -1,4 +1,4 @@
-// The game's MoPub ad manager (missing from the sources): interstitials and rewarded videos through the MoPub SDK.
+// The game's MoPub ad manager: interstitials and rewarded videos through the MoPub SDK.
 using System;
 using UnityEngine;
 
