@@ -28,9 +28,7 @@ public static class CoolTimeManager
             resultTime = DateTime.FromBinary(keyTime);
         }
         // This is negative once the cooldown has ended.
-        TimeSpan interval = resultTime.Subtract(DateTime.Now);
-
-        return interval;
+        return resultTime.Subtract(DateTime.Now);
     }
 
     public static string GetTimeToString(TimeSpan timeSpan)
@@ -55,11 +53,11 @@ public static class CoolTimeManager
 
     public static void DeleteCoolTime(string key)
     {
-        string temp = string.Format(COOLTIMEKEY, key);
+        string prefsKey = string.Format(COOLTIMEKEY, key);
 
-        if (ObscuredPrefs.HasKey(temp))
+        if (ObscuredPrefs.HasKey(prefsKey))
         {
-            ObscuredPrefs.DeleteKey(temp);
+            ObscuredPrefs.DeleteKey(prefsKey);
         }
     }
 

@@ -14,8 +14,8 @@ public class ExploreTimeData
     {
         get
         {
-            TimeSpan timeSpam = TimeSpan.FromTicks(endTicks - DateTime.Now.Ticks);
-            return (int)timeSpam.TotalSeconds;
+            TimeSpan timeLeft = TimeSpan.FromTicks(endTicks - DateTime.Now.Ticks);
+            return (int)timeLeft.TotalSeconds;
         }
     }
 
@@ -23,9 +23,9 @@ public class ExploreTimeData
     {
         get
         {
-            TimeSpan timeSpam = TimeSpan.FromTicks(endTicks - DateTime.Now.Ticks);
+            TimeSpan timeLeft = TimeSpan.FromTicks(endTicks - DateTime.Now.Ticks);
             // A durationTime of 0 gives infinity or NaN before the clamp.
-            return Mathf.Clamp01((float)(timeSpam.TotalSeconds / durationTime));
+            return Mathf.Clamp01((float)(timeLeft.TotalSeconds / durationTime));
         }
     }
 }

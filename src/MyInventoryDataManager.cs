@@ -237,8 +237,7 @@ public class MyInventoryDataManager : MonoBehaviour
         {
             mySailorDataDic.Clear();
             myShipDataDic.Clear();
-            MyInventoryData data = JsonUtility.FromJson<MyInventoryData>(cloudData);
-            myData = data;
+            myData = JsonUtility.FromJson<MyInventoryData>(cloudData);
 
             //배 데이터 옮기기
             for (int i = 0; i < myData.myShipDataList.Count; i++)
@@ -325,8 +324,7 @@ public class MyInventoryDataManager : MonoBehaviour
         {
             mySailorDataDic.Clear();
             myShipDataDic.Clear();
-            MyInventoryData data = JsonUtility.FromJson<MyInventoryData>(cloudData);
-            myData = data;
+            myData = JsonUtility.FromJson<MyInventoryData>(cloudData);
 
             //배 데이터 옮기기
             for (int i = 0; i < myData.myShipDataList.Count; i++)
@@ -413,8 +411,7 @@ public class MyInventoryDataManager : MonoBehaviour
         string json = ObscuredPrefs.GetString(MYINVENTORY);
         if (!string.IsNullOrEmpty(json))
         {
-            MyInventoryData data = JsonUtility.FromJson<MyInventoryData>(json);
-            myData = data;
+            myData = JsonUtility.FromJson<MyInventoryData>(json);
 
             //배 데이터 옮기기
             for (int i = 0; i < myData.myShipDataList.Count; i++)
@@ -837,14 +834,14 @@ public class MyInventoryDataManager : MonoBehaviour
     {
         var newShip = new MyShipInventory();
 
-        int rand = Random.Range(0, MAX_ID);
+        int newId = Random.Range(0, MAX_ID);
         // This redraws until the id is not already a key, so ids stay unique within myShipDataDic.
-        while (myShipDataDic.ContainsKey(rand))
+        while (myShipDataDic.ContainsKey(newId))
         {
-            rand = Random.Range(0, MAX_ID);
+            newId = Random.Range(0, MAX_ID);
         }
 
-        newShip.id = rand;
+        newShip.id = newId;
         newShip.shipType = shipType;
 
         List<int> lineList = new List<int>();

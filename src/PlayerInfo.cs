@@ -91,14 +91,14 @@ public class PlayerInfo : MonoBehaviour
     {
         get
         {
-            int hasCount = 0;
+            int usedCount = 0;
             foreach (var item in MyInventoryDataManager.Instance.myShipDataDic)
             {
                 ShipBaseData baseData = ShipDataManager.Instance.GetShipBaseData(item.Value.shipType);
-                hasCount += baseData.useCount;
+                usedCount += baseData.useCount;
             }
-            hasCount += myData.reserveShipCount;
-            return hasCount;
+            usedCount += myData.reserveShipCount;
+            return usedCount;
         }
     }
     private void Awake()
@@ -232,9 +232,9 @@ public class PlayerInfo : MonoBehaviour
         string savedMyData = GoogleCloudManager.Instance.GetString(MYDATA, "");
         if (!string.IsNullOrEmpty(savedMyData))
         {
-            var binarys = new BinaryFormatter();
+            var binary = new BinaryFormatter();
             var stream = new MemoryStream(Convert.FromBase64String(savedMyData));
-            myData = (MyData)binarys.Deserialize(stream);
+            myData = (MyData)binary.Deserialize(stream);
             if (myData.mainShipLevel < 10)
                 myData.mainShipLevel = 10;
 
@@ -364,9 +364,9 @@ public class PlayerInfo : MonoBehaviour
         string savedMyData = SA.iOS.Foundation.ISN_NSUbiquitousKeyValueStore.KeyValueStoreObjectForKey(MYDATA).StringValue;
         if (!string.IsNullOrEmpty(savedMyData))
         {
-            var binarys = new BinaryFormatter();
+            var binary = new BinaryFormatter();
             var stream = new MemoryStream(Convert.FromBase64String(savedMyData));
-            myData = (MyData)binarys.Deserialize(stream);
+            myData = (MyData)binary.Deserialize(stream);
             if (myData.mainShipLevel < 10)
                 myData.mainShipLevel = 10;
 
@@ -386,8 +386,8 @@ public class PlayerInfo : MonoBehaviour
             for (int j = 0; j < 4; j++)
             {
                 var key = string.Format(worldDoorClear, 1, i, j);//큐브 1번은 고정값이다
-                var getData = SA.iOS.Foundation.ISN_NSUbiquitousKeyValueStore.KeyValueStoreObjectForKey(key);
-                SetClearDoor(1, i, j, getData.BoolValue);
+                var savedValue = SA.iOS.Foundation.ISN_NSUbiquitousKeyValueStore.KeyValueStoreObjectForKey(key);
+                SetClearDoor(1, i, j, savedValue.BoolValue);
             }
         }
         #endregion
@@ -439,9 +439,9 @@ public class PlayerInfo : MonoBehaviour
         string savedMyData = ObscuredPrefs.GetString(MYDATA);
         if (!string.IsNullOrEmpty(savedMyData))
         {
-            var binarys = new BinaryFormatter();
+            var binary = new BinaryFormatter();
             var stream = new MemoryStream(Convert.FromBase64String(savedMyData));
-            myData = (MyData)binarys.Deserialize(stream);
+            myData = (MyData)binary.Deserialize(stream);
             if (myData.mainShipLevel == 0) myData.mainShipLevel = 1;
 
         }
@@ -520,36 +520,36 @@ public class PlayerInfo : MonoBehaviour
     /// <param name="isSave"></param>
     /// <param name="delay"></param>
     /// <param name="duration">전부 filp(1이 올가려면 100% , 0.5초가 걸리려면 50% , 0.1초가 걸리면 10% , 감소할때는 음수만큼 0.1값을 넣어주면 된다)</param>
-    public void AddMoney(EMonenyType moneyType, long i, bool isSave = true, float delay = 0f, float duration = 0.5f)
+    public void AddMoney(EMonenyType moneyType, long money, bool isSave = true, float delay = 0f, float duration = 0.5f)
     {
         switch (moneyType)
         {
             case EMonenyType.diamond:
-                myData.diamond += i;
+                myData.diamond += money;
                 if (diamondCoroutine != null)
                     StopCoroutine(diamondCoroutine);
                 diamondCoroutine = StartCoroutine(MoneyCoroutine(moneyType, delay, duration));
                 break;
             case EMonenyType.fish:
-                myData.fish += i;
+                myData.fish += money;
                 if (fishCoroutine != null)
                     StopCoroutine(fishCoroutine);
                 fishCoroutine = StartCoroutine(MoneyCoroutine(moneyType, delay, duration));
                 break;
             case EMonenyType.gold:
-                myData.gold += i;
+                myData.gold += money;
                 if (goldCoroutine != null)
                     StopCoroutine(goldCoroutine);
                 goldCoroutine = StartCoroutine(MoneyCoroutine(moneyType, delay, duration));
                 break;
             case EMonenyType.iron:
-                myData.iron += i;
+                myData.iron += money;
                 if (ironCoroutine != null)
                     StopCoroutine(ironCoroutine);
                 ironCoroutine = StartCoroutine(MoneyCoroutine(moneyType, delay, duration));
                 break;
             case EMonenyType.wood:
-                myData.wood += i;
+                myData.wood += money;
                 if (woodCoroutine != null)
                     StopCoroutine(woodCoroutine);
                 woodCoroutine = StartCoroutine(MoneyCoroutine(moneyType, delay, duration));
@@ -602,8 +602,8 @@ public class PlayerInfo : MonoBehaviour
         while (true)
         {
             totalTime += Time.unscaledDeltaTime;
-            double filp = Mathf.Clamp01(totalTime / duration);
-            var showMoney = myMathf.Lerp(startMoney, targetMoney, filp);
+            double progress = Mathf.Clamp01(totalTime / duration);
+            var showMoney = myMathf.Lerp(startMoney, targetMoney, progress);
             switch (moneyType)
             {
                 case EMonenyType.diamond:
@@ -622,7 +622,7 @@ public class PlayerInfo : MonoBehaviour
                     SHOWWOOD = showMoney;
                     break;
             }
-            if (filp >= 1d)
+            if (progress >= 1d)
                 break;
             yield return null;
         }
@@ -636,10 +636,10 @@ public class PlayerInfo : MonoBehaviour
         var key = string.Format(flagKey, flagId);
         return ObscuredPrefs.GetBool(key, false);
     }
-    public void BuyFlag(int flagId, bool isTrue = true)
+    public void BuyFlag(int flagId, bool isHave = true)
     {
         var key = string.Format(flagKey, flagId);
-        ObscuredPrefs.SetBool(key, isTrue);
+        ObscuredPrefs.SetBool(key, isHave);
     }
     public int GetFlagAdsCount(int flagId)
     {
@@ -661,10 +661,10 @@ public class PlayerInfo : MonoBehaviour
         var key = string.Format(shipKey, shipType.ToString()) + haveKey;
         return ObscuredPrefs.GetBool(key, false);
     }
-    public void BuySubShip(EShipType shipType, bool isTrue = true)
+    public void BuySubShip(EShipType shipType, bool isHave = true)
     {
         var key = string.Format(shipKey, shipType.ToString()) + haveKey;
-        ObscuredPrefs.SetBool(key, isTrue);
+        ObscuredPrefs.SetBool(key, isHave);
     }
     private StringBuilder sb = new StringBuilder(64);
     public int GetShipLevel(EShipType shipType)
@@ -690,13 +690,13 @@ public class PlayerInfo : MonoBehaviour
     {
         get
         {
-            int value = 0;
+            int count = 0;
             for (int i = 0; i < ConstValue.islandCount; i++)
             {
                 if (GetIsClearIsland(i))
-                    value++;
+                    count++;
             }
-            return value;
+            return count;
         }
     }
     /// <summary>
@@ -723,14 +723,14 @@ public class PlayerInfo : MonoBehaviour
     #endregion
     #region 섬 클리어
     private const string islandClear = "Cube_Island_{0}";
-    public bool GetIsClearIsland(int level)
+    public bool GetIsClearIsland(int islandId)
     {
-        var key = string.Format(islandClear, level);
+        var key = string.Format(islandClear, islandId);
         return ObscuredPrefs.GetBool(key, false);
     }
-    public void SetClearIsland(int level)
+    public void SetClearIsland(int islandId)
     {
-        var key = string.Format(islandClear, level);
+        var key = string.Format(islandClear, islandId);
         ObscuredPrefs.SetBool(key, true);
     }
     #endregion
