@@ -13,20 +13,20 @@ public class AudioManager : MonoBehaviour
 			// and picks up the two child sources created here by name.
 			if (sInstance == null)
 			{
-				GameObject gameObject = new GameObject("_AudioMananger");
-				GameObject gameObject1 = new GameObject("_SFXSource");
-				GameObject gameObject2 = new GameObject("_SFXSource2");
+				GameObject managerObject = new GameObject("_AudioMananger");
+				GameObject sfxObject = new GameObject("_SFXSource");
+				GameObject sfxObject2 = new GameObject("_SFXSource2");
 
-				gameObject1.transform.SetParent(gameObject.transform);
-				gameObject2.transform.SetParent(gameObject.transform);
+				sfxObject.transform.SetParent(managerObject.transform);
+				sfxObject2.transform.SetParent(managerObject.transform);
 
-				AudioSource audioSource = gameObject1.AddComponent<AudioSource>();
-				AudioSource audioSource1 = gameObject2.AddComponent<AudioSource>();
+				AudioSource sfxAudio = sfxObject.AddComponent<AudioSource>();
+				AudioSource sfxAudio2 = sfxObject2.AddComponent<AudioSource>();
 
-				audioSource.playOnAwake = false;
-				audioSource1.playOnAwake = false;
+				sfxAudio.playOnAwake = false;
+				sfxAudio2.playOnAwake = false;
 
-				gameObject.AddComponent<AudioManager>();
+				managerObject.AddComponent<AudioManager>();
 			}
 			return sInstance;
 		}

@@ -79,17 +79,17 @@ public class PercentCloud : MonoBehaviour
         formData.AddField("saved_at", DateTime.Now.ToString("yyyy-MM-dd"));
 
         // deviceId fills the {0} path segment as given.
-        string URL = string.Format(URL_BACKUP, deviceId);
+        string url = string.Format(URL_BACKUP, deviceId);
         getDataSuccess = callBack;
-        StartCoroutine(Send(URL));
+        StartCoroutine(Send(url));
     }
 
     public void GetBackUpData(string deviceId, JsonGetSuccess callBack)
     {
         formData = null;
-        string URL = string.Format(URL_BACKUP, deviceId);
+        string url = string.Format(URL_BACKUP, deviceId);
 
         getDataSuccess = callBack;
-        StartCoroutine(Send(URL));
+        StartCoroutine(Send(url));
     }
 }

@@ -540,16 +540,16 @@ public class SailorDataManager : MonoBehaviour
             return false;
         }
 
-        bool returnBool = true;
+        bool canGive = true;
 
         MySailorInventory data = MyInventoryDataManager.Instance.GetMySailorData(id);
 
         // A sailor is capped once its level reaches maxCount.
         if (data.level >= data.baseData.maxCount)
         {
-            returnBool = false;
+            canGive = false;
         }
 
-        return returnBool;
+        return canGive;
     }
 }

@@ -114,7 +114,7 @@ public class ShipDataManager : MonoBehaviour
     private SubCannonShipData cannonShipData { get; set; }
     private SubNormalShipData normalShipData { get; set; }
     private SubRapidShipData rapidShipData { get; set; }
-    private SubSucideShipData sucideShipData { get; set; }
+    private SubSucideShipData suicideShipData { get; set; }
     private SubFishShipData fishShipData { get; set; }
     private SubHarpoonShipData harpoonShipData { get; set; }
     private SubGasShipData gasShipData { get; set; }
@@ -320,7 +320,7 @@ public class ShipDataManager : MonoBehaviour
         cannonShipData = Resources.Load<SubCannonShipData>("Data/SubCannonShipData");
         normalShipData = Resources.Load<SubNormalShipData>("Data/SubNormalShipData");
         rapidShipData = Resources.Load<SubRapidShipData>("Data/SubRapidShipData");
-        sucideShipData = Resources.Load<SubSucideShipData>("Data/SubSucideShipData");
+        suicideShipData = Resources.Load<SubSucideShipData>("Data/SubSucideShipData");
         fishShipData = Resources.Load<SubFishShipData>("Data/SubFishShipData");
         harpoonShipData = Resources.Load<SubHarpoonShipData>("Data/SubHarpoonShipData");
         gasShipData = Resources.Load<SubGasShipData>("Data/SubGasShipData");
@@ -384,11 +384,11 @@ public class ShipDataManager : MonoBehaviour
 
             // The suicide sheet has no fire cooldown, so fireCoolTime keeps its default.
             case EShipType.SuicideBomb:
-                sd.attack = sucideShipData.dataArray[level].Attack;
-                sd.health = sucideShipData.dataArray[level].Health;
-                sd.level = sucideShipData.dataArray[level].Level;
-                sd.enemyHealth = sucideShipData.dataArray[level].Enemyhealth;
-                sd.enemyAttack = sucideShipData.dataArray[level].Enemyattack;
+                sd.attack = suicideShipData.dataArray[level].Attack;
+                sd.health = suicideShipData.dataArray[level].Health;
+                sd.level = suicideShipData.dataArray[level].Level;
+                sd.enemyHealth = suicideShipData.dataArray[level].Enemyhealth;
+                sd.enemyAttack = suicideShipData.dataArray[level].Enemyattack;
                 break;
 
             // Fishing, Repair and Harpoon set only attack, health and level; the other fields stay

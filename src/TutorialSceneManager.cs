@@ -34,16 +34,16 @@ public class TutorialSceneManager : MonoBehaviour
         }
 
         ShipBase ship = null;
-        ShipController sb = null;
-        ShipGenerator.Instance.SpawnMain(Vector3.zero, Quaternion.Euler(0f, 135f, 0f), out ship, out sb);
+        ShipController controller = null;
+        ShipGenerator.Instance.SpawnMain(Vector3.zero, Quaternion.Euler(0f, 135f, 0f), out ship, out controller);
         if (ship != null)
         {
             playerShip = ship;
         }
 
-        if (sb != null)
+        if (controller != null)
         {
-            playerShipController = sb;
+            playerShipController = controller;
         }
 
         // Island 9999 is looked up as the starting dock. With no such island, the ship starts at
