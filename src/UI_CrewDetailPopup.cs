@@ -51,12 +51,12 @@ public class UI_CrewDetailPopup : MonoBehaviour
      * 기본 정보 변경용
      * 
      * */
-    private UI_CrewSlotManager mySlotMangaer;
+    private UI_CrewSlotManager mySlotManager;
     void Awake()
     {
         // The slot manager is looked up in the parents, so this popup must sit under a
         // UI_CrewSlotManager.
-        mySlotMangaer = GetComponentInParent<UI_CrewSlotManager>();
+        mySlotManager = GetComponentInParent<UI_CrewSlotManager>();
 
         crewTypeText.font = LanguageManager.Instance.getLanguageFont();
     }
@@ -87,8 +87,8 @@ public class UI_CrewDetailPopup : MonoBehaviour
 
         RefreshData();
 
-        mySlotMangaer.AllRefresh();
-        mySlotMangaer.TextRefresh();
+        mySlotManager.AllRefresh();
+        mySlotManager.TextRefresh();
     }
 
     private void RefreshData()

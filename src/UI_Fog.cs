@@ -67,13 +67,13 @@ public class UI_Fog : MonoBehaviour
         // Only the first sailor in the skill list is checked. The skill counts when that sailor is
         // owned and at level 1 or higher.
         List<ESailor> skills = SailorDataManager.Instance.skill_avoidEnvironment;
-        bool isNoodle = false;
+        bool isFogAvoided = false;
         if (skills.Count > 0)
         {
             MySailorInventory nowSkill = MyInventoryDataManager.Instance.GetMySailorData(skills[0]);
             if (nowSkill.isHave && nowSkill.level >= 1)
             {
-                isNoodle = true;
+                isFogAvoided = true;
             }
         }
 
@@ -81,22 +81,22 @@ public class UI_Fog : MonoBehaviour
         // top positive y, bottom negative y), widening the clear area.
         for (int i = 0; i < leftFogs.Length; i++)
         {
-            leftFogs[i].anchoredPosition = leftFogsStartPos[i] + (isNoodle ? new Vector3(-267, 0, 0): Vector3.zero);
+            leftFogs[i].anchoredPosition = leftFogsStartPos[i] + (isFogAvoided ? new Vector3(-267, 0, 0): Vector3.zero);
         }
 
         for (int i = 0; i < rightFogs.Length; i++)
         {
-            rightFogs[i].anchoredPosition = rightFogsStartPos[i] + (isNoodle ? new Vector3(267, 0, 0): Vector3.zero);
+            rightFogs[i].anchoredPosition = rightFogsStartPos[i] + (isFogAvoided ? new Vector3(267, 0, 0): Vector3.zero);
         }
 
         for (int i = 0; i < topFogs.Length; i++)
         {
-            topFogs[i].anchoredPosition = topFogsStartPos[i] + (isNoodle ? new Vector3(0, 267, 0): Vector3.zero);
+            topFogs[i].anchoredPosition = topFogsStartPos[i] + (isFogAvoided ? new Vector3(0, 267, 0): Vector3.zero);
         }
 
         for (int i = 0; i < bottomFogs.Length; i++)
         {
-            bottomFogs[i].anchoredPosition = bottomFogsStartPos[i] + (isNoodle ? new Vector3(0, -267, 0): Vector3.zero);
+            bottomFogs[i].anchoredPosition = bottomFogsStartPos[i] + (isFogAvoided ? new Vector3(0, -267, 0): Vector3.zero);
         }
 
     }

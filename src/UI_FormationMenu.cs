@@ -16,7 +16,7 @@ public class UI_FormationMenu : MonoBehaviour
     [SerializeField] private CanvasGroup settingCanvas;
     [SerializeField] private Button menuButton;
 
-    private bool isOpend;
+    private bool isOpened;
 
     /// <summary>
     /// Resets to the closed layout on every enable, because tweens killed mid-flight by disabling
@@ -49,7 +49,7 @@ public class UI_FormationMenu : MonoBehaviour
             buttonRectTransform[i].anchoredPosition = Vector3.zero;
         }
 
-        isOpend = false;
+        isOpened = false;
         // On the island the menu opens sideways (left), at sea it opens upward, so the arrow's
         // rest position and rotation differ.
         if (GameManager.Instance.IsInIsland)
@@ -70,10 +70,10 @@ public class UI_FormationMenu : MonoBehaviour
     public void MenuOpen()
     {
         // Guards against double-open, which would restart tweens and re-add listeners.
-        if (isOpend)
+        if (isOpened)
             return;
 
-        isOpend = true;
+        isOpened = true;
 
         for (int i = 0; i < buttonCanvasGroups.Length; i++)
         {
@@ -124,10 +124,10 @@ public class UI_FormationMenu : MonoBehaviour
 
     public void MenuClose()
     {
-        if (!isOpend)
+        if (!isOpened)
             return;
 
-        isOpend = false;
+        isOpened = false;
 
         for (int i = 0; i < buttonCanvasGroups.Length; i++)
         {

@@ -85,11 +85,11 @@ public class UI_InvenShipSlot : MonoBehaviour {
     /// index of its formation position.
     /// </summary>
     public void Refresh() {
-        int shipId = PlayerInfo.Instance.GetShipLevel(myData.shipType);
+        int shipLevel = PlayerInfo.Instance.GetShipLevel(myData.shipType);
         ShipBaseData shipBaseData = ShipDataManager.Instance.GetShipBaseData(myData.shipType);
         // The sheet row is looked up by the ship's base id together with the level taken from
         // PlayerInfo for this ship type.
-        SheetData shipSheetData = ShipDataManager.Instance.GetShipSheetData(shipBaseData.id, shipId);
+        SheetData shipSheetData = ShipDataManager.Instance.GetShipSheetData(shipBaseData.id, shipLevel);
 
         nameText.text = shipBaseData.shipName;
         shipTypeText.text = shipBaseData.shipName;
@@ -209,12 +209,12 @@ public class UI_InvenShipSlot : MonoBehaviour {
             FormationPos invenShipPos = playerShipController.formationList[invenIndex];
             if(invenShipPos.shipController != null) {
 
-                GameObject destoryObj = invenShipPos.shipController.gameObject;
+                GameObject destroyObj = invenShipPos.shipController.gameObject;
 
                 if(playerShipController.subShipList.Contains(invenShipPos.shipController)) {
                     playerShipController.subShipList.Remove(invenShipPos.shipController);
                 }
-                Destroy(destoryObj);
+                Destroy(destroyObj);
 
                 // The controller is still readable here because Destroy takes effect at the end of
                 // the frame, so the ship data can be marked unplaced after the call.
@@ -225,12 +225,12 @@ public class UI_InvenShipSlot : MonoBehaviour {
         ShipSubController target = UI_Manager.Instance.ui_formation.selectedFormation.shipController;
         if(target != null) {
             //target비우고,
-            GameObject destoryTarget = target.gameObject;
+            GameObject destroyTarget = target.gameObject;
 
             if(playerShipController.subShipList.Contains(target)) {
                 playerShipController.subShipList.Remove(target);
             }
-            Destroy(destoryTarget);
+            Destroy(destroyTarget);
 
             // When this ship was not placed, invenIndex is -1, so the displaced ship ends up
             // unplaced.

@@ -119,7 +119,7 @@ public class UI_SkillCrewSlot : MonoBehaviour
         }
 
         ShipBase playerShip = GameManager.Instance.playerShip;
-        Sprite firImg = null, secondImg = null;
+        Sprite firstImg = null, secondImg = null;
         // Main ship grade rises every 100 levels and is clamped to 1..10; for example level 250
         // gives 250/100+1 = 3.
         EShipMain mainEnum = (EShipMain)Mathf.Clamp(((int)PlayerInfo.Instance.myData.mainShipLevel / 100) + 1, 1, 10);
@@ -137,7 +137,7 @@ public class UI_SkillCrewSlot : MonoBehaviour
         switch(selectedData.baseData.abilityType)
         {
             case ESailorAbility.Skill_Meteor :
-                firImg = meteorIcon;
+                firstImg = meteorIcon;
                 secondImg = powerIcon;
                 switch(selectedData.level)
                 {
@@ -176,7 +176,7 @@ public class UI_SkillCrewSlot : MonoBehaviour
                 durationValueText.text = time;
                 break;
             case ESailorAbility.Skill_Spark :
-                firImg = sparkIcon;
+                firstImg = sparkIcon;
                 secondImg = speedIcon;
                 switch(selectedData.level)
                 {
@@ -214,7 +214,7 @@ public class UI_SkillCrewSlot : MonoBehaviour
                 durationValueText.text = time;
                 break;
             case ESailorAbility.Skill_Windblast :
-                firImg = windblastIcon;
+                firstImg = windblastIcon;
                 secondImg = shieldIcon;
                 switch(selectedData.level)
                 {
@@ -261,7 +261,7 @@ public class UI_SkillCrewSlot : MonoBehaviour
                 avoidFirBuffCanvas.alpha = 0.5f;
                 avoidSecBuffCanvas.alpha = 0.5f;
                 avoidThridBuffCanvas.alpha = 0.5f;
-                firImg = avoidEnvironmentFog;
+                firstImg = avoidEnvironmentFog;
                 switch(selectedData.level)
                 {
                     case 1:
@@ -281,19 +281,19 @@ public class UI_SkillCrewSlot : MonoBehaviour
             case ESailorAbility.Skill_EnemyHealthDown :
                 // These skills show no value and no second icon, so secondImg stays null.
                 damageValueText.text = "";
-                firImg = enemyhealthdown;
+                firstImg = enemyhealthdown;
                 break;
             case ESailorAbility.Skill_SubshipSpawnTime :
                 damageValueText.text = "";
-                firImg = cooldownGenerate;
+                firstImg = cooldownGenerate;
                 break;
             case ESailorAbility.Skill_SubshipUnLimit :
                 damageValueText.text = "";
-                firImg = unlimitSubship;
+                firstImg = unlimitSubship;
                 break;
             case ESailorAbility.Skill_TimeIsGold :
                 damageValueText.text = "";
-                firImg = timeisgold;
+                firstImg = timeisgold;
                 break;
             default:
                 damageValueText.text = "";
@@ -303,7 +303,7 @@ public class UI_SkillCrewSlot : MonoBehaviour
         // Icon arrays are filled after the switch, and skills with no buff icon get a null sprite.
         foreach(var image in attackSkillIconImage)
         {
-            image.sprite = firImg;
+            image.sprite = firstImg;
         }
         foreach(var image in buffSkillIconImage)
         {
