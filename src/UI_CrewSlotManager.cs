@@ -265,10 +265,10 @@ public class UI_CrewSlotManager : MonoBehaviour
 
         // Slots are rebuilt on every OnEnable, so they are destroyed here to avoid duplicates on
         // the next open.
-        foreach (var sailor in slotList)
+        foreach (var slot in slotList)
         {
-            if (sailor != null)
-                Destroy(sailor.gameObject);
+            if (slot != null)
+                Destroy(slot.gameObject);
         }
         attackTypeList.Clear();
         cooltimeTypeList.Clear();
@@ -276,10 +276,10 @@ public class UI_CrewSlotManager : MonoBehaviour
         rotationTypeList.Clear();
         slotList.Clear();
 
-        foreach (var sailor in skillSlotList)
+        foreach (var slot in skillSlotList)
         {
-            if (sailor != null)
-                Destroy(sailor.gameObject);
+            if (slot != null)
+                Destroy(slot.gameObject);
         }
         skillSlotList.Clear();
 
@@ -363,14 +363,14 @@ public class UI_CrewSlotManager : MonoBehaviour
 
     public void AllRefresh()
     {
-        foreach (UI_CrewSlot scr in slotList)
+        foreach (UI_CrewSlot slot in slotList)
         {
-            scr.Refresh();
+            slot.Refresh();
         }
-        foreach (var s in skillSlotList)
+        foreach (var skillSlot in skillSlotList)
         {
-            if (s != null)
-                s.Refresh();
+            if (skillSlot != null)
+                skillSlot.Refresh();
         }
     }
 

@@ -103,8 +103,8 @@ public class UI_FireRange : MonoBehaviour
         {
             item.fillAmount = ratio;
         }
-        float a = angle * 0.5f;
-        leftCircleRect.localRotation = Quaternion.Euler(90.0f, 0.0f, a);
+        float halfAngle = angle * 0.5f;
+        leftCircleRect.localRotation = Quaternion.Euler(90.0f, 0.0f, halfAngle);
     }
 
     /// <summary>
@@ -113,11 +113,11 @@ public class UI_FireRange : MonoBehaviour
     /// </summary>
     public void SetCoolTime(float ratio)
     {
-        float a = range * ratio;
+        float size = range * ratio;
 
         foreach (var item in cooltimeRect)
         {
-            item.sizeDelta = new Vector2(a, a);
+            item.sizeDelta = new Vector2(size, size);
         }
     }
 

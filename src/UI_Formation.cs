@@ -389,9 +389,9 @@ public class UI_Formation : MonoBehaviour
         invenOutline.SetTarget(trans);
         if (shipData.lineIndex[0] != -1)
         {
-            FormationPos a = playerShipController.formationList[shipData.lineIndex[0]];
-            selectedFormation = a;
-            a.SetSelect(true);
+            FormationPos selectedPos = playerShipController.formationList[shipData.lineIndex[0]];
+            selectedFormation = selectedPos;
+            selectedPos.SetSelect(true);
         }
     }
 
@@ -551,15 +551,15 @@ public class UI_Formation : MonoBehaviour
                         // The move destroys the old sub ship and creates a new one at the target
                         // index through AddSubShip. The list entry is removed first so it does not
                         // hold a destroyed object.
-                        ShipSubController subTemp = selectedFormation.shipController;
-                        GameObject temp = subTemp.gameObject;
+                        ShipSubController movedShip = selectedFormation.shipController;
+                        GameObject movedShipObj = movedShip.gameObject;
                         MyShipInventory shipData = selectedFormation.shipController.myShip.InvenShipData;
-                        if (playerShipController.subShipList.Contains(subTemp))
+                        if (playerShipController.subShipList.Contains(movedShip))
                         {
-                            playerShipController.subShipList.Remove(subTemp);
+                            playerShipController.subShipList.Remove(movedShip);
                         }
                         selectedFormation.SetStatus(null);
-                        Destroy(temp);
+                        Destroy(movedShipObj);
 
                         shipData.lineIndex[0] = targetFormationPos.index;
                         playerShipController.AddSubShip(shipData);

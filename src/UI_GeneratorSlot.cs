@@ -181,10 +181,10 @@ public class UI_GeneratorSlot : MonoBehaviour
         if (PlayerInfo.Instance.UseShipCount + shipData.useCount > PlayerInfo.Instance.MaxSubShipCount)
         {
             //보조배 슬롯 팝업
-            var newPopUp = this.GetComponentInParent<UI_SpawnShipListManager>();
-            if (newPopUp != null)
+            var spawnListManager = this.GetComponentInParent<UI_SpawnShipListManager>();
+            if (spawnListManager != null)
             {
-                newPopUp.Alarm();
+                spawnListManager.Alarm();
             }
             AudioManager.Instance.PlaySFX("error");
             return;

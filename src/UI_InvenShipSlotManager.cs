@@ -30,22 +30,22 @@ public class UI_InvenShipSlotManager : MonoBehaviour {
     /// fourth and sixth rows are shaded.
     /// </summary>
     public void ReGenerate() {
-        foreach(var slots in invenShipSlotList) {
-            Destroy(slots.gameObject);
+        foreach(var slot in invenShipSlotList) {
+            Destroy(slot.gameObject);
         }
         invenShipSlotList.Clear();
 
-        int num = 0;
-        foreach(var slot in MyInventoryDataManager.Instance.myShipDataDic) {
+        int row = 0;
+        foreach(var ship in MyInventoryDataManager.Instance.myShipDataDic) {
             UI_InvenShipSlot invenSlot = Instantiate(slotSrc, contentTrans).GetComponent<UI_InvenShipSlot>();
-            if(num % 2 == 0) {
+            if(row % 2 == 0) {
                 invenSlot.bgObj.SetActive(false);
             } else {
                 invenSlot.bgObj.SetActive(true);
             }
-            invenSlot.SetData(slot.Value);
+            invenSlot.SetData(ship.Value);
             invenShipSlotList.Add(invenSlot);
-            num++;
+            row++;
         }
         RefreshHeight();
     }
@@ -82,16 +82,16 @@ public class UI_InvenShipSlotManager : MonoBehaviour {
     }
 
     public void AllUnSelect() {
-        foreach(var invenSlots in invenShipSlotList) {
-            if(invenSlots.isSelected) {
-                invenSlots.Select(false);
+        foreach(var invenSlot in invenShipSlotList) {
+            if(invenSlot.isSelected) {
+                invenSlot.Select(false);
             }
         }
     }
 
     public void AllUnJustSelect() {
-        foreach(var invenSlots in invenShipSlotList) {
-            invenSlots.UnJustSelect();
+        foreach(var invenSlot in invenShipSlotList) {
+            invenSlot.UnJustSelect();
         }
     }
 
@@ -99,15 +99,15 @@ public class UI_InvenShipSlotManager : MonoBehaviour {
     /// Every row decides its own buttons from the one selected ship id; -1 means none.
     /// </summary>
     public void SetFormationMode(int selectedFormationShipId) {
-        foreach(var invenSlots in invenShipSlotList) {
-            invenSlots.SetFormationMode(selectedFormationShipId);
+        foreach(var invenSlot in invenShipSlotList) {
+            invenSlot.SetFormationMode(selectedFormationShipId);
         }
     }
 
     public void SetStatusMode() {
-        foreach(var invenSlots in invenShipSlotList) {
-            invenSlots.isSelected = false;
-            invenSlots.SetStatusMode();
+        foreach(var invenSlot in invenShipSlotList) {
+            invenSlot.isSelected = false;
+            invenSlot.SetStatusMode();
         }
     }
 }

@@ -65,17 +65,17 @@ public class UI_LimitShipBtn : MonoBehaviour
             item.alpha = 1;
         }
         // 클리어한 섬 개수입니다.
-        int num = PlayerInfo.Instance.ClearIslandCount;
+        int clearCount = PlayerInfo.Instance.ClearIslandCount;
 
         // The tiers are half-open ranges, and fewer clears than island_clear_4 dims nothing;
         // canvasGroups needs at least four entries.
-        if (num >= ConstValue.island_clear_4 && num < ConstValue.island_clear_5)
+        if (clearCount >= ConstValue.island_clear_4 && clearCount < ConstValue.island_clear_5)
             canvasGroups[0].alpha = 0.4f;
-        else if (num >= ConstValue.island_clear_5 && num < ConstValue.island_clear_6)
+        else if (clearCount >= ConstValue.island_clear_5 && clearCount < ConstValue.island_clear_6)
             canvasGroups[1].alpha = 0.4f;
-        else if (num >= ConstValue.island_clear_6 && num < ConstValue.island_clear_7)
+        else if (clearCount >= ConstValue.island_clear_6 && clearCount < ConstValue.island_clear_7)
             canvasGroups[2].alpha = 0.4f;
-        else if (num >= ConstValue.island_clear_7)
+        else if (clearCount >= ConstValue.island_clear_7)
             canvasGroups[3].alpha = 0.4f;
     }
 }

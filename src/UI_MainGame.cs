@@ -334,28 +334,28 @@ public class UI_MainGame : MonoBehaviour
     // 레드박스등타입별로스프라이트찾기.
     public Sprite BoxSprite(ERewardBox type)
     {
-        Sprite temp = null;
+        Sprite sprite = null;
 
         switch (type)
         {
             case ERewardBox.BRONZE:
-                temp = boxBronze;
+                sprite = boxBronze;
                 break;
 
             case ERewardBox.SILVER:
-                temp = boxSilver;
+                sprite = boxSilver;
                 break;
 
             case ERewardBox.GOLD:
-                temp = boxGold;
+                sprite = boxGold;
                 break;
 
             case ERewardBox.BLACK:
-                temp = boxBlack;
+                sprite = boxBlack;
                 break;
         }
 
-        return temp;
+        return sprite;
     }
 
     // 레드박스 보상.

@@ -277,8 +277,8 @@ public class UI_MainShipPanel : MonoBehaviour
         }
 
         // The tier here uses the same level/100+1 rule, clamped to 1..10, as ModelRefresh.
-        int tmpLevel = Mathf.Clamp((int)selectedShipLevel / 100 + 1, 1, 10);
-        var selectedModelData = ShipDataManager.Instance.GetSubShipData(myBaseData.id, (EShipSub)tmpLevel);
+        int tier = Mathf.Clamp((int)selectedShipLevel / 100 + 1, 1, 10);
+        var selectedModelData = ShipDataManager.Instance.GetSubShipData(myBaseData.id, (EShipSub)tier);
         // Falls back to the first sub-ship entry when this tier has no entry or no model.
         if (selectedModelData == null || selectedModelData.modelSrc == null)
         {
@@ -288,7 +288,7 @@ public class UI_MainShipPanel : MonoBehaviour
         var data = ShipDataManager.Instance.GetShipSheetData(myBaseData.id, selectedShipLevel);
         healthText.text = Numbering.Convert(data.health);
         damageText.text = Numbering.Convert(data.attack);
-        cannonCountText.text = "x" + ShipDataManager.Instance.GetMainData((EShipMain)(tmpLevel)).cannonCount.ToString();
+        cannonCountText.text = "x" + ShipDataManager.Instance.GetMainData((EShipMain)tier).cannonCount.ToString();
 
         // The cooldown and price rows are indexed by level minus one, like the upgrade price.
         selectedShipLevel = (ObscuredInt)Mathf.Clamp(selectedShipLevel - 1, 0, 999);

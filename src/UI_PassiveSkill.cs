@@ -22,8 +22,8 @@ public class UI_PassiveSkill : MonoBehaviour {
             if(skillList.Count > 0)
             {
                 // Only the first sailor in the skill list is checked.
-                MySailorInventory inf = MyInventoryDataManager.Instance.GetMySailorData(skillList[0]);
-                if (inf.isHave && inf.level >= 3)
+                MySailorInventory sailor = MyInventoryDataManager.Instance.GetMySailorData(skillList[0]);
+                if (sailor.isHave && sailor.level >= 3)
                 {
                     bushs[0].SetActive(false);
                     bushs[1].SetActive(true);
@@ -53,8 +53,8 @@ public class UI_PassiveSkill : MonoBehaviour {
             List<ESailor> skillList = SailorDataManager.Instance.skill_avoidEnvironment;
             if (skillList.Count > 0)
             {
-                MySailorInventory inf = MyInventoryDataManager.Instance.GetMySailorData(skillList[0]);
-                if (inf.isHave && inf.level >= 1)
+                MySailorInventory sailor = MyInventoryDataManager.Instance.GetMySailorData(skillList[0]);
+                if (sailor.isHave && sailor.level >= 1)
                 {
                     fogs[0].SetActive(false);
                     fogs[1].SetActive(true);
@@ -83,8 +83,8 @@ public class UI_PassiveSkill : MonoBehaviour {
             List<ESailor> skillList = SailorDataManager.Instance.skill_avoidEnvironment;
             if (skillList.Count > 0)
             {
-                MySailorInventory inf = MyInventoryDataManager.Instance.GetMySailorData(skillList[0]);
-                if (inf.isHave && inf.level >= 2)
+                MySailorInventory sailor = MyInventoryDataManager.Instance.GetMySailorData(skillList[0]);
+                if (sailor.isHave && sailor.level >= 2)
                 {
                     rocks[0].SetActive(false);
                     rocks[1].SetActive(true);

@@ -53,18 +53,18 @@ public class UI_ShipSlot : MonoBehaviour
         // same level.
         int shipLevel = PlayerInfo.Instance.GetShipLevel(myData.shipType);
         ShipBaseData baseData = ShipDataManager.Instance.GetShipBaseData(myData.shipType);
-        ShipBase tempShip = MyInventoryDataManager.Instance.GetShipBaseData(myData);
+        ShipBase spawnedShip = MyInventoryDataManager.Instance.GetShipBaseData(myData);
 
         nameText.text = baseData.shipName;
 
         levelText.text = string.Format("Lv. {0}", shipLevel);
 
-        // A ship that is not placed in the formation is not spawned, so tempShip is null and its
+        // A ship that is not placed in the formation is not spawned, so spawnedShip is null and its
         // attack and HP are left unset.
-        if(tempShip != null)
+        if(spawnedShip != null)
         {
-            attackText.text = tempShip.Damage.ToString();
-            hpText.text = tempShip.myHealth.HP_MAX.ToString();
+            attackText.text = spawnedShip.Damage.ToString();
+            hpText.text = spawnedShip.myHealth.HP_MAX.ToString();
         }
 
         // Only the first entry of equipSailerId is checked; -1 means no sailor assigned, which

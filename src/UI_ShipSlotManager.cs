@@ -31,9 +31,9 @@ public class UI_ShipSlotManager : MonoBehaviour
 
     public void Refresh()
     {
-        foreach(var data in shipSlotList)
+        foreach(var slot in shipSlotList)
         {
-            data.Refresh();
+            slot.Refresh();
         }        
     }
 
@@ -41,13 +41,13 @@ public class UI_ShipSlotManager : MonoBehaviour
     {
         // Reads the inventory list directly; ships added while enabled appear only after a disable
         // and enable cycle.
-        List<MyShipInventory> tempList = MyInventoryDataManager.Instance.myData.myShipDataList;
+        List<MyShipInventory> shipList = MyInventoryDataManager.Instance.myData.myShipDataList;
         
-        for(int i = 0; i < tempList.Count; ++i)
+        for(int i = 0; i < shipList.Count; ++i)
         {
-            UI_ShipSlot tempSlot = Instantiate(slotSrc, transform).GetComponent<UI_ShipSlot>();
-            tempSlot.SetData(tempList[i]);
-            shipSlotList.Add(tempSlot);
+            UI_ShipSlot slot = Instantiate(slotSrc, transform).GetComponent<UI_ShipSlot>();
+            slot.SetData(shipList[i]);
+            shipSlotList.Add(slot);
         }
     }
 }

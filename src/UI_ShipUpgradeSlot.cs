@@ -76,7 +76,7 @@ public class UI_ShipUpgradeSlot : MonoBehaviour
         myBaseData = ShipDataManager.Instance.GetShipBaseData(myType);
 
         // 함선 레벨
-        int tempHave = 0;
+        int level = 0;
         // The main ship always counts as owned; only sub ships can show the locked state with the
         // island unlock progress.
         if (myType != EShipType.MAIN && !PlayerInfo.Instance.IsHaveSubShip(myType))
@@ -110,23 +110,23 @@ public class UI_ShipUpgradeSlot : MonoBehaviour
         }
 
         // Sub ship level is floored at 1, while the main ship level is used as stored.
-        tempHave = Mathf.Max(1, PlayerInfo.Instance.GetShipLevel(myType));
+        level = Mathf.Max(1, PlayerInfo.Instance.GetShipLevel(myType));
         if (myType == EShipType.MAIN)
         {
-            tempHave = PlayerInfo.Instance.myData.mainShipLevel;
+            level = PlayerInfo.Instance.myData.mainShipLevel;
         }
 
         nameText.font = LanguageManager.Instance.getLanguageFont();
         nameText.text = LanguageManager.Instance.translate(myBaseData.shipName);
 
         // Level 1000 and above shows MAX; the lookups below clamp to index 999.
-        if (tempHave >= 1000)
+        if (level >= 1000)
         {
             levelText.text = string.Format("Lv. MAX");
         }
         else
         {
-            levelText.text = string.Format("Lv. {0}", tempHave);
+            levelText.text = string.Format("Lv. {0}", level);
         }
 
         ShipSubData shipSubData = ShipDataManager.Instance.GetSubShipData(myBaseData.id, shipLevel);
@@ -138,8 +138,8 @@ public class UI_ShipUpgradeSlot : MonoBehaviour
         }
 
         // 스테이터스
-        tempHave = Mathf.Clamp(tempHave - 1, 0, 999);
-        SheetData shipStat = ShipDataManager.Instance.GetShipSheetData(myBaseData.id, tempHave + 1);
+        level = Mathf.Clamp(level - 1, 0, 999);
+        SheetData shipStat = ShipDataManager.Instance.GetShipSheetData(myBaseData.id, level + 1);
         hpText.text = Numbering.Convert(shipStat.health);
         attackText.text = Numbering.Convert(shipStat.attack);
 
@@ -154,16 +154,16 @@ public class UI_ShipUpgradeSlot : MonoBehaviour
 
         coolTimeText.text = string.Format("{0}Sec", shipStat.fireCoolTime.ToString("F1"));
 
-        long tempPrice = 0;
+        long price = 0;
 
         // 가격
         if (myType == EShipType.MAIN)
         {
-            tempPrice = upgradeMainPriceData.dataArray[tempHave].Gold;
+            price = upgradeMainPriceData.dataArray[level].Gold;
         }
         else
         {
-            tempPrice = upgradePriceData.dataArray[tempHave].Gold;
+            price = upgradePriceData.dataArray[level].Gold;
         }
         // Per-type discount on the base table price, truncated toward zero; a price of 1000
         // becomes 400 for Normal and 600 for Guide. The same switch appears in Upgrade and
@@ -171,31 +171,31 @@ public class UI_ShipUpgradeSlot : MonoBehaviour
         switch (myBaseData.id)
         {
             case EShipType.Normal:
-                tempPrice = (long)(tempPrice * 0.4f);
+                price = (long)(price * 0.4f);
                 break;
 
             case EShipType.Cannon:
-                tempPrice = (long)(tempPrice * 0.5f);
+                price = (long)(price * 0.5f);
                 break;
 
             case EShipType.Rapid:
-                tempPrice = (long)(tempPrice * 0.5f);
+                price = (long)(price * 0.5f);
                 break;
 
             case EShipType.Gas:
-                tempPrice = (long)(tempPrice * 0.5f);
+                price = (long)(price * 0.5f);
                 break;
 
             case EShipType.Guide:
-                tempPrice = (long)(tempPrice * 0.6f);
+                price = (long)(price * 0.6f);
                 break;
 
             case EShipType.Multi:
-                tempPrice = (long)(tempPrice * 0.6f);
+                price = (long)(price * 0.6f);
                 break;
         }
 
-        priceText[0].text = Numbering.Convert(tempPrice);
+        priceText[0].text = Numbering.Convert(price);
         priceIconImage[0].sprite = UI_Manager.Instance.GetMoneyIcon(EMonenyType.gold);
 
         // IsCanSpawn also toggles the max-level objects, so calling it here keeps them current.
@@ -209,7 +209,7 @@ public class UI_ShipUpgradeSlot : MonoBehaviour
             upgradeCustomBtn.enabled = false;
 
             // At max level the button is disabled but the price is only dimmed when gold is short.
-            if (PlayerInfo.Instance.myData.gold < tempPrice)
+            if (PlayerInfo.Instance.myData.gold < price)
             {
                 priceCanvasGroup[0].alpha = 0.4f;
             }
@@ -224,17 +224,17 @@ public class UI_ShipUpgradeSlot : MonoBehaviour
     {
         if (IsCanSpawn())
         {
-            int tempLevel = Mathf.Max(1, PlayerInfo.Instance.GetShipLevel(myType));
+            int level = Mathf.Max(1, PlayerInfo.Instance.GetShipLevel(myType));
             if (myType == EShipType.MAIN)
             {
-                tempLevel = PlayerInfo.Instance.myData.mainShipLevel;
+                level = PlayerInfo.Instance.myData.mainShipLevel;
             }
 
             // 실제 함선들 레벨 업해주기
             List<ShipSubController> list = GameManager.Instance.playerShipController.subShipList;
-            long tempUpgradeGold = 0;
+            long upgradeGold = 0;
             // The tier is computed from the new level, so reaching level 100 already picks tier 2.
-            EShipSub shipLevel = (EShipSub)Mathf.Clamp(((tempLevel + 1) / 100) + 1, 1, 10);
+            EShipSub shipLevel = (EShipSub)Mathf.Clamp(((level + 1) / 100) + 1, 1, 10);
             ShipSubData shipData = ShipDataManager.Instance.GetSubShipData(myType, shipLevel);
 
             foreach (ShipSubController item in list)
@@ -243,15 +243,15 @@ public class UI_ShipUpgradeSlot : MonoBehaviour
                 {
                     // The HP ratio is kept across the level change; at 50% with a new max of 300,
                     // health becomes 150.
-                    float temp = item.myShip.myHealth.HpRatio;
+                    float hpRatio = item.myShip.myHealth.HpRatio;
 
-                    item.myShip.SetLevel(tempLevel + 1);
-                    int HP_MAX = item.myShip.myHealth.HP_MAX;
-                    int temp1 = (int)(HP_MAX * temp);
-                    item.myShip.myHealth.SetHealthPoint(temp1, HP_MAX);
+                    item.myShip.SetLevel(level + 1);
+                    int hpMax = item.myShip.myHealth.HP_MAX;
+                    int hp = (int)(hpMax * hpRatio);
+                    item.myShip.myHealth.SetHealthPoint(hp, hpMax);
 
                     // On each 100-level boundary the ship model is swapped for the new tier.
-                    if (((tempLevel + 1) % 100) == 0)
+                    if (((level + 1) % 100) == 0)
                     {
                         item.myShip.SpawnShipModel(shipData.modelSrc, ELayerType.Player);
 
@@ -261,39 +261,39 @@ public class UI_ShipUpgradeSlot : MonoBehaviour
             }
 
             // 플레이어 정보 저장
-            PlayerInfo.Instance.SetShipLevel(myType, tempLevel + 1);
+            PlayerInfo.Instance.SetShipLevel(myType, level + 1);
 
             // 업그레이드 비용 불러오기
-            tempLevel = Mathf.Clamp(tempLevel - 1, 0, 999);
+            level = Mathf.Clamp(level - 1, 0, 999);
 
-            tempUpgradeGold = upgradePriceData.dataArray[tempLevel].Gold;
+            upgradeGold = upgradePriceData.dataArray[level].Gold;
             switch (myBaseData.id)
             {
                 case EShipType.Normal:
-                    tempUpgradeGold = (long)(tempUpgradeGold * 0.4f);
+                    upgradeGold = (long)(upgradeGold * 0.4f);
                     break;
 
                 case EShipType.Cannon:
-                    tempUpgradeGold = (long)(tempUpgradeGold * 0.5f);
+                    upgradeGold = (long)(upgradeGold * 0.5f);
                     break;
 
                 case EShipType.Rapid:
-                    tempUpgradeGold = (long)(tempUpgradeGold * 0.5f);
+                    upgradeGold = (long)(upgradeGold * 0.5f);
                     break;
 
                 case EShipType.Gas:
-                    tempUpgradeGold = (long)(tempUpgradeGold * 0.5f);
+                    upgradeGold = (long)(upgradeGold * 0.5f);
                     break;
 
                 case EShipType.Guide:
-                    tempUpgradeGold = (long)(tempUpgradeGold * 0.6f);
+                    upgradeGold = (long)(upgradeGold * 0.6f);
                     break;
 
                 case EShipType.Multi:
-                    tempUpgradeGold = (long)(tempUpgradeGold * 0.6f);
+                    upgradeGold = (long)(upgradeGold * 0.6f);
                     break;
             }
-            PlayerInfo.Instance.AddMoney(EMonenyType.gold, -tempUpgradeGold, false, 0f, 0.5f);
+            PlayerInfo.Instance.AddMoney(EMonenyType.gold, -upgradeGold, false, 0f, 0.5f);
 
             PlayerInfo.Instance.SaveData();
 
@@ -324,15 +324,15 @@ public class UI_ShipUpgradeSlot : MonoBehaviour
     /// </summary>
     bool IsCanSpawn()
     {
-        bool temp = true;
-        int tempLevel = Mathf.Max(1, PlayerInfo.Instance.GetShipLevel(myType));
+        bool canUpgrade = true;
+        int level = Mathf.Max(1, PlayerInfo.Instance.GetShipLevel(myType));
         if (myType == EShipType.MAIN)
         {
-            tempLevel = PlayerInfo.Instance.myData.mainShipLevel;
+            level = PlayerInfo.Instance.myData.mainShipLevel;
         }
-        tempLevel = Mathf.Clamp(tempLevel - 1, 0, 999);
+        level = Mathf.Clamp(level - 1, 0, 999);
 
-        if(tempLevel >= 999)
+        if(level >= 999)
         {
             levelMaxObj.SetActive(true);
             levelNotMaxObj.SetActive(false);
@@ -340,46 +340,46 @@ public class UI_ShipUpgradeSlot : MonoBehaviour
             return false;
         }
 
-        long tempPrice = 0;
+        long price = 0;
         if (myType == EShipType.MAIN)
         {
-            tempPrice = upgradeMainPriceData.dataArray[tempLevel].Gold;
+            price = upgradeMainPriceData.dataArray[level].Gold;
         }
         else
         {
-            tempPrice = upgradePriceData.dataArray[tempLevel].Gold;
+            price = upgradePriceData.dataArray[level].Gold;
         }
         switch (myBaseData.id)
         {
             case EShipType.Normal:
-                tempPrice = (long)(tempPrice * 0.4f);
+                price = (long)(price * 0.4f);
                 break;
 
             case EShipType.Cannon:
-                tempPrice = (long)(tempPrice * 0.5f);
+                price = (long)(price * 0.5f);
                 break;
 
             case EShipType.Rapid:
-                tempPrice = (long)(tempPrice * 0.5f);
+                price = (long)(price * 0.5f);
                 break;
 
             case EShipType.Gas:
-                tempPrice = (long)(tempPrice * 0.5f);
+                price = (long)(price * 0.5f);
                 break;
 
             case EShipType.Guide:
-                tempPrice = (long)(tempPrice * 0.6f);
+                price = (long)(price * 0.6f);
                 break;
 
             case EShipType.Multi:
-                tempPrice = (long)(tempPrice * 0.6f);
+                price = (long)(price * 0.6f);
                 break;
         }
-        if(PlayerInfo.Instance.myData.gold < tempPrice)
+        if(PlayerInfo.Instance.myData.gold < price)
         {
-            temp = false;
+            canUpgrade = false;
         }
 
-        return temp;
+        return canUpgrade;
     }
 }

@@ -67,8 +67,8 @@ public class UI_SkillCrewSlot : MonoBehaviour
     private void Awake()
     {
         // The crew slot is created once here and reused by every SetData call.
-        GameObject tempCrew = Instantiate(crewSlotSrc, crewSlotPivotTrans.position, Quaternion.identity, crewSlotPivotTrans);
-        myCrewSlot = tempCrew.GetComponent<UI_CrewSlot>();
+        GameObject crewSlotObj = Instantiate(crewSlotSrc, crewSlotPivotTrans.position, Quaternion.identity, crewSlotPivotTrans);
+        myCrewSlot = crewSlotObj.GetComponent<UI_CrewSlot>();
 
         damageText.font = LanguageManager.Instance.getLanguageFont();
         buffValueText.font = LanguageManager.Instance.getLanguageFont();

@@ -69,9 +69,9 @@ public class UI_SpawnShipListManager : MonoBehaviour
         // appear under this transform.
         for (int i = 0; i < canSpawnShipType.Count; i++)
 		{
-			UI_GeneratorSlot go = Instantiate(shipSrc, transform).GetComponent<UI_GeneratorSlot>();
-			go.SetData(canSpawnShipType[i]);
-			spawnSlotList.Add(go);
+			UI_GeneratorSlot slot = Instantiate(shipSrc, transform).GetComponent<UI_GeneratorSlot>();
+			slot.SetData(canSpawnShipType[i]);
+			spawnSlotList.Add(slot);
 		}
 	}
 
@@ -82,9 +82,9 @@ public class UI_SpawnShipListManager : MonoBehaviour
 
 	public void Refresh()
 	{
- 		foreach (var ship in spawnSlotList)
+ 		foreach (var slot in spawnSlotList)
 		{
-			ship.Refresh();
+			slot.Refresh();
 		}
 	}
 }
