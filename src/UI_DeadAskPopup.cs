@@ -98,7 +98,7 @@ public class UI_DeadAskPopup : MonoBehaviour {
         while (true)
         {
             totalTime += Time.deltaTime;
-            float ratio = Mathf.Clamp01(totalTime / (float)askTime);
+            float ratio = Mathf.Clamp01(totalTime / askTime);
             topBar.fillAmount = 1 - ratio;
 
             if (ratio >= 1) break;

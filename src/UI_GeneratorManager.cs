@@ -107,7 +107,7 @@ public class UI_GeneratorManager : MonoBehaviour
 
             ShipBaseData baseData = ShipDataManager.Instance.GetShipBaseData(shipType);
             // Reserved ships are given back in RealGenerate, clamped at 0.
-            PlayerInfo.Instance.myData.reserveShipCount += (int)baseData.useCount;
+            PlayerInfo.Instance.myData.reserveShipCount += baseData.useCount;
         }
     }
 }

@@ -128,7 +128,7 @@ public class UI_GeneratorSlot : MonoBehaviour
     {
         AudioManager.Instance.PlaySFX("ship_spawn");
         // Releases the ship count reserved when the build started, floored at 0.
-        PlayerInfo.Instance.myData.reserveShipCount -= (int)shipData.useCount;
+        PlayerInfo.Instance.myData.reserveShipCount -= shipData.useCount;
         PlayerInfo.Instance.myData.reserveShipCount = Mathf.Max(0, PlayerInfo.Instance.myData.reserveShipCount);
         PlayerInfo.Instance.SaveData();
         //보조배의 레벨은 10개의 티어로 나누어져있으며, 1부터 시작한다. 그즉, 0부터 99는 1티어 입니다.

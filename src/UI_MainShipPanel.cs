@@ -146,7 +146,7 @@ public class UI_MainShipPanel : MonoBehaviour
 
             // The price row is the pre-upgrade level minus one, clamped to 0..999. Level 1 pays
             // row 0, and level 100 pays row 99.
-            selectedShipLevel = (ObscuredInt)Mathf.Clamp(selectedShipLevel - 1, 0, 999);
+            selectedShipLevel = Mathf.Clamp(selectedShipLevel - 1, 0, 999);
             var needGold = upgradeMainPriceData.dataArray[selectedShipLevel].Gold;
 
             // Gold is deducted after the level is raised, then saved, so the refresh shows the
@@ -291,7 +291,7 @@ public class UI_MainShipPanel : MonoBehaviour
         cannonCountText.text = "x" + ShipDataManager.Instance.GetMainData((EShipMain)tier).cannonCount.ToString();
 
         // The cooldown and price rows are indexed by level minus one, like the upgrade price.
-        selectedShipLevel = (ObscuredInt)Mathf.Clamp(selectedShipLevel - 1, 0, 999);
+        selectedShipLevel = Mathf.Clamp(selectedShipLevel - 1, 0, 999);
 
         coolTimeText.text = string.Format("{0}Sec", ShipDataManager.Instance.mainShipData.dataArray[selectedShipLevel].Firecooltime.ToString("F1"));
 

@@ -120,7 +120,7 @@ public class UI_ShipUpgradeSlot : MonoBehaviour
         nameText.text = LanguageManager.Instance.translate(myBaseData.shipName);
 
         // Level 1000 and above shows MAX; the lookups below clamp to index 999.
-        if (level >= 1000)
+        if (level >= ConstValue.ShipLevelMax)
         {
             levelText.text = string.Format("Lv. MAX");
         }

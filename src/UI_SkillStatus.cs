@@ -18,7 +18,7 @@ public class UI_SkillStatus : MonoBehaviour
     /// Charges hold 0..5; one refills every coolTime seconds, 180 by default, until full.
     /// </summary>
     private const int SKILL_MAX_COUNT = 5;
-    private int canUseCount = 5;
+    private int canUseCount = SKILL_MAX_COUNT;
     private float totalTime = 0;
     private float coolTime = 180;
 
