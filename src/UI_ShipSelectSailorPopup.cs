@@ -62,9 +62,9 @@ public class UI_ShipSelectSailorPopup : MonoBehaviour
 
         // Maps level to a sub-ship stage of 1..10, e.g. level 250 gives 3 and 950 or more gives
         // 10.
-        var enumIndex = Mathf.Clamp((shipLevel / 100) + 1, 1, 10);
+        var stage = Mathf.Clamp((shipLevel / 100) + 1, 1, 10);
 
-        var subData = ShipDataManager.Instance.GetSubShipData(selectedShip.shipType, (EShipSub)enumIndex);
+        var subData = ShipDataManager.Instance.GetSubShipData(selectedShip.shipType, (EShipSub)stage);
 
         // Falls back to the first stage when that stage has no data or model.
         if (subData == null || subData.modelSrc == null)
