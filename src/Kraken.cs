@@ -188,10 +188,10 @@ public class Kraken : Boss
 
     void SpawnFrontPlayer()
     {
-        StartCoroutine(FrontPlayerRutine());
+        StartCoroutine(FrontPlayerRoutine());
     }
 
-    IEnumerator FrontPlayerRutine()
+    IEnumerator FrontPlayerRoutine()
     {
         ShipBase player = GameManager.Instance.playerShip;
         GameObject[] warningObjs = new GameObject[3];
@@ -251,10 +251,10 @@ public class Kraken : Boss
 
     void SpawnBelowPlayer()
     {
-        StartCoroutine(BelowPlayerRutine());
+        StartCoroutine(BelowPlayerRoutine());
     }
 
-    IEnumerator BelowPlayerRutine()
+    IEnumerator BelowPlayerRoutine()
 	{
         float warningTime = 3f;
 

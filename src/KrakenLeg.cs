@@ -174,13 +174,13 @@ public class KrakenLeg : MonoBehaviour
             attackCollider.enabled = false;
         }
 
-        StartCoroutine(DestroyRutine());
+        StartCoroutine(DestroyRoutine());
     }
 
     /// <summary>
     /// The splash shows 0.3s into the 0.8s sink, and the object goes 1.3s after the sink starts.
     /// </summary>
-    IEnumerator DestroyRutine()
+    IEnumerator DestroyRoutine()
     {
         yield return new WaitForSeconds(3f);
         modelTrans.DOMoveY(-40f, 0.8f);

@@ -353,10 +353,10 @@ public class Shark : Boss
     void DashStart()
     {
         
-        StartCoroutine(DashRutine());
+        StartCoroutine(DashRoutine());
     }
 
-    IEnumerator DashRutine()
+    IEnumerator DashRoutine()
     {
         yield return new WaitUntil(() => GameManager.Instance.playerShip != null);
         // If the player is over 300 away, the dash is skipped and a new roam begins.

@@ -29,7 +29,7 @@ public class ShipEnemyController : MonoBehaviour
     private EShipMoveType moveType;
     private Vector3 placeGoBack = Vector3.zero;
     private UI_WorldMapSameScale patrolWorldIcon;
-    private Coroutine goBackCorutine;
+    private Coroutine goBackCoroutine;
     private int coruseNum;
     private List<ShipBase> patrolSubShipList;
 
@@ -52,13 +52,13 @@ public class ShipEnemyController : MonoBehaviour
 
 	public  void  StartGoBackStartPositionCoroutine(float waitTime = 60f)
     {
-        if (goBackCorutine != null)
+        if (goBackCoroutine != null)
 		{
-			StopCoroutine(goBackCorutine);
-			goBackCorutine = null;
+			StopCoroutine(goBackCoroutine);
+			goBackCoroutine = null;
 		}
 
-		goBackCorutine = StartCoroutine(GoBackStartPosition(waitTime));
+		goBackCoroutine = StartCoroutine(GoBackStartPosition(waitTime));
 	}
 
 	private IEnumerator GoBackStartPosition(float time)
@@ -168,9 +168,9 @@ public class ShipEnemyController : MonoBehaviour
                 if (sholdGoBack)
                 {
 					// Setting isGoingBack first makes every later FixedUpdate return early, so no
-					// follow or combat coroutine restarts while GoBackRutine steers.
+					// follow or combat coroutine restarts while GoBackRoutine steers.
 					isGoingBack = true;
-					StartCoroutine(GoBackRutine());
+					StartCoroutine(GoBackRoutine());
 
 					if (followCoroutine != null)
 					{
@@ -318,7 +318,7 @@ public class ShipEnemyController : MonoBehaviour
 
                 if (followCoroutine == null)
                 {
-                    followCoroutine = StartCoroutine(TargetFollowRutine());
+                    followCoroutine = StartCoroutine(TargetFollowRoutine());
                 }
             }
            
@@ -332,7 +332,7 @@ public class ShipEnemyController : MonoBehaviour
                     case EShipMoveType.WAIT:
                         break;
                     case EShipMoveType.PATROL:
-                        followCoroutine = StartCoroutine(PatrolRutine());
+                        followCoroutine = StartCoroutine(PatrolRoutine());
                         break;
                     default:
                         break;
@@ -388,7 +388,7 @@ public class ShipEnemyController : MonoBehaviour
 
     }
 
-    private IEnumerator GoBackRutine()
+    private IEnumerator GoBackRoutine()
     {
         WaitForFixedUpdate wait = new WaitForFixedUpdate();
 
@@ -427,7 +427,7 @@ public class ShipEnemyController : MonoBehaviour
                 StopCoroutine(followCoroutine);
             }
 
-            followCoroutine = StartCoroutine(PatrolRutine());
+            followCoroutine = StartCoroutine(PatrolRoutine());
         }
 
         // 타겟 해제
@@ -525,7 +525,7 @@ public class ShipEnemyController : MonoBehaviour
         }
     }
 
-    private IEnumerator TargetFollowRutine()
+    private IEnumerator TargetFollowRoutine()
     {
         WaitForFixedUpdate wait = new WaitForFixedUpdate();
         while (true)
@@ -538,7 +538,7 @@ public class ShipEnemyController : MonoBehaviour
         }
     }
 
-    private IEnumerator PatrolRutine()
+    private IEnumerator PatrolRoutine()
     {
         WaitForFixedUpdate wait = new WaitForFixedUpdate();
 
@@ -752,7 +752,7 @@ public class ShipEnemyController : MonoBehaviour
 
     /// <summary>
     /// Keeps the last target when the finder set is empty, so targetEnemy is cleared only by
-    /// GoBackRutine.
+    /// GoBackRoutine.
     /// </summary>
     private IEnumerator NearTargetCheck()
     {

@@ -160,10 +160,10 @@ public class Siren : Boss
 
         isDie = true;
         anim.SetTrigger("Die");
-        StartCoroutine(DieRutine());
+        StartCoroutine(DieRoutine());
     }
 
-    IEnumerator DieRutine()
+    IEnumerator DieRoutine()
     {
         yield return new WaitForSeconds(0.5f);
         // Waits until the death clip has played through once; the 0.5 s delay lets the trigger

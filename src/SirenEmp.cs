@@ -27,10 +27,10 @@ public class SirenEmp : MonoBehaviour
         sphereCollider.radius = 0.0f;
         
         overLapCheckSet.Clear();
-        StartCoroutine(FixedUpdateRutine());
+        StartCoroutine(FixedUpdateRoutine());
     }
 
-    private IEnumerator FixedUpdateRutine()
+    private IEnumerator FixedUpdateRoutine()
     {
         WaitForFixedUpdate wait = new WaitForFixedUpdate();
         // Short delay before expansion, after the collider is re-enabled at radius 0.

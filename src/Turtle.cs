@@ -161,10 +161,10 @@ public class Turtle : Boss
 
     private void AttackLeaf()
     {
-        StartCoroutine(AttackLeafRutine());
+        StartCoroutine(AttackLeafRoutine());
     }
 
-    private IEnumerator AttackLeafRutine()
+    private IEnumerator AttackLeafRoutine()
     {
         for (int i = 0; i < myLeafs.Length; i++)
         {
