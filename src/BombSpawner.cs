@@ -69,9 +69,9 @@ public class BombSpawner : WeaponBase
         int shipLevel = myShip.myLevel;
         // Levels below 1 are raised to 1 for the spawned ship, e.g. 0 gives level 1.
         shipLevel = Mathf.Clamp(shipLevel - 1, 0, 999);
-        ShipBase ailen = EnemySpawnManager.Instance.Spawn(EShipType.SuicideBomb, shipLevel + 1);
-        ailen.transform.position = this.transform.position;
-        ailen.transform.rotation = this.transform.rotation;
+        ShipBase bomb = EnemySpawnManager.Instance.Spawn(EShipType.SuicideBomb, shipLevel + 1);
+        bomb.transform.position = this.transform.position;
+        bomb.transform.rotation = this.transform.rotation;
 
         StartCoroutine(FireCoroutine());
     }

@@ -87,11 +87,11 @@ public class CarrierController : MonoBehaviour
         WaitForFixedUpdate wait = new WaitForFixedUpdate();
 
         // Starts at 1 because the ship begins on point 0.
-        int nowGoalCount = 1;
+        int goalIndex = 1;
 
         while (true)
         {
-            Vector3 dir = transform.position - destinationList[nowGoalCount];
+            Vector3 dir = transform.position - destinationList[goalIndex];
 
             // Within about 3.16 units (sqr 10) of a waypoint, it turns for 4 s without
             // accelerating before heading on.
@@ -102,7 +102,7 @@ public class CarrierController : MonoBehaviour
                 while(true)
                 {
                     // The turn aims at the next waypoint; the last one has none, so it aims at itself.
-                    dir = transform.position - destinationList[Mathf.Min(nowGoalCount + 1, destinationList.Count - 1)];
+                    dir = transform.position - destinationList[Mathf.Min(goalIndex + 1, destinationList.Count - 1)];
                     dir.y = 0;
                     dir.Normalize();
 
@@ -121,10 +121,10 @@ public class CarrierController : MonoBehaviour
                     yield return wait;
                 }
 
-                ++nowGoalCount;
+                ++goalIndex;
 
                 // Stops after the last waypoint; the ship is left with no further steering.
-                if (nowGoalCount == destinationList.Count)
+                if (goalIndex == destinationList.Count)
                     break;
             }
 

@@ -13,7 +13,7 @@ public class Kraken : Boss
 
 	const float firstPattern = 100;
 	const float secondPattern = 60;
-	const float thridPattern = 30;
+	const float thirdPattern = 30;
 
     [SerializeField] Transform modelTrans;
     [Header("=================")]
@@ -38,10 +38,10 @@ public class Kraken : Boss
     {
         base.Awake();
 
-        // The constants are passed as the second argument here, and thridPattern is also used as
+        // The constants are passed as the second argument here, and thirdPattern is also used as
         // the first argument and as the spawn distance ahead of the player.
         AddPattern(12f, firstPattern, SpawnBelowPlayer);
-        AddPattern(thridPattern, secondPattern, SpawnFrontPlayer);
+        AddPattern(thirdPattern, secondPattern, SpawnFrontPlayer);
         AddPattern(7f, secondPattern, SpawnMiniKraken);
     }
 
@@ -199,7 +199,7 @@ public class Kraken : Boss
         Quaternion[] rot = new Quaternion[3];
         KrakenLeg[] leg = new KrakenLeg[3];
 
-        float range = thridPattern;
+        float range = thirdPattern;
 
         // The first leg rises straight ahead of the player, turned 180 degrees to face back toward
         // it.

@@ -272,8 +272,8 @@ public class Shark : Boss
         roamPosList.Clear();
 
         // The int Range excludes its upper bound, so this is always 6 points.
-        var randTmp = UnityEngine.Random.Range(6, 7);
-        for(int i = 0; i != randTmp; ++i)
+        var roamPointCount = UnityEngine.Random.Range(6, 7);
+        for(int i = 0; i != roamPointCount; ++i)
         {
             // Each point is 30 to 70 units from the spawn, in a random direction, at water level.
             Vector3 pos = spawnPos + Quaternion.Euler(0, UnityEngine.Random.Range(0f, 360f), 0f) * Vector3.forward * UnityEngine.Random.Range(30, MAX_ROAMDISTANCE);
@@ -451,13 +451,13 @@ public class Shark : Boss
 
             if(GameManager.Instance.playerShip != null)
             {
-                Vector3 toRandPos = GameManager.Instance.playerShip.transform.position - movePos;
-                toRandPos.y = 0f;
-                var dist = toRandPos.magnitude;
+                Vector3 toPlayer = GameManager.Instance.playerShip.transform.position - movePos;
+                toPlayer.y = 0f;
+                var dist = toPlayer.magnitude;
 
                 if(dist > 60f)
                 {
-                    movePos += (toRandPos.normalized * (dist - 60f));
+                    movePos += (toPlayer.normalized * (dist - 60f));
                 }
             }
 

@@ -21,7 +21,7 @@ public class Siren : Boss
     /// Stored squared so it can be compared with sqrMagnitude without a square root. Example: 55 m
     /// becomes 3025.
     /// </summary>
-    private float neerDist = 55.0f * 55.0f; // 55미터.
+    private float nearDistSqr = 55.0f * 55.0f; // 55미터.
     private bool isNeverComeNear = true;
     
     [SerializeField] private ParticleSystem harpParticleSystem;
@@ -34,22 +34,22 @@ public class Siren : Boss
         anim = GetComponentInChildren<Animator>();
         
         // The melee patterns run only while the player is within 55 m.
-        AddPattern(12.0f, 100.0f, HarpAttack, 8.0f, isNeer);
-        AddPattern(15.0f, 100.0f, ThrowHarp, 0.0f, isNeer);
-        AddPattern(20.0f, 100.0f, Emp, 0.0f, isNeer);
+        AddPattern(12.0f, 100.0f, HarpAttack, 8.0f, isNear);
+        AddPattern(15.0f, 100.0f, ThrowHarp, 0.0f, isNear);
+        AddPattern(20.0f, 100.0f, Emp, 0.0f, isNear);
         // Harp playing is a ranged punish, ticking while the player stays away.
         AddPattern(1.0f, 300.0f, PlayHarp, 0.0f, canPlayHarp);
         
         AddPattern(35.0f, 100.0f, MakeTornado);
     }
 
-    private bool isNeer()
+    private bool isNear()
     {
         var ship = GameManager.Instance.playerShip;
         if (ship != null)
         {
             var dist = transform.position - ship.transform.position;
-            if (dist.sqrMagnitude < neerDist)
+            if (dist.sqrMagnitude < nearDistSqr)
                 return true;
             else
                 return false;
@@ -82,7 +82,7 @@ public class Siren : Boss
                 }
                 else
                 {
-                    if (dist.sqrMagnitude > neerDist)
+                    if (dist.sqrMagnitude > nearDistSqr)
                         return true;
                     else
                         return false;
@@ -116,10 +116,10 @@ public class Siren : Boss
         shockDamage = mainShipData.Health / 20;
         playHarpDamage = mainShipData.Health / 30;
         
-        float enemyHp = EnemySpawnManager.Instance.EnemyHealthFactor;
+        float healthFactor = EnemySpawnManager.Instance.EnemyHealthFactor;
         // Health scales with the player-equivalent damage. Example: damage 10 and factor 1 give
         // 2280 HP.
-        myHealth.SetHealthPoint((int)(damage * 1.9f * 120.0f * enemyHp));
+        myHealth.SetHealthPoint((int)(damage * 1.9f * 120.0f * healthFactor));
     }
 
     private IEnumerator Start()

@@ -51,13 +51,13 @@ public class Turtle : Boss
         int bossDataIndex = Mathf.Clamp(status.bossLevel - 1, 0, 999);
         // One ship tier per 100 levels, clamped to 1..10: level 1 gives 1, level 250 gives 3,
         // level 2000 gives 10.
-        EShipMain economyShip = (EShipMain)(Mathf.Clamp(status.bossLevel / 100 + 1, 1, 10));
+        EShipMain shipTier = (EShipMain)(Mathf.Clamp(status.bossLevel / 100 + 1, 1, 10));
 
         MainShipDataData bossShipData = ShipDataManager.Instance.mainShipData.dataArray[bossDataIndex];
-        ShipMainData boss = ShipDataManager.Instance.GetMainData(economyShip);
+        ShipMainData shipMainData = ShipDataManager.Instance.GetMainData(shipTier);
         // Integer product divided by fire cooldown; for example Attack 10, 4 cannons, cooldown 2
         // gives 20.
-        int bossDPS = (int)(((bossShipData.Attack * boss.cannonCount) / bossShipData.Firecooltime));
+        int bossDPS = (int)(((bossShipData.Attack * shipMainData.cannonCount) / bossShipData.Firecooltime));
 
         // Attack damages are fractions of the data row's health, so they scale with level; integer
         // division yields 0 when Health is below the divisor.
@@ -113,11 +113,11 @@ public class Turtle : Boss
         modelTrans.DOLocalMoveY(-33.0f, 2.0f);
         yield return new WaitForSeconds(1.4f);
 
-        GameObject asd = null;
+        GameObject splashObj = null;
 
-        if(ObjectPoolManager.TryGetNextObject("WaterSplash03", transform.position + new Vector3(0, 0.05f, 0), Quaternion.Euler(-90, 0, 0), out asd))
+        if(ObjectPoolManager.TryGetNextObject("WaterSplash03", transform.position + new Vector3(0, 0.05f, 0), Quaternion.Euler(-90, 0, 0), out splashObj))
         {
-            asd.transform.localScale = Vector3.one * 5;
+            splashObj.transform.localScale = Vector3.one * 5;
         }
 
         yield return new WaitForSeconds(2);
@@ -127,12 +127,12 @@ public class Turtle : Boss
         Destroy(this.gameObject);
     }
 
-    bool asd;
+    bool isStaggeredVolley;
     private void FireFlowerSeed()
     {
         // Alternates each call: staggered volley one call, simultaneous volley the next.
-        asd = !asd;
-        if (asd)
+        isStaggeredVolley = !isStaggeredVolley;
+        if (isStaggeredVolley)
         {
             StartCoroutine("FireFlowerSeedRutine");
         }

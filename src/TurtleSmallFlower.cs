@@ -81,9 +81,9 @@ public class TurtleSmallFlower : MonoBehaviour
             else
             {
                 Vector3 dir = playerShip.transform.position - transform.position;
-                float sqrX = dir.sqrMagnitude;
+                float sqrDistance = dir.sqrMagnitude;
 
-                if (sqrX < limitRange * limitRange)
+                if (sqrDistance < limitRange * limitRange)
                 {
                     dir.y = 0;
                     dir.Normalize();
