@@ -111,12 +111,12 @@ public class EnemySpawnManager : MonoBehaviour
 
         float totalTime = 0;
         float coolTime = 37f;
-        float patternStartTime = 5f;
-        float patternCoolTime = 90f;
+        float firstWaveDelay = 5f;
+        float spawnDistance = 90f;
 
         // Starts the timer 5 seconds short of the 37 second cooldown, so the first wave comes
         // about 5 seconds after spawning begins rather than 37.
-        totalTime = coolTime - patternStartTime;
+        totalTime = coolTime - firstWaveDelay;
 
         while (true)
         {
@@ -162,10 +162,10 @@ public class EnemySpawnManager : MonoBehaviour
                 // mainShipLevel is 1-based here.
                 float factor = mainShipData.dataArray[(int)PlayerInfo.Instance.myData.mainShipLevel - 1].Levelfactor;
                 int count = (int)(factor / 1);
-                float temp = factor - 1 * count;
-                temp *= 1000;
+                float extraShipChance = factor - 1 * count;
+                extraShipChance *= 1000;
 
-                if (UnityEngine.Random.Range(0f, 1000f) <= temp)
+                if (UnityEngine.Random.Range(0f, 1000f) <= extraShipChance)
                     count++;
 
                 bool isCreateMainShip = false;
@@ -195,7 +195,7 @@ public class EnemySpawnManager : MonoBehaviour
                             maxDistanceShip.ShipDestroy(false);
                     }
 
-                    patternCoolTime = 70f;
+                    spawnDistance = 70f;
 
                     bool isMainShip = false;
 
@@ -247,9 +247,9 @@ public class EnemySpawnManager : MonoBehaviour
 
                     ShipBase spawnShipBase;
 
-                    // The spawn distance is the fixed 70 from patternCoolTime, ahead of the player
-                    // and pulled short of any island in the way.
-                    SpawnEnemyModel(playerTrans, patternCoolTime, out spawnShipBase);
+                    // spawnDistance is a fixed 70: the ship spawns that far ahead of the player,
+                    // pulled short of any island in the way.
+                    SpawnEnemyModel(playerTrans, spawnDistance, out spawnShipBase);
 
                     // Later ships in the wave are pushed sideways by 8..29 times their index, to a
                     // random side, so they do not stack.

@@ -30,14 +30,14 @@ public class ShipEnemyController : MonoBehaviour
     private Vector3 placeGoBack = Vector3.zero;
     private UI_WorldMapSameScale patrolWorldIcon;
     private Coroutine goBackCoroutine;
-    private int coruseNum;
+    private int courseIndex;
     private List<ShipBase> patrolSubShipList;
 
     private PatrolStatus myPatrolStatus;
     private Vector3 vecZero = Vector3.zero;
     private List<Vector3> patrolCourseList = new List<Vector3>();
 
-    private int listNum;
+    private int lineSlot;
 
     private void Awake()
 	{
@@ -145,27 +145,27 @@ public class ShipEnemyController : MonoBehaviour
             // 너무 멀리 나갔으면 돌아가라!
             if (dirToStartPosition.sqrMagnitude > 25600f)
             {
-                bool sholdRoot = false;
-                bool sholdGoBack = false;
+                bool hasNoTarget = false;
+                bool shouldGoBack = false;
 
                 if (targetEnemy == null)
                 {
-                    sholdRoot = true;
-                    sholdGoBack = true;
+                    hasNoTarget = true;
+                    shouldGoBack = true;
                 }
 
-                if (!sholdRoot)
+                if (!hasNoTarget)
                 {
                     var target = targetEnemy.transform.position - transform.position;
                     // Even past the leash, the ship keeps chasing a target within 20 units (400
                     // squared); it turns back only when the target is gone or farther away.
                     if (target.sqrMagnitude > 20 * 20)
                     {
-                        sholdGoBack = true;
+                        shouldGoBack = true;
                     }
                 }
 
-                if (sholdGoBack)
+                if (shouldGoBack)
                 {
 					// Setting isGoingBack first makes every later FixedUpdate return early, so no
 					// follow or combat coroutine restarts while GoBackRoutine steers.
@@ -551,7 +551,7 @@ public class ShipEnemyController : MonoBehaviour
         {
             // Walks the course forward then backward, ping-pong. With 4 points:
             // 0,1,2,3,2,1,0,1,... A waypoint counts as reached within 5 units (25 squared).
-            Vector3 target = patrolCourseList[coruseNum];
+            Vector3 target = patrolCourseList[courseIndex];
             FollowTarget(target);
 
             Vector3 dir = target - transform.position;
@@ -559,22 +559,22 @@ public class ShipEnemyController : MonoBehaviour
             {
                 if (!goBack)
                 {
-                    coruseNum++;
-                    if (coruseNum >= patrolCourseList.Count)
+                    courseIndex++;
+                    if (courseIndex >= patrolCourseList.Count)
                     {
                         goBack = true;
                         // With a single course point the index stays at 0.
-                        coruseNum = Mathf.Max(patrolCourseList.Count - 2, 0);
+                        courseIndex = Mathf.Max(patrolCourseList.Count - 2, 0);
                     }
 
                 }
                 else
                 {
-                    coruseNum--;
-                    if (coruseNum <= -1)
+                    courseIndex--;
+                    if (courseIndex <= -1)
                     {
                         goBack = false;
-                        coruseNum = Mathf.Min(1, patrolCourseList.Count - 1);
+                        courseIndex = Mathf.Min(1, patrolCourseList.Count - 1);
                     }
                 }
 
@@ -598,7 +598,7 @@ public class ShipEnemyController : MonoBehaviour
 		}
         patrolSubShipList.Clear();
         subShipList.Clear();
-        listNum = 0;
+        lineSlot = 0;
 
         SpawnPatrolSubShip(myPatrolStatus);
     }
@@ -794,15 +794,15 @@ public class ShipEnemyController : MonoBehaviour
             EShipType spawnType = SpawnType;
             // Escort level is leader level / 100 + 1, clamped to 1..10; a level-250 leader gives
             // 3.
-            int ShipSubLevel = Mathf.Clamp(myShip.myLevel / 100 + 1, 1, 10);
+            int subLevel = Mathf.Clamp(myShip.myLevel / 100 + 1, 1, 10);
 
 
-            // listNum carries over between spawn calls, so every escort takes the next formation
+            // lineSlot carries over between spawn calls, so every escort takes the next formation
             // slot from the line data; PatrolReset sets it back to 0 when it replaces the escorts.
-            var pos = transform.TransformVector(lineData[listNum].localPosition) + transform.position;
+            var pos = transform.TransformVector(lineData[lineSlot].localPosition) + transform.position;
 
-            ShipSubController script = ShipGenerator.Instance.SpawnSubShip(pos, transform.rotation, myShip, lineData[listNum].localPosition);
-            ShipSubData subData = ShipDataManager.Instance.GetSubShipData(spawnType, (EShipSub)ShipSubLevel);
+            ShipSubController script = ShipGenerator.Instance.SpawnSubShip(pos, transform.rotation, myShip, lineData[lineSlot].localPosition);
+            ShipSubData subData = ShipDataManager.Instance.GetSubShipData(spawnType, (EShipSub)subLevel);
             // Falls back to the LEVEL_01 data when the scaled level has no entry or no model.
             if (subData == null || subData.modelSrc == null)
                 subData = ShipDataManager.Instance.GetSubShipData(spawnType, EShipSub.LEVEL_01);
@@ -819,7 +819,7 @@ public class ShipEnemyController : MonoBehaviour
 
 
 
-            script.SetTarget(myShip, transform.TransformVector(lineData[listNum].localPosition));
+            script.SetTarget(myShip, transform.TransformVector(lineData[lineSlot].localPosition));
 			script.SetBaseData(baseData);
             // Escorts take the leader's parent rather than the leader itself, so they move under
             // their own physics and only track the offset.
@@ -827,7 +827,7 @@ public class ShipEnemyController : MonoBehaviour
             script.transform.forward = transform.forward;
             script.myShip.SetLevel(myShip.myLevel);
             AddSubShip(script);
-            listNum++;
+            lineSlot++;
             callBack?.Invoke(script.myShip);
             EnemySpawnManager.Instance.AddOnlyHealth(script.myShip.myHealth);
             
