@@ -161,8 +161,8 @@ public class EnemySpawnManager : MonoBehaviour
                 // equal to the fraction, e.g. 2.3 gives 2 ships, or 3 with about 30% chance.
                 // mainShipLevel is 1-based here.
                 float factor = mainShipData.dataArray[(int)PlayerInfo.Instance.myData.mainShipLevel - 1].Levelfactor;
-                int count = (int)(factor / 1);
-                float extraShipChance = factor - 1 * count;
+                int count = (int)factor;
+                float extraShipChance = factor - count;
                 extraShipChance *= 1000;
 
                 if (UnityEngine.Random.Range(0f, 1000f) <= extraShipChance)

@@ -226,8 +226,7 @@ public class KrakenLeg : MonoBehaviour
         while(true)
         {
             info = anim.GetCurrentAnimatorStateInfo(0);
-            var isDead = info.IsName("Dead");
-            if(isDead)
+            if(info.IsName("Dead"))
                 break;
             yield return null;
         }

@@ -106,10 +106,10 @@ public class Shark : Boss
         var manualAttackDamage = (int)(shipPower / mainData.Firecooltime);
 
         // Attack damage scales with the data row's health and not with attack power.
-        cannonDamage = (int)(mainData.Health / 10);
-        teethDamage = (int)(mainData.Health / 8);
-        dashDamage = (int)(mainData.Health / 8);
-        jumpDamage = (int)(mainData.Health / 5);
+        cannonDamage = mainData.Health / 10;
+        teethDamage = mainData.Health / 8;
+        dashDamage = mainData.Health / 8;
+        jumpDamage = mainData.Health / 5;
 
         var healthFactor = EnemySpawnManager.Instance.EnemyHealthFactor;
         teethHealth = (int)((shipPower) * 1.5f * healthFactor);

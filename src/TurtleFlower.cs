@@ -30,7 +30,7 @@ public class TurtleFlower : MonoBehaviour
     }
 
     /// <summary>
-    /// Public event hooks, presumably called from animation events on the flower's animator.
+    /// Called from animation events on the flower's animator.
     /// </summary>
     public void ChargingOn()
     {
