@@ -202,41 +202,41 @@ public class EnemySpawnManager : MonoBehaviour
                     EShipType eShipType = EShipType.END;
 
                     float randomSpawn = Random.Range(0f, 100f);
-                    float probOne = 12f;
-                    float probTwo = 23f;
-                    float probThree = 19f;
-                    float probFour = 18f;
-                    float probFive = 6f;
-                    float probSix = 11f;
+                    float leaderProb = 12f;
+                    float normalProb = 23f;
+                    float rapidProb = 19f;
+                    float cannonProb = 18f;
+                    float gasProb = 6f;
+                    float guideProb = 11f;
 
 
                     // Leader ship: 12% chance, at most one per wave, and only when the wave has 3
                     // or more ships. Otherwise that roll falls into the Normal band. The bands
                     // total 89, so rolls above that give Multi.
-                    if (randomSpawn <= probOne && isCreateMainShip == false && count >= 3)
+                    if (randomSpawn <= leaderProb && isCreateMainShip == false && count >= 3)
                     {
                         eShipType = EShipType.Main;
                         isCreateMainShip = true;
                         isMainShip = true;
                     }
-                    else if (randomSpawn <= probOne + probTwo)
+                    else if (randomSpawn <= leaderProb + normalProb)
                     {
 
                         eShipType = EShipType.Normal;
                     }
-                    else if (randomSpawn <= probOne + probTwo + probThree)
+                    else if (randomSpawn <= leaderProb + normalProb + rapidProb)
                     {
                         eShipType = EShipType.Rapid;
                     }
-                    else if (randomSpawn <= probOne + probTwo + probThree + probFour)
+                    else if (randomSpawn <= leaderProb + normalProb + rapidProb + cannonProb)
                     {
                         eShipType = EShipType.Cannon;
                     }
-                    else if (randomSpawn <= probOne + probTwo + probThree + probFour + probFive)
+                    else if (randomSpawn <= leaderProb + normalProb + rapidProb + cannonProb + gasProb)
                     {
                         eShipType = EShipType.Gas;
                     }
-                    else if (randomSpawn <= probOne + probTwo + probThree + probFour + probFive + probSix)
+                    else if (randomSpawn <= leaderProb + normalProb + rapidProb + cannonProb + gasProb + guideProb)
                     {
                         eShipType = EShipType.Guide;
                     }
@@ -289,23 +289,23 @@ public class EnemySpawnManager : MonoBehaviour
 
                             // Escort rolls reuse the same bands, but the leader band is folded
                             // into Normal.
-                            if (childShipProb <= probOne + probTwo)
+                            if (childShipProb <= leaderProb + normalProb)
                             {
                                 shipType = EShipType.Normal;
                             }
-                            else if (childShipProb <= probOne + probTwo + probThree)
+                            else if (childShipProb <= leaderProb + normalProb + rapidProb)
                             {
                                 shipType = EShipType.Rapid;
                             }
-                            else if (childShipProb <= probOne + probTwo + probThree + probFour)
+                            else if (childShipProb <= leaderProb + normalProb + rapidProb + cannonProb)
                             {
                                 shipType = EShipType.Cannon;
                             }
-                            else if (childShipProb <= probOne + probTwo + probThree + probFour + probFive)
+                            else if (childShipProb <= leaderProb + normalProb + rapidProb + cannonProb + gasProb)
                             {
                                 shipType = EShipType.Gas;
                             }
-                            else if (childShipProb <= probOne + probTwo + probThree + probFour + probFive + probSix)
+                            else if (childShipProb <= leaderProb + normalProb + rapidProb + cannonProb + gasProb + guideProb)
                             {
                                 shipType = EShipType.Guide;
                             }

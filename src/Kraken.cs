@@ -295,22 +295,22 @@ public class Kraken : Boss
     {
         AudioManager.Instance.PlaySFX("kraken_leg_spawn");
 
-        GameObject target = null;
+        GameObject legPrefab = null;
         switch (type)
         {
             case 1:
-                target = legSrc;
+                legPrefab = legSrc;
                 break;
             case 2:
-                target = legHammerSrc;
+                legPrefab = legHammerSrc;
                 break;
             case 3:
-                target = legCannonSrc;
+                legPrefab = legCannonSrc;
                 break;
         }
 
-        // Type must be 1, 2 or 3; any other value leaves target null.
-        KrakenLeg leg = Instantiate(target, pos, rot).GetComponent<KrakenLeg>();
+        // Type must be 1, 2 or 3; any other value leaves legPrefab null.
+        KrakenLeg leg = Instantiate(legPrefab, pos, rot).GetComponent<KrakenLeg>();
         leg.myHealth.SetHealthPoint(krakenLegHealth);
 
         legList.Add(leg);

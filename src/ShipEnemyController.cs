@@ -180,9 +180,9 @@ public class ShipEnemyController : MonoBehaviour
 
 					state = ShipState.Follow;
 					myShip.SetState(state);
-					foreach (ShipSubController i in subShipList)
+					foreach (ShipSubController subShip in subShipList)
 					{
-						i.SetState(state);
+						subShip.SetState(state);
 					}
 
 					myShip.SetState(state);
@@ -228,9 +228,9 @@ public class ShipEnemyController : MonoBehaviour
                 {
                     state = ShipState.Combat;
                     myShip.SetState(state);
-                    foreach (ShipSubController i in subShipList)
+                    foreach (ShipSubController subShip in subShipList)
                     {
-                        i.SetState(state);
+                        subShip.SetState(state);
                     }
                 }
 
@@ -269,9 +269,9 @@ public class ShipEnemyController : MonoBehaviour
                 {
                     state = ShipState.Follow;
                     myShip.SetState(state);
-                    foreach (ShipSubController i in subShipList)
+                    foreach (ShipSubController subShip in subShipList)
                     {
-                        i.SetState(state);
+                        subShip.SetState(state);
                     }
 
                     myShip.SetState(state);
@@ -344,9 +344,9 @@ public class ShipEnemyController : MonoBehaviour
             {
                 state = ShipState.Follow;
                 myShip.SetState(state);
-                foreach (ShipSubController i in subShipList)
+                foreach (ShipSubController subShip in subShipList)
                 {
-                    i.SetState(state);
+                    subShip.SetState(state);
                 }
 
                 myShip.SetState(state);

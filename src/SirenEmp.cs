@@ -10,7 +10,7 @@ public class SirenEmp : MonoBehaviour
     public int damage;
 
     private float targetRadius = 60.0f;
-    private HashSet<ShipBase> overLapCheckSet = new HashSet<ShipBase>();
+    private HashSet<ShipBase> hitShipSet = new HashSet<ShipBase>();
     
     private void Awake()
     {
@@ -26,7 +26,7 @@ public class SirenEmp : MonoBehaviour
         sphereCollider.enabled = true;
         sphereCollider.radius = 0.0f;
         
-        overLapCheckSet.Clear();
+        hitShipSet.Clear();
         StartCoroutine(FixedUpdateRoutine());
     }
 
@@ -61,9 +61,9 @@ public class SirenEmp : MonoBehaviour
     {
         ShipBase ship = col.gameObject.GetComponentInParent<ShipBase>();
         // Each ship takes damage once per shockwave, however many of its colliders touch.
-        if (ship != null && !overLapCheckSet.Contains(ship))
+        if (ship != null && !hitShipSet.Contains(ship))
         {
-            overLapCheckSet.Add(ship);
+            hitShipSet.Add(ship);
             ship.myHealth.Hit(damage);
         }
     }
