@@ -111,12 +111,12 @@ public class EnemySpawnManager : MonoBehaviour
 
         float totalTime = 0;
         float coolTime = 37f;
-        float patternStartTime = 5f;
-        float patternCoolTime = 90f;
+        float firstWaveDelay = 5f;
+        float spawnDistance = 90f;
 
         // Starts the timer 5 seconds short of the 37 second cooldown, so the first wave comes
         // about 5 seconds after spawning begins rather than 37.
-        totalTime = coolTime - patternStartTime;
+        totalTime = coolTime - firstWaveDelay;
 
         while (true)
         {
@@ -161,11 +161,11 @@ public class EnemySpawnManager : MonoBehaviour
                 // equal to the fraction, e.g. 2.3 gives 2 ships, or 3 with about 30% chance.
                 // mainShipLevel is 1-based here.
                 float factor = mainShipData.dataArray[(int)PlayerInfo.Instance.myData.mainShipLevel - 1].Levelfactor;
-                int count = (int)(factor / 1);
-                float temp = factor - 1 * count;
-                temp *= 1000;
+                int count = (int)factor;
+                float extraShipChance = factor - count;
+                extraShipChance *= 1000;
 
-                if (UnityEngine.Random.Range(0f, 1000f) <= temp)
+                if (UnityEngine.Random.Range(0f, 1000f) <= extraShipChance)
                     count++;
 
                 bool isCreateMainShip = false;
@@ -195,48 +195,48 @@ public class EnemySpawnManager : MonoBehaviour
                             maxDistanceShip.ShipDestroy(false);
                     }
 
-                    patternCoolTime = 70f;
+                    spawnDistance = 70f;
 
                     bool isMainShip = false;
 
                     EShipType eShipType = EShipType.END;
 
                     float randomSpawn = Random.Range(0f, 100f);
-                    float probOne = 12f;
-                    float probTwo = 23f;
-                    float probThree = 19f;
-                    float probFour = 18f;
-                    float probFive = 6f;
-                    float probSix = 11f;
+                    float leaderProb = 12f;
+                    float normalProb = 23f;
+                    float rapidProb = 19f;
+                    float cannonProb = 18f;
+                    float gasProb = 6f;
+                    float guideProb = 11f;
 
 
                     // Leader ship: 12% chance, at most one per wave, and only when the wave has 3
                     // or more ships. Otherwise that roll falls into the Normal band. The bands
                     // total 89, so rolls above that give Multi.
-                    if (randomSpawn <= probOne && isCreateMainShip == false && count >= 3)
+                    if (randomSpawn <= leaderProb && isCreateMainShip == false && count >= 3)
                     {
                         eShipType = EShipType.Main;
                         isCreateMainShip = true;
                         isMainShip = true;
                     }
-                    else if (randomSpawn <= probOne + probTwo)
+                    else if (randomSpawn <= leaderProb + normalProb)
                     {
 
                         eShipType = EShipType.Normal;
                     }
-                    else if (randomSpawn <= probOne + probTwo + probThree)
+                    else if (randomSpawn <= leaderProb + normalProb + rapidProb)
                     {
                         eShipType = EShipType.Rapid;
                     }
-                    else if (randomSpawn <= probOne + probTwo + probThree + probFour)
+                    else if (randomSpawn <= leaderProb + normalProb + rapidProb + cannonProb)
                     {
                         eShipType = EShipType.Cannon;
                     }
-                    else if (randomSpawn <= probOne + probTwo + probThree + probFour + probFive)
+                    else if (randomSpawn <= leaderProb + normalProb + rapidProb + cannonProb + gasProb)
                     {
                         eShipType = EShipType.Gas;
                     }
-                    else if (randomSpawn <= probOne + probTwo + probThree + probFour + probFive + probSix)
+                    else if (randomSpawn <= leaderProb + normalProb + rapidProb + cannonProb + gasProb + guideProb)
                     {
                         eShipType = EShipType.Guide;
                     }
@@ -247,9 +247,9 @@ public class EnemySpawnManager : MonoBehaviour
 
                     ShipBase spawnShipBase;
 
-                    // The spawn distance is the fixed 70 from patternCoolTime, ahead of the player
-                    // and pulled short of any island in the way.
-                    SpawnEnemyModel(playerTrans, patternCoolTime, out spawnShipBase);
+                    // spawnDistance is a fixed 70: the ship spawns that far ahead of the player,
+                    // pulled short of any island in the way.
+                    SpawnEnemyModel(playerTrans, spawnDistance, out spawnShipBase);
 
                     // Later ships in the wave are pushed sideways by 8..29 times their index, to a
                     // random side, so they do not stack.
@@ -289,23 +289,23 @@ public class EnemySpawnManager : MonoBehaviour
 
                             // Escort rolls reuse the same bands, but the leader band is folded
                             // into Normal.
-                            if (childShipProb <= probOne + probTwo)
+                            if (childShipProb <= leaderProb + normalProb)
                             {
                                 shipType = EShipType.Normal;
                             }
-                            else if (childShipProb <= probOne + probTwo + probThree)
+                            else if (childShipProb <= leaderProb + normalProb + rapidProb)
                             {
                                 shipType = EShipType.Rapid;
                             }
-                            else if (childShipProb <= probOne + probTwo + probThree + probFour)
+                            else if (childShipProb <= leaderProb + normalProb + rapidProb + cannonProb)
                             {
                                 shipType = EShipType.Cannon;
                             }
-                            else if (childShipProb <= probOne + probTwo + probThree + probFour + probFive)
+                            else if (childShipProb <= leaderProb + normalProb + rapidProb + cannonProb + gasProb)
                             {
                                 shipType = EShipType.Gas;
                             }
-                            else if (childShipProb <= probOne + probTwo + probThree + probFour + probFive + probSix)
+                            else if (childShipProb <= leaderProb + normalProb + rapidProb + cannonProb + gasProb + guideProb)
                             {
                                 shipType = EShipType.Guide;
                             }

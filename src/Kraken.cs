@@ -13,7 +13,7 @@ public class Kraken : Boss
 
 	const float firstPattern = 100;
 	const float secondPattern = 60;
-	const float thridPattern = 30;
+	const float thirdPattern = 30;
 
     [SerializeField] Transform modelTrans;
     [Header("=================")]
@@ -38,10 +38,10 @@ public class Kraken : Boss
     {
         base.Awake();
 
-        // The constants are passed as the second argument here, and thridPattern is also used as
+        // The constants are passed as the second argument here, and thirdPattern is also used as
         // the first argument and as the spawn distance ahead of the player.
         AddPattern(12f, firstPattern, SpawnBelowPlayer);
-        AddPattern(thridPattern, secondPattern, SpawnFrontPlayer);
+        AddPattern(thirdPattern, secondPattern, SpawnFrontPlayer);
         AddPattern(7f, secondPattern, SpawnMiniKraken);
     }
 
@@ -188,10 +188,10 @@ public class Kraken : Boss
 
     void SpawnFrontPlayer()
     {
-        StartCoroutine(FrontPlayerRutine());
+        StartCoroutine(FrontPlayerRoutine());
     }
 
-    IEnumerator FrontPlayerRutine()
+    IEnumerator FrontPlayerRoutine()
     {
         ShipBase player = GameManager.Instance.playerShip;
         GameObject[] warningObjs = new GameObject[3];
@@ -199,7 +199,7 @@ public class Kraken : Boss
         Quaternion[] rot = new Quaternion[3];
         KrakenLeg[] leg = new KrakenLeg[3];
 
-        float range = thridPattern;
+        float range = thirdPattern;
 
         // The first leg rises straight ahead of the player, turned 180 degrees to face back toward
         // it.
@@ -251,10 +251,10 @@ public class Kraken : Boss
 
     void SpawnBelowPlayer()
     {
-        StartCoroutine(BelowPlayerRutine());
+        StartCoroutine(BelowPlayerRoutine());
     }
 
-    IEnumerator BelowPlayerRutine()
+    IEnumerator BelowPlayerRoutine()
 	{
         float warningTime = 3f;
 
@@ -295,22 +295,22 @@ public class Kraken : Boss
     {
         AudioManager.Instance.PlaySFX("kraken_leg_spawn");
 
-        GameObject target = null;
+        GameObject legPrefab = null;
         switch (type)
         {
             case 1:
-                target = legSrc;
+                legPrefab = legSrc;
                 break;
             case 2:
-                target = legHammerSrc;
+                legPrefab = legHammerSrc;
                 break;
             case 3:
-                target = legCannonSrc;
+                legPrefab = legCannonSrc;
                 break;
         }
 
-        // Type must be 1, 2 or 3; any other value leaves target null.
-        KrakenLeg leg = Instantiate(target, pos, rot).GetComponent<KrakenLeg>();
+        // Type must be 1, 2 or 3; any other value leaves legPrefab null.
+        KrakenLeg leg = Instantiate(legPrefab, pos, rot).GetComponent<KrakenLeg>();
         leg.myHealth.SetHealthPoint(krakenLegHealth);
 
         legList.Add(leg);

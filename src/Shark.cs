@@ -106,10 +106,10 @@ public class Shark : Boss
         var manualAttackDamage = (int)(shipPower / mainData.Firecooltime);
 
         // Attack damage scales with the data row's health and not with attack power.
-        cannonDamage = (int)(mainData.Health / 10);
-        teethDamage = (int)(mainData.Health / 8);
-        dashDamage = (int)(mainData.Health / 8);
-        jumpDamage = (int)(mainData.Health / 5);
+        cannonDamage = mainData.Health / 10;
+        teethDamage = mainData.Health / 8;
+        dashDamage = mainData.Health / 8;
+        jumpDamage = mainData.Health / 5;
 
         var healthFactor = EnemySpawnManager.Instance.EnemyHealthFactor;
         teethHealth = (int)((shipPower) * 1.5f * healthFactor);
@@ -272,8 +272,8 @@ public class Shark : Boss
         roamPosList.Clear();
 
         // The int Range excludes its upper bound, so this is always 6 points.
-        var randTmp = UnityEngine.Random.Range(6, 7);
-        for(int i = 0; i != randTmp; ++i)
+        var roamPointCount = UnityEngine.Random.Range(6, 7);
+        for(int i = 0; i != roamPointCount; ++i)
         {
             // Each point is 30 to 70 units from the spawn, in a random direction, at water level.
             Vector3 pos = spawnPos + Quaternion.Euler(0, UnityEngine.Random.Range(0f, 360f), 0f) * Vector3.forward * UnityEngine.Random.Range(30, MAX_ROAMDISTANCE);
@@ -353,10 +353,10 @@ public class Shark : Boss
     void DashStart()
     {
         
-        StartCoroutine(DashRutine());
+        StartCoroutine(DashRoutine());
     }
 
-    IEnumerator DashRutine()
+    IEnumerator DashRoutine()
     {
         yield return new WaitUntil(() => GameManager.Instance.playerShip != null);
         // If the player is over 300 away, the dash is skipped and a new roam begins.
@@ -451,13 +451,13 @@ public class Shark : Boss
 
             if(GameManager.Instance.playerShip != null)
             {
-                Vector3 toRandPos = GameManager.Instance.playerShip.transform.position - movePos;
-                toRandPos.y = 0f;
-                var dist = toRandPos.magnitude;
+                Vector3 toPlayer = GameManager.Instance.playerShip.transform.position - movePos;
+                toPlayer.y = 0f;
+                var dist = toPlayer.magnitude;
 
                 if(dist > 60f)
                 {
-                    movePos += (toRandPos.normalized * (dist - 60f));
+                    movePos += (toPlayer.normalized * (dist - 60f));
                 }
             }
 
