@@ -109,9 +109,9 @@ public class ShipController : MonoBehaviour
 
     myShip.myHealth.AddHitAction(HitHpBar);
 
-    int currentNum = (int)PlayerInfo.Instance.myData.selectedFlagId;
+    int flagId = (int)PlayerInfo.Instance.myData.selectedFlagId;
 
-    if (FlagManager.Instance.GetFlagInfo(currentNum,
+    if (FlagManager.Instance.GetFlagInfo(flagId,
           out FlagInfo flagInfo))
       GetComponentInChildren<Flag>().SetFlag(flagInfo.flagMaterial);
 
@@ -207,17 +207,17 @@ public class ShipController : MonoBehaviour
       eagleObject.transform.localScale = Vector3.one;
       myEagle = eagleObject.GetComponent<Eagle>();
 
-      int DonutBirdTypeCount = 0;
+      int otherBirdCount = 0;
 
       if (myChestBird != null)
-        DonutBirdTypeCount++;
+        otherBirdCount++;
 
       if (myPirrot != null)
-        DonutBirdTypeCount++;
+        otherBirdCount++;
 
       // Birds share one pivot. A lone bird faces 0°. A second bird is turned 180° from the first.
       // With three birds, they are spread to 0°, 120° and 240°.
-      switch (DonutBirdTypeCount)
+      switch (otherBirdCount)
       {
         case 0:
           myEagle.modelTrans.localRotation = Quaternion.Euler(0f, 0f, 0f);
@@ -254,17 +254,17 @@ public class ShipController : MonoBehaviour
       pirrotObject.transform.localScale = Vector3.one;
       myPirrot = pirrotObject.GetComponent<Pirrot>();
 
-      int DonutBirdTypeCount = 0;
+      int otherBirdCount = 0;
 
       if (myEagle != null)
-        DonutBirdTypeCount++;
+        otherBirdCount++;
 
       if (myChestBird != null)
-        DonutBirdTypeCount++;
+        otherBirdCount++;
 
       // This uses the same placement as the eagle: opposite the single other bird, or spread
       // evenly at 120° apart when all three exist.
-      switch (DonutBirdTypeCount)
+      switch (otherBirdCount)
       {
         case 0:
           myPirrot.modelTrans.localRotation = Quaternion.Euler(0f, 0f, 0f);
@@ -301,17 +301,17 @@ public class ShipController : MonoBehaviour
       chestBirdObject.transform.localScale = Vector3.one;
       myChestBird = chestBirdObject.GetComponent<ChestBird>();
 
-      int DonutBirdTypeCount = 0;
+      int otherBirdCount = 0;
 
       if (myEagle != null)
-        DonutBirdTypeCount++;
+        otherBirdCount++;
 
       if (myPirrot != null)
-        DonutBirdTypeCount++;
+        otherBirdCount++;
 
       // This uses the same placement as the other birds, so all three generators must keep these
       // angles in agreement.
-      switch (DonutBirdTypeCount)
+      switch (otherBirdCount)
       {
         case 0:
           myChestBird.modelTrans.localRotation = Quaternion.Euler(0f, 0f, 0f);
@@ -608,20 +608,20 @@ public class ShipController : MonoBehaviour
 
   public void AddSubShip(MyShipInventory data)
   {
-    int currentNum = (int)PlayerInfo.Instance.myData.selectedFormationNum;
+    int formationNum = (int)PlayerInfo.Instance.myData.selectedFormationNum;
     // -1 means this ship has no slot in the selected formation, so it is not spawned.
-    if (data.lineIndex[currentNum] == -1)
+    if (data.lineIndex[formationNum] == -1)
     {
       Debug.Log($"{data.shipType} is not equipped : {data.id}");
       return;
     }
 
     Vector3 position =
-      formationList[data.lineIndex[currentNum]].transform.position;
+      formationList[data.lineIndex[formationNum]].transform.position;
 
     ShipSubController subShip = ShipGenerator.Instance.SpawnSubShip(position,
       transform.rotation, myShip,
-      formationList[data.lineIndex[currentNum]].transform.localPosition);
+      formationList[data.lineIndex[formationNum]].transform.localPosition);
 
     //플레이어 저장 변수에서 함선 레벨
     int playerInfoShipLevel = PlayerInfo.Instance.GetShipLevel(data.shipType);
@@ -629,19 +629,19 @@ public class ShipController : MonoBehaviour
     // example, 430 gives tier 5.
     int level = Mathf.Clamp(playerInfoShipLevel / 100 + 1, 1,
       10);
-    ShipSubData SubData =
+    ShipSubData subData =
       ShipDataManager.Instance.GetSubShipData(data.shipType, (EShipSub)(level));
 
     // If the tier has no data or no model, it falls back to the level-1 model so a model is always
     // spawned.
-    if (SubData == null || SubData.modelSrc == null)
-      SubData = ShipDataManager.Instance.GetSubShipData(data.shipType,
+    if (subData == null || subData.modelSrc == null)
+      subData = ShipDataManager.Instance.GetSubShipData(data.shipType,
         EShipSub.LEVEL_01);
     ShipBaseData baseData =
       ShipDataManager.Instance.GetShipBaseData(data.shipType);
     
     subShip.SetBaseData(baseData);
-    subShip.myShip.SpawnShipModel(SubData.modelSrc, ELayerType.Player);
+    subShip.myShip.SpawnShipModel(subData.modelSrc, ELayerType.Player);
     subShip.myShip.InvenShipData = data;
     subShip.myShip.SetLevel(playerInfoShipLevel);
     subShip.SetState(state);
@@ -662,7 +662,7 @@ public class ShipController : MonoBehaviour
         .SetFlag(flagInfo.flagMaterial);
 
     // The slot records its ship so the formation UI knows the slot is taken.
-    formationList[data.lineIndex[currentNum]].SetStatus(subShip);
+    formationList[data.lineIndex[formationNum]].SetStatus(subShip);
     subShipList.Add(subShip);
   }
 
@@ -960,9 +960,9 @@ public class ShipController : MonoBehaviour
     PlayerInfo.Instance.myData.selectedFlagId =
       (ObscuredInt)flagNum;
 
-    int currentNum = (int)PlayerInfo.Instance.myData.selectedFlagId;
+    int flagId = (int)PlayerInfo.Instance.myData.selectedFlagId;
 
-    if (FlagManager.Instance.GetFlagInfo(currentNum,
+    if (FlagManager.Instance.GetFlagInfo(flagId,
           out FlagInfo flagInfo))
     {
       GetComponentInChildren<Flag>()
