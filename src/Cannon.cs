@@ -32,10 +32,9 @@ public class Cannon : MonoBehaviour
             Projectile proj = fireObject.GetComponent<Projectile>();
             proj.SetProejctile(myType);
             proj.damage = damage;
-            float val = offsetAngle;
             // The sign is flipped for barrels rotated to the other side so the offset tilts the
             // same way on both broadsides.
-            float resultAngle = transform.localRotation.y < 0 ? -val : val;
+            float resultAngle = transform.localRotation.y < 0 ? -offsetAngle : offsetAngle;
             // A base pitch of -13 degrees raises the shot; the offset compensates for the hull's
             // roll.
             fireTrans.localRotation = Quaternion.Euler(-13f + resultAngle, 0, 0);

@@ -162,7 +162,6 @@ public class CannonManager : WeaponBase
             }
             else
             {
-                int shipLevel = myShip.myLevel;
                 if (myShip.baseData.id == EShipType.Elite || myShip.baseData.id == EShipType.Bomber || myShip.baseData.id == EShipType.Ghost)
                 {
                     // These enemy types use a fixed 6 second reload without the bonus factor.
@@ -281,7 +280,7 @@ public class CannonManager : WeaponBase
                         yield return null;
                         continue;
                     }
-                    isRight = Vector3.Cross(transform.forward, targetPivot).y > 0 ? true : false;
+                    isRight = Vector3.Cross(transform.forward, targetPivot).y > 0;
                     angle = Mathf.Acos(angle) * Mathf.Rad2Deg;
                     if (limitAngleH != 0)
                     {

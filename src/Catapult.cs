@@ -22,10 +22,10 @@ public class Catapult : WeaponBase
 
     private float coolTimeTotal;
 
-    bool isCanReady = true;
+    bool isReady = true;
     private void Start()
     {
-        isCanReady = true;
+        isReady = true;
 
         coolTime = ShipDataManager.Instance.GetShipSheetData(myShip.baseData.id, myShip.myLevel).fireCoolTime;
         // On destroy, a barrel still held in the bowl is returned to its pool parent and disabled
@@ -48,7 +48,7 @@ public class Catapult : WeaponBase
     protected override void CombatMode()
     {
         StartCoroutine("LookAtTarget");
-        isCanReady = true;
+        isReady = true;
     }
     protected override void FollowMode()
     {
@@ -81,7 +81,7 @@ public class Catapult : WeaponBase
         {
             Spawn();
         }
-        isCanReady = false;
+        isReady = false;
         StartCoroutine(ThrowBarrel());
 
         Vector3 pos = targetEnemy.transform.position;
@@ -94,7 +94,7 @@ public class Catapult : WeaponBase
                     {
                         barrel = null;
                         Spawn();
-                        isCanReady = true;
+                        isReady = true;
                     });
                 });
     }
@@ -127,7 +127,7 @@ public class Catapult : WeaponBase
                 yield return null;
             else if (isPause)
                 yield return null;
-            else if (!isCanReady)
+            else if (!isReady)
                 yield return null;
             else
             {

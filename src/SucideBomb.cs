@@ -42,10 +42,10 @@ public class SucideBomb : WeaponBase
 
         // Names the collider's root object, which exists even for a collider with no parent.
         Debug.Log(other.gameObject.transform.root.gameObject.name);
-        var health = other.gameObject.GetComponent<ShipBase>();
+        var ship = other.gameObject.GetComponent<ShipBase>();
 
-        if(health == null) {
-            health = other.GetComponentInParent<ShipBase>();
+        if(ship == null) {
+            ship = other.GetComponentInParent<ShipBase>();
         }
 
         isCollision = true;
@@ -57,8 +57,8 @@ public class SucideBomb : WeaponBase
             obj.transform.localScale = Vector3.one * 2f;
         }
 
-        health.myHealth.Hit(myShip.Damage);
-        Debug.Log(health.gameObject.name);
+        ship.myHealth.Hit(myShip.Damage);
+        Debug.Log(ship.gameObject.name);
         myShip.ShipDestroy(false);
     }
 }

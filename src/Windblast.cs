@@ -31,7 +31,7 @@ public class Windblast : MonoBehaviour
 
         // The growth starts in Awake, so it runs once per instance, not each time the object is
         // enabled.
-        StartCoroutine(FixedUpdateRutine());
+        StartCoroutine(FixedUpdateRoutine());
 
         CameraShakeManager.Instance.CameraShake(.6f, 1.5f, true);
     }
@@ -64,7 +64,7 @@ public class Windblast : MonoBehaviour
         shieldTrans.localScale = Vector3.one * scale;
     }
 
-    IEnumerator FixedUpdateRutine()
+    IEnumerator FixedUpdateRoutine()
     {
         var wait = new WaitForFixedUpdate();
 
