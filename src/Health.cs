@@ -18,7 +18,7 @@ public class Health : MonoBehaviour
 
     private int shieldEnergy = 0;
 
-    public float HpRatio { get { return ((float)healthPoint / (float)healthPointMax); } }
+    public float HpRatio { get { return ((float)healthPoint / healthPointMax); } }
     public int HP { get { return healthPoint; } }
     public int HP_MAX { get { return healthPointMax; } }
     public int SHIELD_ENERGY { get { return shieldEnergy; } }
@@ -100,8 +100,7 @@ public class Health : MonoBehaviour
             healthPoint = Mathf.Max(0, healthPoint);
         }
 
-        var audioManager = AudioManager.Instance;
-        audioManager.PlaySFX("ship_hit");
+        AudioManager.Instance.PlaySFX("ship_hit");
         // A shield hit on a ship already at 0 HP still fires dieAction again.
         if (healthPoint <= 0)
         {

@@ -72,9 +72,9 @@ public class HpBar : MonoBehaviour
         // No position is set until a camera is found, or while it is inactive.
         if (mainCamera == null || !mainCamera.gameObject.activeSelf) return;
 
-        Vector3 tempPos = mainCamera.WorldToViewportPoint(pos);
+        Vector3 viewportPos = mainCamera.WorldToViewportPoint(pos);
         // Viewport (0.5, 0.25) on a 1920x1080 canvas becomes (960, 270).
-        Vector2 finalPos = new Vector2(tempPos.x * sizeDelta.x, tempPos.y * sizeDelta.y);
+        Vector2 finalPos = new Vector2(viewportPos.x * sizeDelta.x, viewportPos.y * sizeDelta.y);
 
         rectTransform.anchoredPosition = finalPos;
     }

@@ -485,10 +485,10 @@ public class ShipBase : MonoBehaviour
         GameManager.Instance.worldManager.maxX - clampBorder);
         float mz = Mathf.Clamp(transform.position.z, GameManager.Instance.worldManager.minZ + clampBorder,
         GameManager.Instance.worldManager.maxZ - clampBorder);
-        Vector3 trans = transform.position;
-        trans.x = mx;
-        trans.z = mz;
-        transform.position = trans;
+        Vector3 pos = transform.position;
+        pos.x = mx;
+        pos.z = mz;
+        transform.position = pos;
     }
     private void TargetCheck()
     {
@@ -691,10 +691,9 @@ public class ShipBase : MonoBehaviour
             Destroy(hpBar.gameObject);
         }
 
-        ShipBase firstShip = null;
-        firstShip = GameManager.Instance.playerShip;
+        ShipBase playerShip = GameManager.Instance.playerShip;
         // This is only for enemy ships. A player ship is either in the inventory or is playerShip.
-        if (InvenShipData == null && this != firstShip)
+        if (InvenShipData == null && this != playerShip)
         {
             if (TutorialManager.Instance.IsPlaying("firstbattle"))
             {
@@ -715,13 +714,12 @@ public class ShipBase : MonoBehaviour
         EnemySpawnManager.Instance.RemoveEnemyList(this);
         beforeDestroyAction?.Invoke();
 
-        ShipBase firstShip = null;
-        firstShip = GameManager.Instance.playerShip;
+        ShipBase playerShip = GameManager.Instance.playerShip;
         if (InvenShipData != null)
         {
             MyInventoryDataManager.Instance.RemoveShip(InvenShipData.id);
         }
-        else if (this != firstShip)
+        else if (this != playerShip)
         {
             // With dropItem false the ship leaves without rewards, without changing the box bonus
             // count and without saving.
@@ -783,8 +781,8 @@ public class ShipBase : MonoBehaviour
                 // drop.
                 if (i == 0 && generate)
                 {
-                    RewardBox zBox = null;
-                    if (GameManager.Instance.GenerateRewardBox(transform.position, out zBox))
+                    RewardBox rewardBox = null;
+                    if (GameManager.Instance.GenerateRewardBox(transform.position, out rewardBox))
                     {
                         ERewardBox type = ERewardBox.BRONZE;
                         // This roll is on a scale ten million wide. The black, gold and silver
@@ -846,7 +844,7 @@ public class ShipBase : MonoBehaviour
                                 type = ERewardBox.BRONZE;
                             }
                         }
-                        zBox.SetRewardBox(type, myLevel);
+                        rewardBox.SetRewardBox(type, myLevel);
                     }
                     // The bonus resets once a box is chosen, even if GenerateRewardBox fails to
                     // place it.
@@ -863,10 +861,10 @@ public class ShipBase : MonoBehaviour
                         dropPos += random.normalized * UnityEngine.Random.Range(3f, 15f);
                     }
                     dropPos.y = 0;
-                    RootBox rBox = null;
-                    if (GameManager.Instance.GenerateRootBox(dropPos, out rBox))
+                    RootBox rootBox = null;
+                    if (GameManager.Instance.GenerateRootBox(dropPos, out rootBox))
                     {
-                        rBox.AddReward(new Reward(EMonenyType.gold, moneyCount));
+                        rootBox.AddReward(new Reward(EMonenyType.gold, moneyCount));
                     }
                 }
             }

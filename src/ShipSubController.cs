@@ -149,9 +149,9 @@ public class ShipSubController : MonoBehaviour
                     // escorts keep charging.
                     if (magnitude < 35f)
                     {
-                        foreach (WeaponBase i in myShip.weaponList)
+                        foreach (WeaponBase weapon in myShip.weaponList)
                         {
-                            i.isPause = false;
+                            weapon.isPause = false;
                         }
 
                         yield return wait;
@@ -160,9 +160,9 @@ public class ShipSubController : MonoBehaviour
 
                     if (combatStyle != ECombatStyle.Rush)
                     {
-                        foreach (WeaponBase i in myShip.weaponList)
+                        foreach (WeaponBase weapon in myShip.weaponList)
                         {
-                            i.isPause = true;
+                            weapon.isPause = true;
                         }
 
                         FollowTarget(followPos, magnitude);
@@ -184,11 +184,11 @@ public class ShipSubController : MonoBehaviour
         // With no target yet, the escort adopts the first target any of its weapons has acquired.
         if(targetEnemy == null)
         {
-            foreach(WeaponBase i in myShip.weaponList)
+            foreach(WeaponBase weapon in myShip.weaponList)
             {
-                if(i.Target != null)
+                if(weapon.Target != null)
                 {
-                    targetEnemy = i.Target;
+                    targetEnemy = weapon.Target;
                     break;
                 }
             }

@@ -248,19 +248,19 @@ public abstract class Skill : MonoBehaviour
 
         // Works out time already spent: with durationTime 20, coolTime 15 and 30 seconds left, 20
         // − (30 − 15) = 5 seconds have passed.
-        float totaltime = durationTime - ((float)leftCoolTimeSpan.TotalSeconds - coolTime);
+        float totalTime = durationTime - ((float)leftCoolTimeSpan.TotalSeconds - coolTime);
 
         while (true)
         {
-            totaltime += Time.deltaTime;
+            totalTime += Time.deltaTime;
 
-            float leftTimeCalc = durationTime - totaltime;
+            float leftTimeCalc = durationTime - totalTime;
             // Shows minutes and seconds; 75 seconds left shows as 1:15.
             durationText.text = string.Format("{0:0}:{1:00}", (int)(leftTimeCalc / 60), (int)(leftTimeCalc % 60));
 
-            durationImage.fillAmount = 1 - Mathf.Clamp01(totaltime / durationTime);
+            durationImage.fillAmount = 1 - Mathf.Clamp01(totalTime / durationTime);
 
-            if (totaltime >= durationTime)
+            if (totalTime >= durationTime)
             {
                 break;
             }

@@ -198,7 +198,7 @@ public class SkillMeteor : Skill
         }
 
         // With myDmg 20 at level 1, each enemy meteor deals 80.
-        int meteorEnemyDmg = (int)((float)myDmg * factor);
+        int meteorEnemyDmg = (int)(myDmg * factor);
 
         // 대상마다 #4.
         foreach (var health in enemyHealthList_MaxRange) 

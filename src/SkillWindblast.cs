@@ -26,10 +26,10 @@ public class SkillWindblast : Skill
         bool ret = false;
         foreach(ESailor sailor in SailorDataManager.Instance.skill_windblast)
         {
-            MySailorInventory wiView = MyInventoryDataManager.Instance.GetMySailorData(sailor);
-            if(wiView != null)
+            MySailorInventory sailorData = MyInventoryDataManager.Instance.GetMySailorData(sailor);
+            if(sailorData != null)
             {
-                if(wiView.isHave)
+                if(sailorData.isHave)
                 {
                     ret = true;
                     break;
@@ -72,9 +72,9 @@ public class SkillWindblast : Skill
 
         int lv = (int)PlayerInfo.Instance.myData.mainShipLevel;
         SheetData sheetData = ShipDataManager.Instance.GetShipSheetData(EShipType.Main, lv);
-        ShipMainData mData = ShipDataManager.Instance.GetMainData(mainEnumLevel);
+        ShipMainData mainData = ShipDataManager.Instance.GetMainData(mainEnumLevel);
         // Damage per second of the main guns, e.g. damage 10, 4 cannons, cool time 2 gives 20.
-        int myDmg = (int)((playerShip.Damage * mData.cannonCount) / sheetData.fireCoolTime);
+        int myDmg = (int)((playerShip.Damage * mainData.cannonCount) / sheetData.fireCoolTime);
 
 
         float skillDmgFactor = 3f;
@@ -83,8 +83,8 @@ public class SkillWindblast : Skill
         if (SailorDataManager.Instance.skill_windblast.Count > 0)
         {
             // Only the first sailor in the list sets the skill level, even if others are owned.
-            MySailorInventory wiView = MyInventoryDataManager.Instance.GetMySailorData(SailorDataManager.Instance.skill_windblast[0]);
-            switch (wiView.level)
+            MySailorInventory sailorData = MyInventoryDataManager.Instance.GetMySailorData(SailorDataManager.Instance.skill_windblast[0]);
+            switch (sailorData.level)
             {
                 case 1:
                     skillDmgFactor = 3f;

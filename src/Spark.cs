@@ -45,14 +45,14 @@ public class Spark : MonoBehaviour
                     continue;
                 }
 
-                float data = enemyDic[key];
-                data += Time.fixedDeltaTime;
+                float elapsedTime = enemyDic[key];
+                elapsedTime += Time.fixedDeltaTime;
 
-                if (data >= intervalTime)
+                if (elapsedTime >= intervalTime)
                 {
                     // Subtracting instead of zeroing keeps leftover time, so hits stay 0.8 seconds
                     // apart on average.
-                    data -= intervalTime;
+                    elapsedTime -= intervalTime;
 
                     key.Hit(damage);
 
@@ -71,7 +71,7 @@ public class Spark : MonoBehaviour
                     AudioManager.Instance.PlaySFX("spark_hit");
                 }
 
-                enemyDic[key] = data;
+                enemyDic[key] = elapsedTime;
             }
             else
             {

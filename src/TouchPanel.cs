@@ -111,7 +111,7 @@ public class TouchPanel : MonoBehaviour, IDragHandler, IPointerDownHandler, IPoi
     private void Update()
     {
 
-        if ((Object)GameManager.Instance == null || GameManager.Instance.IsInIsland) return;
+        if (GameManager.Instance == null || GameManager.Instance.IsInIsland) return;
 
         /// 모바일 줌인, 줌아웃
         if (Input.touchCount >= 2)
@@ -133,13 +133,13 @@ public class TouchPanel : MonoBehaviour, IDragHandler, IPointerDownHandler, IPoi
                 var currentDistance = (Input.touches[0].position - Input.touches[1].position).magnitude;
 
                 /// 핀치의 스피드
-                float PinchSpeed = (lastDistance - currentDistance) ;
+                float pinchSpeed = (lastDistance - currentDistance) ;
 
                 // Fingers closing by 20 pixels raise the size by 2; a larger orthographic size
                 // shows more, and the result is held between 25 and 80.
                 float current = Camera.main.orthographicSize;
 
-                current += PinchSpeed * 0.1f;
+                current += pinchSpeed * 0.1f;
 
                 /// 카메라의 줌 최소 최대 제한
                 current = Mathf.Clamp(current, 25f, 80f);
