@@ -23,7 +23,7 @@ public class CannonManager : WeaponBase
     [SerializeField]
     private string poolName = "";
 
-    private float range = 35f;
+    private float range = ConstValue.CannonRange;
 
     private bool isFireReady = true;
     private UI_FireRange myFireRange;
