@@ -23,7 +23,7 @@ public class CannonManager : WeaponBase
     [SerializeField]
     private string poolName = "";
 
-    private float range = 35f;
+    private float range = ConstValue.CannonRange;
 
     private bool isFireReady = true;
     private UI_FireRange myFireRange;
@@ -162,7 +162,6 @@ public class CannonManager : WeaponBase
             }
             else
             {
-                int shipLevel = myShip.myLevel;
                 if (myShip.baseData.id == EShipType.Elite || myShip.baseData.id == EShipType.Bomber || myShip.baseData.id == EShipType.Ghost)
                 {
                     // These enemy types use a fixed 6 second reload without the bonus factor.
@@ -281,7 +280,7 @@ public class CannonManager : WeaponBase
                         yield return null;
                         continue;
                     }
-                    isRight = Vector3.Cross(transform.forward, targetPivot).y > 0 ? true : false;
+                    isRight = Vector3.Cross(transform.forward, targetPivot).y > 0;
                     angle = Mathf.Acos(angle) * Mathf.Rad2Deg;
                     if (limitAngleH != 0)
                     {
