@@ -31,15 +31,15 @@ public class EnvironmentManager : MonoBehaviour
         Instance = this;
 
         if(typeBlueList.Count > 0)
-            StartCoroutine(EnvironmentCoolTimeRutine(typeBlueList, BLUE_COOLTIME));
+            StartCoroutine(EnvironmentCoolTimeRoutine(typeBlueList, BLUE_COOLTIME));
 
         if (typeRedList.Count > 0)
-            StartCoroutine(EnvironmentCoolTimeRutine(typeRedList, RED_COOLTIME));
+            StartCoroutine(EnvironmentCoolTimeRoutine(typeRedList, RED_COOLTIME));
 
         if (typeGreenList.Count > 0)
-            StartCoroutine(EnvironmentCoolTimeRutine(typeGreenList, GREEN_COOLTIME));
+            StartCoroutine(EnvironmentCoolTimeRoutine(typeGreenList, GREEN_COOLTIME));
 
-        StartCoroutine(EtcEnvironmentRutine());
+        StartCoroutine(EtcEnvironmentRoutine());
     }
 
     /// <summary>
@@ -47,7 +47,7 @@ public class EnvironmentManager : MonoBehaviour
     /// restarts. They stop on an island or during a boss fight. The ghost timer runs even before
     /// the player ship exists, but tornadoes need it.
     /// </summary>
-    IEnumerator EtcEnvironmentRutine()
+    IEnumerator EtcEnvironmentRoutine()
     {
         ShipBase playerShip = GameManager.Instance.playerShip;
 
@@ -104,7 +104,7 @@ public class EnvironmentManager : MonoBehaviour
     /// object's InactiveAction clears the pause and moves it back under this object. Being on an
     /// island resets the timer.
     /// </summary>
-    IEnumerator EnvironmentCoolTimeRutine(List<EnvironmentObject> list, float coolTime)
+    IEnumerator EnvironmentCoolTimeRoutine(List<EnvironmentObject> list, float coolTime)
     {
         float totalTime = 0;
         bool isPause = false;

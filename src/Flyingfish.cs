@@ -12,10 +12,10 @@ public class Flyingfish : MonoBehaviour
 
 	private void OnEnable()
 	{
-		StartCoroutine(JumpRutine());
+		StartCoroutine(JumpRoutine());
 	}
 
-	private IEnumerator JumpRutine()
+	private IEnumerator JumpRoutine()
 	{
 		// Staggers fish so they do not all jump together after enabling.
 		var firstDelay = Random.Range(4f, 5f);

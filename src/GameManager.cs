@@ -625,15 +625,15 @@ public class GameManager : MonoBehaviour
         // The blast deals six times the ship's damage per second: damage 10, 4 cannons and a
         // 2-second cooldown give 20 per second and 120 damage.
         int myDps = (int)((playerShip.Damage * mainData.cannonCount) / sheet.fireCoolTime);
-        float damage_factor = 6;
+        float damageFactor = 6;
 
-        float enegyFactor = 0.1f;
+        float energyFactor = 0.1f;
 
-        windBlast.damage = (int)(myDps * damage_factor);
+        windBlast.damage = (int)(myDps * damageFactor);
         windBlast.SetShieldScale(shieldScale);
 
         // The revived ship also gains shield energy equal to 10 percent of its maximum HP.
-        playerShip.myHealth.AddShieldEnergy((int)(playerShip.myHealth.HP_MAX * enegyFactor));
+        playerShip.myHealth.AddShieldEnergy((int)(playerShip.myHealth.HP_MAX * energyFactor));
 
         AudioManager.Instance.PlaySFX("skill_windblast");
     }

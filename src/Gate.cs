@@ -93,7 +93,7 @@ public class Gate : MonoBehaviour
 
             doorCollider.enabled = false;
             EnemySpawn();
-            StartCoroutine(NeerCheck());
+            StartCoroutine(NearCheck());
         }
     }
 
@@ -117,7 +117,7 @@ public class Gate : MonoBehaviour
     /// Shows the gate status panel while the player is inside startCombatDist and hides it once
     /// beyond disappearCombatDist; only starts if something spawned.
     /// </summary>
-    private IEnumerator NeerCheck()
+    private IEnumerator NearCheck()
     {
         if (spawnEnemyList.Count <= 0) yield break;
 

@@ -151,10 +151,10 @@ public class GhostStatue : MonoBehaviour
         heartTrans.GetComponent<Animator>().enabled = false;
         heartIdlePs.gameObject.SetActive(false);
 
-        StartCoroutine(DieRutine());
+        StartCoroutine(DieRoutine());
     }
 
-    IEnumerator DieRutine()
+    IEnumerator DieRoutine()
     {
         // Shake and scale both run for 2 seconds; the hand sinks only after the scale finishes, so
         // the object is destroyed about 4 seconds after death.

@@ -17,24 +17,24 @@ public class HealSpeech : MonoBehaviour
 
     int max = 20, min = 1;
 
-    CanvasGroup myCanvasGruop;
+    CanvasGroup myCanvasGroup;
 
     StringBuilder sb = new StringBuilder();
 
     private void Awake()
     {
-        myCanvasGruop = GetComponent<CanvasGroup>();
+        myCanvasGroup = GetComponent<CanvasGroup>();
     }
 
     private void OnEnable()
     {
-        myCanvasGruop.alpha = 0;
-        myCanvasGruop.DOFade(1, 0.4f).OnComplete(() => TutorialManager.Instance.StartTutorial("heal"));
+        myCanvasGroup.alpha = 0;
+        myCanvasGroup.DOFade(1, 0.4f).OnComplete(() => TutorialManager.Instance.StartTutorial("heal"));
     }
 
     public void Inactive()
     {
-        myCanvasGruop.DOFade(0, 0.3f).OnComplete(() => gameObject.SetActive(false));
+        myCanvasGroup.DOFade(0, 0.3f).OnComplete(() => gameObject.SetActive(false));
     }
 
     public void Heal()

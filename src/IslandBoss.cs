@@ -91,10 +91,10 @@ public class IslandBoss : Boss
         }
         isDie = true;
 
-        StartCoroutine(DieRutine());
+        StartCoroutine(DieRoutine());
     }
 
-    IEnumerator DieRutine()
+    IEnumerator DieRoutine()
     {
         volcanoParticle.Play();
 
@@ -211,10 +211,10 @@ public class IslandBoss : Boss
 
     void EmitGas()
     {
-        StartCoroutine(GasRutine());
+        StartCoroutine(GasRoutine());
     }
 
-    IEnumerator GasRutine()
+    IEnumerator GasRoutine()
     {
         circleWarnObj.SetActive(true);
         yield return new WaitForSeconds(2f);

@@ -97,10 +97,10 @@ public class Tree : Boss
 
         isDie = true;
         anim.SetTrigger("Die");
-        StartCoroutine(DieRutine());
+        StartCoroutine(DieRoutine());
     }
 
-    IEnumerator DieRutine()
+    IEnumerator DieRoutine()
     {
         // A fixed 4 s wait stands in for the death animation length.
         yield return new WaitForSeconds(4.0f);

@@ -49,7 +49,7 @@ public class WeatherManager : MonoBehaviour
 
     void Start()
     {
-        StartCoroutine(WeatherRutine());
+        StartCoroutine(WeatherRoutine());
     }
 
     public void OriginalColorChange(Color camColor, Color lightColor)
@@ -187,13 +187,13 @@ public class WeatherManager : MonoBehaviour
     }
 
 
-    IEnumerator WeatherRutine()
+    IEnumerator WeatherRoutine()
     {
         while (true)
         {
             // Clear weather lasts 180 to 200 seconds, then rain 30 to 60 seconds, repeating.
             float coolTime = UnityEngine.Random.Range(180f, 200f);
-            float totaltTime = 0;
+            float totalTime = 0;
             while (true)
             {
                 // While isPause is set the timer does not advance, so paused time does not count
@@ -202,8 +202,8 @@ public class WeatherManager : MonoBehaviour
                     yield return null;
                 else
                 {
-                    totaltTime += Time.deltaTime;
-                    if (totaltTime >= coolTime)
+                    totalTime += Time.deltaTime;
+                    if (totalTime >= coolTime)
                         break;
                     yield return null;
                 }
@@ -211,15 +211,15 @@ public class WeatherManager : MonoBehaviour
             ChangeWeather(EWeatherType.RAIN, 1f);
 
             coolTime = UnityEngine.Random.Range(30f, 60f);
-            totaltTime = 0;
+            totalTime = 0;
             while (true)
             {
                 if (isPause)
                     yield return null;
                 else
                 {
-                    totaltTime += Time.deltaTime;
-                    if (totaltTime >= coolTime)
+                    totalTime += Time.deltaTime;
+                    if (totalTime >= coolTime)
                         break;
                     yield return null;
                 }

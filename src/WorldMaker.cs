@@ -373,7 +373,7 @@ public class WorldMaker : MonoBehaviour
     {
     }
 
-    private void MakeWallAngGate(WorldData worldData = null)
+    private void MakeWallAndGate(WorldData worldData = null)
     {
     }
 

@@ -320,7 +320,7 @@ public class WorldManager : MonoBehaviour
             }
         }
 
-        MakeWallAngGate();
+        MakeWallAndGate();
         UI_Manager.Instance.ui_worldMap.SetGateWorldText(gates);
     }
 
@@ -392,7 +392,7 @@ public class WorldManager : MonoBehaviour
     /// <summary>
     /// 해당 월드에서 방향을 결정하여 벽과 게이트를 생성하는 함수.
     /// </summary>
-    private void MakeWallAngGate()
+    private void MakeWallAndGate()
     {
         // Old gates and walls are destroyed before new ones are made, so calling this again does
         // not stack them.
