@@ -122,8 +122,8 @@ public class WorldMaker : MonoBehaviour
     {
         if (distATrans != null && distBTrans != null)
         {
-            var tempDist = distATrans.position - distBTrans.position;
-            distBetween = tempDist.magnitude;
+            var offset = distATrans.position - distBTrans.position;
+            distBetween = offset.magnitude;
         }
         else
             distBetween = 0;
@@ -138,12 +138,12 @@ public class WorldMaker : MonoBehaviour
 
         if (islands.Length != 0)
         {
-            foreach (Object island in islandsList)
+            foreach (Object obj in islandsList)
             {
-                Island temp = island as Island;
-                if (temp.status.islandId != -1)
+                Island island = obj as Island;
+                if (island.status.islandId != -1)
                 {
-                    log.Append(string.Format("{0}\t{1}\n", temp.transform.position.x, temp.transform.position.z));
+                    log.Append(string.Format("{0}\t{1}\n", island.transform.position.x, island.transform.position.z));
                 }
             }
         }
@@ -266,22 +266,22 @@ public class WorldMaker : MonoBehaviour
         worldData.cubeNum = cubeNum;
         worldData.worldNum = worldNum;
 
-        foreach (var island in islands)
+        foreach (var obj in islands)
         {
-            Island temp = island as Island;
-            IslandStatus status = temp.status;
+            Island island = obj as Island;
+            IslandStatus status = island.status;
             // Position and rotation are taken from the scene transform at save time, not from the
             // stored status.
-            status.islandPosition = temp.transform.position;
-            status.islandRotation = temp.transform.rotation;
+            status.islandPosition = island.transform.position;
+            status.islandRotation = island.transform.rotation;
 
             worldData.islandStatuslist.Add(status);
         }
 
-        foreach (var rock in rocks)
+        foreach (var obj in rocks)
         {
-            Rock temp = rock as Rock;
-            var status = temp.GetStatus();
+            Rock rock = obj as Rock;
+            var status = rock.GetStatus();
             worldData.rockStatuslist.Add(status);
         }
 
@@ -289,10 +289,10 @@ public class WorldMaker : MonoBehaviour
         var patrolSortList = patrols.ToList();
         patrolSortList.Sort(new System.Comparison<object>(PatrolSort));
         int count = 0;
-        foreach (var island in patrolSortList)
+        foreach (var obj in patrolSortList)
         {
-            var temp = island as MapDataPatrolObject;
-            var status = temp.patrolStatus;
+            var patrol = obj as MapDataPatrolObject;
+            var status = patrol.patrolStatus;
             if (status.patrolKey == "")
             {
                 // A kept key may already hold this number (a patrol removed before it), so the
@@ -302,13 +302,13 @@ public class WorldMaker : MonoBehaviour
                 status.patrolKey = string.Format("Patrol_{0}_{1}_{2}", cubeNum, worldNum, count);
             }
 
-            status.startPosition = temp.transform.position;
-            status.startRotation = temp.transform.rotation;
+            status.startPosition = patrol.transform.position;
+            status.startRotation = patrol.transform.rotation;
 
             status.patrolCourseList = new List<Vector3>();
-            foreach (var course in temp.coruseList) { status.patrolCourseList.Add(course.position); }
+            foreach (var course in patrol.coruseList) { status.patrolCourseList.Add(course.position); }
 
-            status.enemyType = temp.shipType;
+            status.enemyType = patrol.shipType;
             worldData.patrolStatusList.Add(status);
             count++;
         }
@@ -316,10 +316,10 @@ public class WorldMaker : MonoBehaviour
         var bossSortList = bosses.ToList();
         bossSortList.Sort(new System.Comparison<object>(BossSort));
         count = 0;
-        foreach (var island in bossSortList)
+        foreach (var obj in bossSortList)
         {
-            var temp = island as Boss;
-            var status = temp.status;
+            var boss = obj as Boss;
+            var status = boss.status;
 
             if (status.bossKey == "")
             {
@@ -328,7 +328,7 @@ public class WorldMaker : MonoBehaviour
                 status.bossKey = string.Format("Boss_{0}_{1}_{2}", cubeNum, worldNum, count);
             }
 
-            var trans = temp.GetComponent<Transform>();
+            var trans = boss.GetComponent<Transform>();
             status.position = trans.position;
             status.rotation = trans.rotation;
             worldData.bossStatusList.Add(status);

@@ -209,11 +209,11 @@ public class WorldManager : MonoBehaviour
             foreach (IslandStatus islandStatus in selectedWorldData.islandStatuslist)
             {
                IslandData data = IslandDataManager.Instance.GetIslandData(islandStatus.islandType);
-                GameObject objPool = Instantiate(data.source);
-               Island island = objPool.GetComponent<Island>();
+                GameObject islandObj = Instantiate(data.source);
+               Island island = islandObj.GetComponent<Island>();
                 island.SetIslandData(islandStatus);
 
-                AddObject(objPool);
+                AddObject(islandObj);
                 islandList.Add(island);
 
                 if (islandStatus.islandType != EIsland.Island_BLANK)
@@ -252,10 +252,10 @@ public class WorldManager : MonoBehaviour
             {
                 RockStatus status = rockStatus;
                 RockData rockData = IslandDataManager.Instance.GetRockData(status.rockType);
-                GameObject poolobj = Instantiate(rockData.source);
-                Rock rock = poolobj.GetComponent<Rock>();
+                GameObject rockObj = Instantiate(rockData.source);
+                Rock rock = rockObj.GetComponent<Rock>();
                 rock.SetStatus(status);
-                AddObject(poolobj);
+                AddObject(rockObj);
                 rockList.Add(rock);
                 if (rockData.minimapIcon != null)
                 {
@@ -313,9 +313,9 @@ public class WorldManager : MonoBehaviour
                 bossSrc = BossDataManager.Instance.GetBossData(bossStatus.bossType).bossSrc;
                 if (bossSrc != null)
                 {
-                    var obj = Instantiate(bossSrc, bossStatus.position, bossStatus.rotation).GetComponent<Boss>();
-                    obj.status = bossStatus;
-                    bossList.Add(obj);
+                    var boss = Instantiate(bossSrc, bossStatus.position, bossStatus.rotation).GetComponent<Boss>();
+                    boss.status = bossStatus;
+                    bossList.Add(boss);
                 }
             }
         }
@@ -398,10 +398,10 @@ public class WorldManager : MonoBehaviour
         // not stack them.
         if(gates.Length != 0)
         {
-            foreach(var wall in gates)
+            foreach(var gate in gates)
             {
-                if(wall != null)
-                    Destroy(wall.gameObject);
+                if(gate != null)
+                    Destroy(gate.gameObject);
             }
             foreach (var wallObj in wallObjList)
             {
@@ -437,11 +437,11 @@ public class WorldManager : MonoBehaviour
         for (int i = 0; i < pos.Length; i++)
         {
             Quaternion rot1, rot2;
-            var wallPoll = Instantiate(wallSrc, pos[i], Quaternion.identity);
-            var wallPoll2 = Instantiate(wallSrc, pos[i], Quaternion.identity);
+            var wallObj = Instantiate(wallSrc, pos[i], Quaternion.identity);
+            var wallObj2 = Instantiate(wallSrc, pos[i], Quaternion.identity);
 
-            Wall wall = wallPoll.GetComponent<Wall>();
-            Wall wall2 = wallPoll2.GetComponent<Wall>();
+            Wall wall = wallObj.GetComponent<Wall>();
+            Wall wall2 = wallObj2.GetComponent<Wall>();
             // Each edge gets two walls facing opposite ways; top and bottom span the X size, left
             // and right the Z size.
             if (i < 2)
@@ -458,13 +458,13 @@ public class WorldManager : MonoBehaviour
                 wall.SetSize(z);
                 wall2.SetSize(z);
             }
-            wallPoll.transform.rotation = rot1;
-            wallPoll2.transform.rotation = rot2;
-            wallObjList.Add(wallPoll);
-            wallObjList.Add(wallPoll2);
+            wallObj.transform.rotation = rot1;
+            wallObj2.transform.rotation = rot2;
+            wallObjList.Add(wallObj);
+            wallObjList.Add(wallObj2);
 
-            var gatePoll = Instantiate(gateSrc, pos[i], qz[i]);
-            Gate gate = gatePoll.GetComponent<Gate>();
+            var gateObj = Instantiate(gateSrc, pos[i], qz[i]);
+            Gate gate = gateObj.GetComponent<Gate>();
             gate.SetDirection(i);
             // gateList must hold at least four entries, in the same direction order.
             gate.gateStatus = selectedWorldData.gateList[i];
@@ -516,18 +516,18 @@ public class WorldManager : MonoBehaviour
     public Island GetNearIsland(Vector3 pos)
     {
         Island returnIsland = null;
-        float dis = float.PositiveInfinity;
+        float minSqrDist = float.PositiveInfinity;
         for (int i = 0; i < islandList.Count; i++)
         {
             // Islands with a negative id are never returned.
             if (islandList[i].status.islandId < 0)
                 continue;
             Vector3 vec = islandList[i].status.islandPosition - pos;
-            float sum = vec.sqrMagnitude;
+            float sqrDist = vec.sqrMagnitude;
 
-            if (dis > sum)
+            if (minSqrDist > sqrDist)
             {
-                dis = sum;
+                minSqrDist = sqrDist;
                 returnIsland = islandList[i];
             }
         }
@@ -535,17 +535,17 @@ public class WorldManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The argument is used as an island id; negative values always give null.
+    /// Negative ids always give null.
     /// </summary>
-    public Island GetIslandData(int level)
+    public Island GetIslandData(int islandId)
     {
-        if (level <= -1)
+        if (islandId <= -1)
         {
             return null;
         }
 
-        if (islandDic.ContainsKey(level))
-            return islandDic[level];
+        if (islandDic.ContainsKey(islandId))
+            return islandDic[islandId];
         else
             return null;
     }
@@ -639,43 +639,43 @@ public class WorldManager : MonoBehaviour
     {
         if (prevX != indexX)
         {
-            int pTempX;
+            int hideX;
             if (indexX > prevX)
             {
-                pTempX = prevX - 1;
+                hideX = prevX - 1;
             }
             else
             {
-                pTempX = prevX + 1;
+                hideX = prevX + 1;
             }
-            pTempX = Mathf.Clamp(pTempX, 0, gridCount - 1);
+            hideX = Mathf.Clamp(hideX, 0, gridCount - 1);
 
             int zStart = Mathf.Clamp(indexZ - 1, 0, gridCount - 1);
             int zEnd = Mathf.Clamp(indexZ + 1, 0, gridCount - 1);
             for (int z = zStart; z <= zEnd; z++)
             {
-                gridList[pTempX][z].AllActive(false);
+                gridList[hideX][z].AllActive(false);
             }
         }
 
         if (prevZ != indexZ)
         {
-            int pTempZ;
+            int hideZ;
             if (indexZ > prevZ)
             {
-                pTempZ = prevZ - 1;
+                hideZ = prevZ - 1;
             }
             else
             {
-                pTempZ = prevZ + 1;
+                hideZ = prevZ + 1;
             }
-            pTempZ = Mathf.Clamp(pTempZ, 0, gridCount - 1);
+            hideZ = Mathf.Clamp(hideZ, 0, gridCount - 1);
 
             int xStart = Mathf.Clamp(indexX - 1, 0, gridCount - 1);
             int xEnd = Mathf.Clamp(indexX + 1, 0, gridCount - 1);
             for (int x = xStart; x <= xEnd; x++)
             {
-                gridList[x][pTempZ].AllActive(false);
+                gridList[x][hideZ].AllActive(false);
             }
         }
 
