@@ -17,10 +17,10 @@ public class AutoSyncDestroy : MonoBehaviour
 
     private void OnEnable()
     {
-        StartCoroutine(AutoCorou());
+        StartCoroutine(DestroyAfterAnimation());
     }
 
-    IEnumerator AutoCorou()
+    IEnumerator DestroyAfterAnimation()
     {
         yield return null;
 

@@ -17,10 +17,10 @@ public class AutoSyncInActive : MonoBehaviour
 
     private void OnEnable()
     {
-        StartCoroutine(AutoCorou());
+        StartCoroutine(InactiveAfterAnimation());
     }
 
-    IEnumerator AutoCorou()
+    IEnumerator InactiveAfterAnimation()
     {
         yield return null;
 

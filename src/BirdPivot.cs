@@ -45,14 +45,14 @@ public class BirdPivot : MonoBehaviour
         }
 
         // The camera's forward direction is flattened to the horizontal plane.
-        Vector3 p = cameraTrans.forward;
-        p.y = 0.0f;
-        p.Normalize();
+        Vector3 flatForward = cameraTrans.forward;
+        flatForward.y = 0.0f;
+        flatForward.Normalize();
 
 
         // The pivot sits 15 units ahead of the parent in the camera's view direction at the
         // parent's height.
-        transform.position = myParent.position + p * 15;
+        transform.position = myParent.position + flatForward * 15;
     }
 
 

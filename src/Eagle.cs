@@ -46,13 +46,13 @@ public class Eagle : MonoBehaviour
         {
             if(rootBoxList.Count > 0)
             {
-                foreach(RootBox i in rootBoxList)
+                foreach(RootBox box in rootBoxList)
                 {
                     // Crates whose collider is disabled are skipped, so a crate already taken is
                     // not collected twice.
-                    if(i != null && i.collider.enabled)
+                    if(box != null && box.collider.enabled)
                     {
-                        i.ForceRoot();
+                        box.ForceRoot();
                     }
                 }
 

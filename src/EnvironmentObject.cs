@@ -34,10 +34,10 @@ public class EnvironmentObject : MonoBehaviour
 		if (GameManager.Instance.playerShip == null)
 			return;
 
-		var dist = (GameManager.Instance.playerShip.transform.position - transform.position).sqrMagnitude;
+		var sqrDist = (GameManager.Instance.playerShip.transform.position - transform.position).sqrMagnitude;
 
 		// Checked every frame; once beyond range the object deactivates and stops updating.
-		if (dist > MAX_DISTANCE)
+		if (sqrDist > MAX_DISTANCE)
 		{
 			if (InactiveAction != null)
 				InactiveAction.Invoke();

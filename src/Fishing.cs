@@ -48,12 +48,12 @@ public class Fishing : MonoBehaviour
             var data = ShipDataManager.Instance.GetShipSheetData(EShipType.Fishing, PlayerInfo.Instance.GetShipLevel(EShipType.Fishing));
             // The sheet's attack value is the fish amount, doubled when the double bonus is
             // active.
-            long finalPrice = data.attack;
+            long fishAmount = data.attack;
             if ((bool)PlayerInfo.Instance.myData.isGetDouble)
             {
-                finalPrice *= 2;
+                fishAmount *= 2;
             }
-            UI_Manager.Instance.AddReward(transform.position + new Vector3(0, -5f, 0), new Reward(EMonenyType.fish, finalPrice));
+            UI_Manager.Instance.AddReward(transform.position + new Vector3(0, -5f, 0), new Reward(EMonenyType.fish, fishAmount));
         }
     }
 }

@@ -70,10 +70,10 @@ public class FishingIcon : MonoBehaviour
 
         if (!mainCamera.gameObject.activeSelf) return;
 
-        Vector3 tempPos = mainCamera.WorldToViewportPoint(pos);
+        Vector3 viewportPos = mainCamera.WorldToViewportPoint(pos);
         // Viewport 0–1 is scaled by the canvas size taken in Start. On a 1920x1080 canvas,
         // viewport (0.5, 0.25) becomes (960, 270).
-        Vector2 finalPos = new Vector2(tempPos.x * sizeDelta.x, tempPos.y * sizeDelta.y);
+        Vector2 finalPos = new Vector2(viewportPos.x * sizeDelta.x, viewportPos.y * sizeDelta.y);
 
         rectTransform.anchoredPosition = finalPos;
     }

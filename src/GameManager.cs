@@ -92,11 +92,11 @@ public class GameManager : MonoBehaviour
         }
 
 
-        Gate g = worldManager.gates[prevDirection];
+        Gate arrivalGate = worldManager.gates[prevDirection];
         // The ship is placed 30 units behind the arrival gate's forward axis and turned to face
         // away from the gate.
-        playerShip.transform.position = g.transform.position - g.transform.forward * 30;
-        playerShip.transform.forward = -g.transform.forward;
+        playerShip.transform.position = arrivalGate.transform.position - arrivalGate.transform.forward * 30;
+        playerShip.transform.forward = -arrivalGate.transform.forward;
 
         // Any running tween on the model is killed before its local offset is reset, so a leftover
         // tween cannot move it back off centre.
@@ -585,11 +585,11 @@ public class GameManager : MonoBehaviour
 
         // Ship levels 0 to 99 give tier 1 and each further 100 levels add one, capped at 10; for
         // example, level 250 gives tier 3.
-        int idx = Mathf.Clamp((int)PlayerInfo.Instance.myData.mainShipLevel / 100 + 1, 1, 10);
+        int tier = Mathf.Clamp((int)PlayerInfo.Instance.myData.mainShipLevel / 100 + 1, 1, 10);
 
         float shieldScale = 1f;
 
-        switch (idx)
+        switch (tier)
         {
             case 1:
                 shieldScale = 0.57f;
@@ -616,7 +616,7 @@ public class GameManager : MonoBehaviour
 
         // The tier doubles as the main-ship key, so the enum values must line up with tiers 1 to
         // 10.
-        EShipMain key = (EShipMain)idx;
+        EShipMain key = (EShipMain)tier;
         int level = (int)PlayerInfo.Instance.myData.mainShipLevel;
         SheetData sheet = ShipDataManager.Instance.GetShipSheetData(EShipType.Main, level);
         ShipMainData mainData = ShipDataManager.Instance.GetMainData(key);

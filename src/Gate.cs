@@ -122,8 +122,7 @@ public class Gate : MonoBehaviour
         if (spawnEnemyList.Count <= 0) yield break;
 
         var renderer = GetComponentInChildren<MeshRenderer>();
-        // This local shadows the gateStatus field; here it means the UI panel, not the gate data.
-        var gateStatus = UI_Manager.Instance.ui_mainGame.ui_gateEnemyStatus;
+        var statusPanel = UI_Manager.Instance.ui_mainGame.ui_gateEnemyStatus;
         var wait = new WaitForSeconds(0.3f);
         while (true)
         {
@@ -136,10 +135,10 @@ public class Gate : MonoBehaviour
 
             // The activeSelf check keeps another gate from taking over a panel that is already
             // showing.
-            if ((player.transform.position - transform.position).sqrMagnitude < startCombatDist && gateStatus.gameObject.activeSelf == false)
+            if ((player.transform.position - transform.position).sqrMagnitude < startCombatDist && statusPanel.gameObject.activeSelf == false)
             {
-                gateStatus.gameObject.SetActive(true);
-                gateStatus.SetGate(this);
+                statusPanel.gameObject.SetActive(true);
+                statusPanel.SetGate(this);
                 while (true)
                 {
                     player = GameManager.Instance.playerShip;
@@ -150,7 +149,7 @@ public class Gate : MonoBehaviour
                     }
                     if ((player.transform.position - transform.position).sqrMagnitude > disappearCombatDist)
                     {
-                        gateStatus.gameObject.SetActive(false);
+                        statusPanel.gameObject.SetActive(false);
                         break;
                     }
                     yield return wait;

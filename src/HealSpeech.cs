@@ -15,7 +15,7 @@ public class HealSpeech : MonoBehaviour
 
     int diamondPrice = 5;
 
-    int max = 20, min = 1;
+    int maxPrice = 20, minPrice = 1;
 
     CanvasGroup myCanvasGroup;
 
@@ -97,7 +97,7 @@ public class HealSpeech : MonoBehaviour
         //가격조정
         var ratio = Mathf.InverseLerp(270f, 0f, totalSec);
 
-        diamondPrice = (int)Mathf.Lerp(min, max, 1-ratio);
+        diamondPrice = (int)Mathf.Lerp(minPrice, maxPrice, 1-ratio);
 
         diaCountText.text = diamondPrice.ToString();
 

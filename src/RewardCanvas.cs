@@ -48,9 +48,9 @@ public class RewardCanvas : MonoBehaviour {
 		int i = 0;
 		while( i < reward.Length)
 		{
-			var rw = Instantiate(rewardSrc,  transform.position, Quaternion.identity, this.transform).GetComponent<RewardSlot>();
-            rw.transform.localRotation = Quaternion.identity;
-			rw.SetReward( reward[i]);			
+			var slot = Instantiate(rewardSrc,  transform.position, Quaternion.identity, this.transform).GetComponent<RewardSlot>();
+            slot.transform.localRotation = Quaternion.identity;
+			slot.SetReward( reward[i]);			
 			yield return wait;
             i++;
 		}

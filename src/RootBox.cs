@@ -65,14 +65,14 @@ public class RootBox : MonoBehaviour
         float totalTime = 0;
         // Lifetime is 61 seconds; the label shows whole seconds left.
         float duration = 60 + 1;
-        int prevInt = 0;
+        int prevLeftTime = 0;
         while (true)
         {
             totalTime += Time.deltaTime;
             int leftTime = (int)(duration - totalTime);
 
             // The text is written only when the whole-second value changes, not every frame.
-            if (prevInt != leftTime)
+            if (prevLeftTime != leftTime)
             {
                 leftTimeText.text = leftTime.ToString();
             }
@@ -80,7 +80,7 @@ public class RootBox : MonoBehaviour
             // The fill drains from 1 to 0 over the lifetime.
             fillImage.fillAmount = 1 - Mathf.Clamp01(totalTime / duration);
 
-            prevInt = leftTime;
+            prevLeftTime = leftTime;
 
             if (totalTime >= duration)
                 break;

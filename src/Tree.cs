@@ -44,8 +44,7 @@ public class Tree : Boss
         MainShipDataData mainShipData = ShipDataManager.Instance.mainShipData.dataArray[bossLv];
         ShipMainData shipMainData = ShipDataManager.Instance.GetMainData(eMain);
 
-        // This local hides the damage field; only the HP calculation uses it.
-        int damage = (int)((mainShipData.Attack * shipMainData.cannonCount / mainShipData.Firecooltime));
+        int totalDamage = (int)((mainShipData.Attack * shipMainData.cannonCount / mainShipData.Firecooltime));
 
         branchDamageVertical = mainShipData.Health / 10;
         branchDamageHorizontal = mainShipData.Health / 10;
@@ -56,7 +55,7 @@ public class Tree : Boss
         float enemyHp = EnemySpawnManager.Instance.EnemyHealthFactor;
         // Same formula as the Siren with 100 in place of 120. Example: damage 10 gives 1900 HP at
         // factor 1.
-        myHealth.SetHealthPoint((int)(damage * 1.9f * 100.0f * enemyHp));
+        myHealth.SetHealthPoint((int)(totalDamage * 1.9f * 100.0f * enemyHp));
 
         sawHitObj.damage = sawDamage;
         // The quad attack uses the saw damage value.
@@ -80,8 +79,8 @@ public class Tree : Boss
             {
                 if (anim.GetCurrentAnimatorStateInfo(0).IsName("Idle"))
                 {
-                    var pos = playerShip.transform.position - transform.position;
-                    transform.forward = Vector3.Lerp(transform.forward, pos.normalized, Time.deltaTime * 1.5f);
+                    var toPlayer = playerShip.transform.position - transform.position;
+                    transform.forward = Vector3.Lerp(transform.forward, toPlayer.normalized, Time.deltaTime * 1.5f);
                 }
 
                 yield return null;

@@ -16,30 +16,30 @@ public class WorldChanger : MonoBehaviour
     /// </summary>
     public void CubeNumberCheck()
     {
-        int cNum = int.Parse(cubeInputField.text);
-        cNum = Mathf.Clamp(cNum, 1, 6);
+        int cubeNum = int.Parse(cubeInputField.text);
+        cubeNum = Mathf.Clamp(cubeNum, 1, 6);
 
-        cubeInputField.text = "" + cNum;
+        cubeInputField.text = "" + cubeNum;
     }
 
     public void WorldNumberCheck()
     {
-        int wNum = int.Parse(worldInputField.text);
-        wNum = Mathf.Clamp(wNum, 1, 6);
+        int worldNum = int.Parse(worldInputField.text);
+        worldNum = Mathf.Clamp(worldNum, 1, 6);
 
-        worldInputField.text = "" + wNum;
+        worldInputField.text = "" + worldNum;
     }
 
     public void Go()
     {
-        int cNum, wNum;
-        if (!int.TryParse(cubeInputField.text, out cNum) || !int.TryParse(worldInputField.text, out wNum))
+        int cubeNum, worldNum;
+        if (!int.TryParse(cubeInputField.text, out cubeNum) || !int.TryParse(worldInputField.text, out worldNum))
             return;
         UI_Manager.Instance.WorldMapSetActive(false);
 
         // The selection is saved before the 1.5 second fade, after which MainGame loads.
-        PlayerInfo.Instance.myData.selectedCubeNum = cNum;
-        PlayerInfo.Instance.myData.selectedWorldNum = wNum;
+        PlayerInfo.Instance.myData.selectedCubeNum = cubeNum;
+        PlayerInfo.Instance.myData.selectedWorldNum = worldNum;
         PlayerInfo.Instance.SaveData();
         UI_Manager.Instance.BlackScreenOn(1.5f, delegate ()
         {
