@@ -40,7 +40,7 @@ public class Bush : MonoBehaviour
 			{
 				// Subtracts one second rather than resetting, so leftover time carries into the
 				// next tick.
-				overlap.time -= 1;
+				overlap.time -= intervalTime;
 				if (key == GameManager.Instance.playerShip)
 				{
 					// Skipping here also skips the write-back below, so the player's timer stays

@@ -53,7 +53,7 @@ public class IslandBoss : Boss
 
         // Damage per volley times volleys per second; attack 10, 4 cannons and a 2-second cooldown
         // give 40 per volley and 20 per second.
-        int eachDamage = (int)(mainShipData.Attack * sdata.cannonCount);
+        int eachDamage = mainShipData.Attack * sdata.cannonCount;
         int totalDamage = (int)(eachDamage / mainShipData.Firecooltime);
 
         // Each attack deals a fixed share of the same-level main-ship health, so a player of that

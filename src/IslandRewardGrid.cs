@@ -32,9 +32,9 @@ public class IslandRewardGrid : MonoBehaviour {
 	/// </summary>
 	private void OnEnable()
 	{
-		foreach(var e in objList)
+		foreach(var obj in objList)
 		{
-			Destroy(e);			
+			Destroy(obj);			
 		}
 		objList.Clear();		
 	}

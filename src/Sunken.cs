@@ -38,7 +38,7 @@ public class Sunken : MonoBehaviour
 			if (overlap.time >= intervalTime)
 			{
 				// Keeps the remainder past one second instead of resetting the timer.
-				overlap.time -= 1;
+				overlap.time -= intervalTime;
 				if (key == GameManager.Instance.playerShip)
 				{
 					// Skipping leaves the timer unsaved, so the player's check repeats each

@@ -386,15 +386,15 @@ public class WorldMaker : MonoBehaviour
             return null;
         }
 
-        var status = JsonUtility.FromJson<WorldData>(asset.text);
+        var worldData = JsonUtility.FromJson<WorldData>(asset.text);
 
         // Files without a saved size read back as 0 and fall back to 10000 by 10000.
-        if (status.worldSizeX == 0)
+        if (worldData.worldSizeX == 0)
         {
-            status.worldSizeX = 10000;
-            status.worldSizeZ = 10000;
+            worldData.worldSizeX = 10000;
+            worldData.worldSizeZ = 10000;
         }
 
-        return status;
+        return worldData;
     }
 }
