@@ -654,11 +654,11 @@ public class GameManager : MonoBehaviour
         }
 
         //stat panel controll
-        UI_PatrolCombatStatus s = UI_Manager.Instance.ui_mainGame.ui_patrolCombatStatus;
+        UI_PatrolCombatStatus statusPanel = UI_Manager.Instance.ui_mainGame.ui_patrolCombatStatus;
 
-        if (s.gameObject.activeSelf)
+        if (statusPanel.gameObject.activeSelf)
         {
-            s.gameObject.SetActive(false);
+            statusPanel.gameObject.SetActive(false);
         }
 
         foreach(Island respawnIsland in worldManager.islandList) {

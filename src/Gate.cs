@@ -26,7 +26,7 @@ public class Gate : MonoBehaviour
     private List<ShipBase> spawnEnemyList;
 
     public GateStatus gateStatus;
-    private GameObject GateShipObjectSrc;
+    private GameObject gateShipObjectSrc;
 
     /// <summary>
     /// Both distances are kept squared so they compare directly with sqrMagnitude; the larger exit
@@ -59,7 +59,7 @@ public class Gate : MonoBehaviour
 
     private void Awake()
     {
-        GateShipObjectSrc = Resources.Load<GameObject>("Prefabs/GateShipObject");
+        gateShipObjectSrc = Resources.Load<GameObject>("Prefabs/GateShipObject");
     }
 
     public void SetDirection(int dir)
@@ -292,7 +292,7 @@ public class Gate : MonoBehaviour
                 spawnship.SetBaseData(ShipDataManager.Instance.GetShipBaseData(sData[i].shipType));
                 spawnship.SetLevel(level);
                 spawnship.checkDelegate += RemoveEnemy;
-                Instantiate(GateShipObjectSrc, spawnship.transform);
+                Instantiate(gateShipObjectSrc, spawnship.transform);
                 spawnEnemyList.Add(spawnship);
             }
             else if (shipEnemyController != null)
@@ -303,7 +303,7 @@ public class Gate : MonoBehaviour
                     spawnEnemyList.Add(shipBase);
                     shipBase.checkDelegate += RemoveEnemy;
 
-                    Instantiate(GateShipObjectSrc, shipBase.transform);
+                    Instantiate(gateShipObjectSrc, shipBase.transform);
                 });
             }
             else
@@ -317,7 +317,7 @@ public class Gate : MonoBehaviour
                     spawnship.SetBaseData(ShipDataManager.Instance.GetShipBaseData(sData[i].shipType));
                     spawnship.SetLevel(level);
                     spawnship.checkDelegate += RemoveEnemy;
-                    Instantiate(GateShipObjectSrc, spawnship.transform);
+                    Instantiate(gateShipObjectSrc, spawnship.transform);
 
                     GameObject go = new GameObject();
                     Transform trans = go.transform;

@@ -417,7 +417,7 @@ public class WorldManager : MonoBehaviour
         int z = selectedWorldData.worldSizeZ;
         int halfZ = z / 2;
 
-        Quaternion[] qz = new Quaternion[4];
+        Quaternion[] rotations = new Quaternion[4];
         Vector3[] pos = new Vector3[4];
 
         int idx;
@@ -430,10 +430,10 @@ public class WorldManager : MonoBehaviour
         pos[idx++] = new Vector3(halfX, 0, 0);
 
         idx = 0;
-        qz[idx++] = Quaternion.Euler(0, 0, 0);
-        qz[idx++] = Quaternion.Euler(0, 180, 0);
-        qz[idx++] = Quaternion.Euler(0, 270, 0);
-        qz[idx++] = Quaternion.Euler(0, 90, 0);
+        rotations[idx++] = Quaternion.Euler(0, 0, 0);
+        rotations[idx++] = Quaternion.Euler(0, 180, 0);
+        rotations[idx++] = Quaternion.Euler(0, 270, 0);
+        rotations[idx++] = Quaternion.Euler(0, 90, 0);
         for (int i = 0; i < pos.Length; i++)
         {
             Quaternion rot1, rot2;
@@ -446,15 +446,15 @@ public class WorldManager : MonoBehaviour
             // and right the Z size.
             if (i < 2)
             {
-                rot1 = qz[0];
-                rot2 = qz[1];
+                rot1 = rotations[0];
+                rot2 = rotations[1];
                 wall.SetSize(x);
                 wall2.SetSize(x);
             }
             else
             {
-                rot1 = qz[2];
-                rot2 = qz[3];
+                rot1 = rotations[2];
+                rot2 = rotations[3];
                 wall.SetSize(z);
                 wall2.SetSize(z);
             }
@@ -463,7 +463,7 @@ public class WorldManager : MonoBehaviour
             wallObjList.Add(wallObj);
             wallObjList.Add(wallObj2);
 
-            var gateObj = Instantiate(gateSrc, pos[i], qz[i]);
+            var gateObj = Instantiate(gateSrc, pos[i], rotations[i]);
             Gate gate = gateObj.GetComponent<Gate>();
             gate.SetDirection(i);
             // gateList must hold at least four entries, in the same direction order.
