@@ -26,7 +26,7 @@ public class Gate : MonoBehaviour
     private List<ShipBase> spawnEnemyList;
 
     public GateStatus gateStatus;
-    private GameObject GateShipObjectSrc;
+    private GameObject gateShipObjectSrc;
 
     /// <summary>
     /// Both distances are kept squared so they compare directly with sqrMagnitude; the larger exit
@@ -59,7 +59,7 @@ public class Gate : MonoBehaviour
 
     private void Awake()
     {
-        GateShipObjectSrc = Resources.Load<GameObject>("Prefabs/GateShipObject");
+        gateShipObjectSrc = Resources.Load<GameObject>("Prefabs/GateShipObject");
     }
 
     public void SetDirection(int dir)
@@ -93,7 +93,7 @@ public class Gate : MonoBehaviour
 
             doorCollider.enabled = false;
             EnemySpawn();
-            StartCoroutine(NeerCheck());
+            StartCoroutine(NearCheck());
         }
     }
 
@@ -117,13 +117,12 @@ public class Gate : MonoBehaviour
     /// Shows the gate status panel while the player is inside startCombatDist and hides it once
     /// beyond disappearCombatDist; only starts if something spawned.
     /// </summary>
-    private IEnumerator NeerCheck()
+    private IEnumerator NearCheck()
     {
         if (spawnEnemyList.Count <= 0) yield break;
 
         var renderer = GetComponentInChildren<MeshRenderer>();
-        // This local shadows the gateStatus field; here it means the UI panel, not the gate data.
-        var gateStatus = UI_Manager.Instance.ui_mainGame.ui_gateEnemyStatus;
+        var statusPanel = UI_Manager.Instance.ui_mainGame.ui_gateEnemyStatus;
         var wait = new WaitForSeconds(0.3f);
         while (true)
         {
@@ -136,10 +135,10 @@ public class Gate : MonoBehaviour
 
             // The activeSelf check keeps another gate from taking over a panel that is already
             // showing.
-            if ((player.transform.position - transform.position).sqrMagnitude < startCombatDist && gateStatus.gameObject.activeSelf == false)
+            if ((player.transform.position - transform.position).sqrMagnitude < startCombatDist && statusPanel.gameObject.activeSelf == false)
             {
-                gateStatus.gameObject.SetActive(true);
-                gateStatus.SetGate(this);
+                statusPanel.gameObject.SetActive(true);
+                statusPanel.SetGate(this);
                 while (true)
                 {
                     player = GameManager.Instance.playerShip;
@@ -150,7 +149,7 @@ public class Gate : MonoBehaviour
                     }
                     if ((player.transform.position - transform.position).sqrMagnitude > disappearCombatDist)
                     {
-                        gateStatus.gameObject.SetActive(false);
+                        statusPanel.gameObject.SetActive(false);
                         break;
                     }
                     yield return wait;
@@ -293,7 +292,7 @@ public class Gate : MonoBehaviour
                 spawnship.SetBaseData(ShipDataManager.Instance.GetShipBaseData(sData[i].shipType));
                 spawnship.SetLevel(level);
                 spawnship.checkDelegate += RemoveEnemy;
-                Instantiate(GateShipObjectSrc, spawnship.transform);
+                Instantiate(gateShipObjectSrc, spawnship.transform);
                 spawnEnemyList.Add(spawnship);
             }
             else if (shipEnemyController != null)
@@ -304,7 +303,7 @@ public class Gate : MonoBehaviour
                     spawnEnemyList.Add(shipBase);
                     shipBase.checkDelegate += RemoveEnemy;
 
-                    Instantiate(GateShipObjectSrc, shipBase.transform);
+                    Instantiate(gateShipObjectSrc, shipBase.transform);
                 });
             }
             else
@@ -318,7 +317,7 @@ public class Gate : MonoBehaviour
                     spawnship.SetBaseData(ShipDataManager.Instance.GetShipBaseData(sData[i].shipType));
                     spawnship.SetLevel(level);
                     spawnship.checkDelegate += RemoveEnemy;
-                    Instantiate(GateShipObjectSrc, spawnship.transform);
+                    Instantiate(gateShipObjectSrc, spawnship.transform);
 
                     GameObject go = new GameObject();
                     Transform trans = go.transform;

@@ -15,26 +15,26 @@ public class HealSpeech : MonoBehaviour
 
     int diamondPrice = 5;
 
-    int max = 20, min = 1;
+    int maxPrice = 20, minPrice = 1;
 
-    CanvasGroup myCanvasGruop;
+    CanvasGroup myCanvasGroup;
 
     StringBuilder sb = new StringBuilder();
 
     private void Awake()
     {
-        myCanvasGruop = GetComponent<CanvasGroup>();
+        myCanvasGroup = GetComponent<CanvasGroup>();
     }
 
     private void OnEnable()
     {
-        myCanvasGruop.alpha = 0;
-        myCanvasGruop.DOFade(1, 0.4f).OnComplete(() => TutorialManager.Instance.StartTutorial("heal"));
+        myCanvasGroup.alpha = 0;
+        myCanvasGroup.DOFade(1, 0.4f).OnComplete(() => TutorialManager.Instance.StartTutorial("heal"));
     }
 
     public void Inactive()
     {
-        myCanvasGruop.DOFade(0, 0.3f).OnComplete(() => gameObject.SetActive(false));
+        myCanvasGroup.DOFade(0, 0.3f).OnComplete(() => gameObject.SetActive(false));
     }
 
     public void Heal()
@@ -97,7 +97,7 @@ public class HealSpeech : MonoBehaviour
         //가격조정
         var ratio = Mathf.InverseLerp(270f, 0f, totalSec);
 
-        diamondPrice = (int)Mathf.Lerp(min, max, 1-ratio);
+        diamondPrice = (int)Mathf.Lerp(minPrice, maxPrice, 1-ratio);
 
         diaCountText.text = diamondPrice.ToString();
 
