@@ -34,12 +34,12 @@ public class BombSpawner : WeaponBase
     protected override void CombatMode()
     {
         // Stopped first so repeated combat entries do not run two firing loops.
-        StopCoroutine("CombatRutine");
-        StartCoroutine("CombatRutine");
+        StopCoroutine("CombatRoutine");
+        StartCoroutine("CombatRoutine");
     }
     protected override void FollowMode()
     {
-        StopCoroutine("CombatRutine");
+        StopCoroutine("CombatRoutine");
     }
     public override bool IsTargetPosible(Transform target)
     {
@@ -79,7 +79,7 @@ public class BombSpawner : WeaponBase
     {
         yield return new WaitForSeconds(0.1f);
     }
-    IEnumerator CombatRutine()
+    IEnumerator CombatRoutine()
     {
         while (true)
         {

@@ -462,7 +462,7 @@ public class EnemySpawnManager : MonoBehaviour
             }
         }
 
-        StopCoroutine("SpawnGhostRutine");
+        StopCoroutine("SpawnGhostRoutine");
         spawnEnemyList.Clear();
     }
 
@@ -518,7 +518,7 @@ public class EnemySpawnManager : MonoBehaviour
 
     public void SpawnGhost()
     {
-        StartCoroutine("SpawnGhostRutine");
+        StartCoroutine("SpawnGhostRoutine");
     }
 
     /// <summary>
@@ -526,7 +526,7 @@ public class EnemySpawnManager : MonoBehaviour
     /// has entered an island in the meantime. An island within 70 units along the cast direction
     /// moves the spawn to 30 units back toward the player.
     /// </summary>
-    IEnumerator SpawnGhostRutine()
+    IEnumerator SpawnGhostRoutine()
     {
         ShipBase playerShip = GameManager.Instance.playerShip;
 

@@ -19,10 +19,10 @@ public class SharkCannon : MonoBehaviour
     /// </summary>
     public void Shoot()
     {
-        StartCoroutine("ShootRutine");
+        StartCoroutine("ShootRoutine");
     }
 
-    private IEnumerator ShootRutine()
+    private IEnumerator ShootRoutine()
     {
         WaitForSeconds wait = new WaitForSeconds(0.4f);
         // Integer Random.Range excludes the upper bound, so a volley is 3 to 6 shots.

@@ -93,10 +93,10 @@ public class Turtle : Boss
             return;
 
         isDie = true;
-        StartCoroutine("DieRutine");
+        StartCoroutine("DieRoutine");
     }
 
-    private IEnumerator DieRutine()
+    private IEnumerator DieRoutine()
     {
         // Colliders go off first so the sinking body takes and deals no more hits.
         foreach(var collider in myColliders)
@@ -134,7 +134,7 @@ public class Turtle : Boss
         isStaggeredVolley = !isStaggeredVolley;
         if (isStaggeredVolley)
         {
-            StartCoroutine("FireFlowerSeedRutine");
+            StartCoroutine("FireFlowerSeedRoutine");
         }
         else
         {
@@ -145,7 +145,7 @@ public class Turtle : Boss
         }
     }
 
-    private IEnumerator FireFlowerSeedRutine()
+    private IEnumerator FireFlowerSeedRoutine()
     {
         foreach (var sub in mySmallFlowers)
         {
@@ -175,10 +175,10 @@ public class Turtle : Boss
 
     private void SolarBeam()
     {
-        StartCoroutine("SolarBeamRutine");
+        StartCoroutine("SolarBeamRoutine");
     }
 
-    private IEnumerator SolarBeamRutine()
+    private IEnumerator SolarBeamRoutine()
     {
         float totalTime = 0.0f;
         float duration = 4.0f;
