@@ -164,11 +164,11 @@ public class IslandBoss : Boss
 
     void Torpedo()
     {
-        // Started by name, so the method name must stay TorpedoRutine.
-        StartCoroutine("TorpedoRutine");
+        // Started by name, so the method name must stay TorpedoRoutine.
+        StartCoroutine("TorpedoRoutine");
     }
 
-    IEnumerator TorpedoRutine()
+    IEnumerator TorpedoRoutine()
     {
         float offsetAngle = 15f;
 

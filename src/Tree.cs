@@ -144,14 +144,14 @@ public class Tree : Boss
 
     private void SpawnBranchFromMe()
     {
-        StartCoroutine("FromMeRutine");
+        StartCoroutine("FromMeRoutine");
     }
     
     /// <summary>
     /// Places all warnings first and keeps their rotations, so each branch follows the marker it
     /// was shown on.
     /// </summary>
-    IEnumerator FromMeRutine()
+    IEnumerator FromMeRoutine()
     {
         int count = Random.Range(3, 6);
         Quaternion[] rot = new Quaternion[count];
