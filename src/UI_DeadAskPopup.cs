@@ -24,7 +24,7 @@ public class UI_DeadAskPopup : MonoBehaviour {
             b.enabled = true;
         }
         // The coroutine is started by name so the StopCoroutine calls by name can stop it.
-        StartCoroutine("LimitTimeRutine");
+        StartCoroutine("LimitTimeRoutine");
 
         bool isHaveResurrection = PlayerInfo.Instance.myData.resurrectionTicket > 0;
 
@@ -41,13 +41,13 @@ public class UI_DeadAskPopup : MonoBehaviour {
         }
 
         GameManager.Instance.DieSure();
-        StopCoroutine("LimitTimeRutine");
+        StopCoroutine("LimitTimeRoutine");
         MoPubAdManager.Instance.ShowInterstitialAd();
     }
 
     public void ShowAds()
     {
-        StopCoroutine("LimitTimeRutine");
+        StopCoroutine("LimitTimeRoutine");
 
         // Players who removed ads get the ad reward without watching one.
         if (PlayerInfo.Instance.myData.isRemoveADS)
@@ -68,7 +68,7 @@ public class UI_DeadAskPopup : MonoBehaviour {
 
     public void UseResurrection()
     {
-        StopCoroutine("LimitTimeRutine");
+        StopCoroutine("LimitTimeRoutine");
         if (PlayerInfo.Instance.myData.resurrectionTicket > 0)
         {
             PlayerInfo.Instance.myData.resurrectionTicket--;
@@ -92,7 +92,7 @@ public class UI_DeadAskPopup : MonoBehaviour {
     /// <summary>
     /// Drains the top bar over askTime seconds, then closes and counts as the player giving up.
     /// </summary>
-    IEnumerator LimitTimeRutine()
+    IEnumerator LimitTimeRoutine()
     {
         float totalTime = 0;
         while (true)
