@@ -45,7 +45,7 @@ public class UI_SkillStatus : MonoBehaviour
     /// </summary>
     public bool IsCanUse()
     {
-        return canUseCount > 0 ? true : false;
+        return canUseCount > 0;
     }
 
     /// <summary>
