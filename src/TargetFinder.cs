@@ -42,6 +42,7 @@ public class TargetFinder : MonoBehaviour
     {
         yield return new WaitForFixedUpdate();
         shipSet.Clear();
+        colliderCountDic.Clear();
         collider.enabled = false;
         yield return new WaitForFixedUpdate();
         collider.enabled = true;
@@ -71,6 +72,7 @@ public class TargetFinder : MonoBehaviour
         if (health != null && shipSet.Contains(health) && --colliderCountDic[health] <= 0)
         {
             shipSet.Remove(health);
+            colliderCountDic.Remove(health);
         }
     }
     IEnumerator ListCheck()
