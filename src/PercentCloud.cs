@@ -28,14 +28,14 @@ public class PercentCloud : MonoBehaviour
         // its own form and callback, so a later request cannot swap them before the answer comes.
         WWWForm form = formData;
         JsonGetSuccess callBack = getDataSuccess;
-        if (formData == null)
+        if (form == null)
         {
             www = new WWW(url);
             
         }
         else
         {
-            www = new WWW(url, formData);
+            www = new WWW(url, form);
         }
 
         yield return www;
