@@ -425,15 +425,6 @@ public class CombatTests : GameTest
 
     static GameObject DeadAsk => UI_Manager.Instance.ui_mainGame.deadAskPopupObj.gameObject;
 
-    /// <summary>Out at sea, the flagship takes hits of all its HP (a shield takes the first); waits until it has sunk.</summary>
-    void SinkFlagship()
-    {
-        var ship = Flagship;
-        for (int i = 0; i < 3 && !ship.IsDie; i++) ship.myHealth.Hit(ship.myHealth.HP);
-        Assert.True(EngineLoop.RunUntil(() => ship == null, 10), "did not sink");
-        Do("wait 0.1");
-    }
-
     [Fact]
     public void J8_SunkByAWaveTheFlagshipRevivesForTenDiamondsAtSeventyPercentAndASecondLossSendsItToPort()
     {

@@ -28,6 +28,15 @@ public abstract class GameTest : IDisposable
 
     protected string Do(string command) { return HostApp.Execute(command); }
 
+    /// <summary>Out at sea, the flagship takes hits of all its HP (a shield takes the first); waits until it has sunk.</summary>
+    protected void SinkFlagship()
+    {
+        var ship = GameManager.Instance.playerShip;
+        for (int i = 0; i < 3 && !ship.IsDie; i++) ship.myHealth.Hit(ship.myHealth.HP);
+        Assert.True(EngineLoop.RunUntil(() => ship == null, 10), "did not sink");
+        Do("wait 0.1");
+    }
+
     protected static string Scene => EngineLoop.ActiveSceneName;
 
     public void Dispose()

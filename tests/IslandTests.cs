@@ -493,8 +493,7 @@ public class IslandTests : GameTest
         SetSail();
         var patrol = UnityEngine.Object.FindObjectsOfType<ShipEnemyController>().Single(e => e.subShipList.Count == 3);
         var first = patrol.subShipList.ToList();
-        var flagship = Game.playerShip;
-        for (int i = 0; i < 3 && !flagship.IsDie; i++) flagship.myHealth.Hit(flagship.myHealth.HP);
+        SinkFlagship();
         Assert.True(RunUntil(() => Popup(UI_Manager.Instance.ui_mainGame.deadAskPopupObj), 10));
         Do("tap UI_DeadAskPopup.JustClose");
         Assert.True(RunUntil(() => Game.IsInIsland, 5));

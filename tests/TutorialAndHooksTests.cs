@@ -114,8 +114,7 @@ public class TutorialAndHooksTests : GameTest
         Assert.Equal(2, (int)PlayerInfo.Instance.myData.selectedWorldNum);
         Assert.Equal(2, GameManager.Instance.worldManager.selectedWorldData.worldNum);
         // Sunk in a world without the saved island, the ship respawns at sea, playable.
-        var ship = GameManager.Instance.playerShip;
-        for (int i = 0; i < 3 && !ship.IsDie; i++) ship.myHealth.Hit(ship.myHealth.HP);
+        SinkFlagship();
         Do("wait 15");
         Assert.True(GameManager.Instance.playerShip != null && !GameManager.Instance.IsInIsland);
         Assert.DoesNotContain("Loading", Do("screen"));

@@ -71,9 +71,7 @@ public class WorldTests : GameTest
         Do("drag TouchPanel 1 -0.16");
         Assert.True(EngineLoop.RunUntil(() => Do("screen").Contains("World 2 Gate"), 120));
         Do("drag TouchPanel 0 0");
-        var ship = Game.playerShip;
-        for (int i = 0; i < 3 && !ship.IsDie; i++) ship.myHealth.Hit(ship.myHealth.HP);
-        Assert.True(EngineLoop.RunUntil(() => ship == null, 10));
+        SinkFlagship();
         Do("tap UI_DeadAskPopup.JustClose");
         Assert.True(EngineLoop.RunUntil(() => Game.IsInIsland, 5));
         Do("tap UI_MainGame.OutIsLand");
